@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SelroVik.Pages.Booking
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class BookingAttendeesPage : ContentPage
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using ZallaRa.Models;
+using ZallaRa.Services;
+using ReactiveUI;
+using SkiaSharp;
+using Svg.Skia;
+using System.Reactive.Linq;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SelroVik.Pages.Faults
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [QueryProperty(nameof(SpaceId), "sp")]
+    [QueryProperty(nameof(EquipmentId), "eq")]
+    public partial class ReportFaultTypePage : ContentPage
+    {
+        public ReportFaultTypePage()
+        {
+            // Builds the XAML view tree; it must run before any code touches its elements or
+            // bindings.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using SelroVik.Interface;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SelroVik.Pages.Tasks
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MyTasksView : ContentView, ITab
+    {
+    }
+}
