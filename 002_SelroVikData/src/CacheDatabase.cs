@@ -88,13 +88,15 @@ namespace SelroVik.Data
         }
 
         /// <summary>
-        /// Drops only tables this connection has mapped, then writes the current version again so
-        /// the next start-up will not wipe a second time.
+        /// Drops the tables this connection has mapped and the cache tables, then writes the
+        /// current version again so the next start-up will not wipe a second time.
         /// </summary>
         public async Task ClearCache()
         {
             //brutal, delete everything and recreate!
             var tables = Database.TableMappings.ToList();
+            // At start-up only the version table is mapped yet, so the cache tables are named too.
+            tables.AddRange(new[] { typeof(BuildingModelCache), typeof(BuildingKPIModelCache), typeof(NotificationModelCache) }.Select(t => new TableMapping(t)));
             foreach (var t in tables)
             {
                 // A failed drop is ignored so that the remaining tables are still dropped.

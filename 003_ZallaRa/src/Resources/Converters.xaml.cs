@@ -4,8 +4,6 @@ using Xamarin.Forms.Xaml;
 
 using ZallaRa.Converters;
 using ZallaRa.Services;
-using ZallaRa.Services.Exp;
-using ZallaRa.Telephony;
 
 namespace ZallaRa.Resources
 {

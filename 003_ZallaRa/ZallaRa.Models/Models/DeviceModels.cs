@@ -1,0 +1,21 @@
+namespace ZallaRa.Models
+{
+    /// <summary>
+    /// Branding and error texts the API sends for this device.
+    /// </summary>
+    public class DeviceInfoModel
+    {
+        public string Device_Auth_Error { get; set; }
+        public string Device_General_Error { get; set; }
+        public int Device_OEM_Mode { get; set; }
+        public string Device_OEM_Client_ImageURI { get; set; }
+        public string Device_OEM_Brand_ImageURI { get; set; }
+    }
+
+    /// <summary>
+    /// The push registration of this device.
+    /// </summary>
+    public class DeviceInstallation
+    {
+    }
+}
