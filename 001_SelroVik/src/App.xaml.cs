@@ -2,13 +2,11 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Akavache;
-using SelroVik.Data.Services;
 using SelroVik.Pages.Popups;
 using SelroVik.Languages;
 using SelroVik.Resources;
 using SelroVik.Services;
 using SelroVik.Services.Interface;
-using SelroVik.Utils;
 using SelroVik.ViewModels;
 using ZallaRa;
 using ZallaRa.Resources;
@@ -19,6 +17,7 @@ using Splat;
 using Syncfusion.Licensing;
 using Xamarin.Forms;
 using Localization = SelroVik.Languages.Localization;
+using INotificationService = SelroVik.Services.Interface.INotificationService;
 
 namespace SelroVik
 {
@@ -89,6 +88,7 @@ namespace SelroVik
                 await preferenceService.RefreshUserPreferences();
                 await preferenceService.RefreshCards();
                 await preferenceService.UpdateCards(building);
+                await building.LoadEquipmentAsync();
             }
             catch (Exception e)
             {

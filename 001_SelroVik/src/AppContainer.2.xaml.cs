@@ -33,11 +33,6 @@ namespace SelroVik
         private TopLineTabItem MoreTab;
         private SfBusyIndicator BusyIndicator;
 
-        public AppContainer()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the whole page in code. Children added later to layout draw on top, so the busy
         /// overlay, added last, covers the pages and the tab bar.
@@ -288,37 +283,6 @@ namespace SelroVik
             tab.SetValue(TopLineTabItem.RouteProperty, route);
             tab.SetValue(TopLineTabItem.IconImageSourceProperty, ImageSource.FromFile(icon));
             return tab;
-        }
-
-        private void TabHost_SelectedTabIndexChanged(object sender, SelectedPositionChangedEventArgs args)
-        {
-            // Gets the shared MainViewModel from Splat. If none is registered, a new instance is
-            // created, and it shares no state with the rest of the app.
-            mainViewModel = (Locator.Current.GetService(typeof(MainViewModel)) ?? Activator.CreateInstance(typeof(MainViewModel))) as MainViewModel;
-            // The tab position indexes XamlTemp directly, so that list must follow the order the
-            // tabs are added: home, search, scan, bookings, more.
-            mainViewModel.CurrentPageName = mainViewModel.TopLineTabs.XamlTemp[(int)args.SelectedPosition];
-
-        }
-
-        private void PanGestureRecognizer_OnPanUpdated(object sender, PanUpdatedEventArgs e)
-        {
-            switch (e.StatusType)
-            {
-                case GestureStatus.Completed:
-                    // Keeps the final offset so the next drag starts from here.
-                    moreCompletedY = moreY;
-
-                    // A drag that ends more than 200 units down toggles the side drawer.
-                    if (moreY > 200)
-                        navigationDrawer.ToggleDrawer();
-
-                    break;
-                case GestureStatus.Running:
-                    moreY = Math.Max(Math.Max(moreCompletedY + e.TotalY, 0), height);
-                    this.morePanel.TranslationY = moreY;
-                    break;
-            }
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using SelroVik.Extensions;
 using SelroVik.Interface;
 using SelroVik.ViewModels;
 using SelroVik.Views.SharpnadoTabsExtension;
@@ -103,6 +102,7 @@ namespace SelroVik
                             TabHost.SelectedIndex = TabHost.Tabs.IndexOf(MoreTab);
                             Switcher.SelectedIndex = Switcher.Children.IndexOf(view);
                             TabRouteChanged?.Invoke(this, tab.Route);
+                            if (!string.IsNullOrEmpty(subtab)) SubTabChanged?.Invoke(this, (key, subtab));
                             await HideMorePanel();
                             return;
                         }

@@ -312,7 +312,24 @@ namespace SelroVik
             // add nothing. The (int) unboxing requires each rights enum to have an int underlying
             // type; any other underlying type throws InvalidCastException. A null list throws
             // instead of yielding no rights.
-            return list.Select(x => Enum.TryParse(typeof(T), x, out var value) ? (int)value : 0).Sum();
+            return list.Select(x => TryParse(typeof(T), x, out var value) ? (int)value : 0).Sum();
+        }
+
+        /// <summary>
+        /// Enum.TryParse(Type, string, out object), which netstandard2.0 lacks.
+        /// </summary>
+        private static bool TryParse(Type type, string name, out object value)
+        {
+            try
+            {
+                value = Enum.Parse(type, name);
+                return true;
+            }
+            catch (Exception e) when (e is ArgumentException || e is OverflowException)
+            {
+                value = null;
+                return false;
+            }
         }
 
         /// <summary>

@@ -10,7 +10,6 @@ using ZallaRa.Enum;
 using SelroVik.Helpers;
 using System.Diagnostics;
 using ZallaRa.Helpers;
-using ZallaRa.Model.GDPR.Data;
 using ZallaRa.Services;
 using SelroVik.Views;
 
@@ -119,11 +118,11 @@ namespace SelroVik
                 if (!string.IsNullOrEmpty(tab))
                     path = path.Substring(tab.Length);
 
-                if (path.StartsWith('/')) path = path.Substring(1);
+                if (path.StartsWith("/")) path = path.Substring(1);
 
                 // If only a query or nothing remains, such as "//tasks?tab=open", there is no page
                 // to push, so the selected tab is shown at its root.
-                if (!string.IsNullOrWhiteSpace(path) && !path.StartsWith('?'))
+                if (!string.IsNullOrWhiteSpace(path) && !path.StartsWith("?"))
                     await GoToAsync(path, animate);
                 else
                     await Navigation.PopToRootAsync();

@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Essentials.AppInfo and AppTheme: the system theme comes from StandInDevice (DEVICE_THEME).
+// Stand-in for Xamarin.Essentials.AppInfo and AppTheme: the system theme comes from StandInDevice (DEVICE_THEME);
+// the package name and version are the installed app's, which the host sets on StandInDevice from the app's manifest.
 namespace Xamarin.Essentials
 {
     public enum AppTheme
@@ -11,5 +12,9 @@ namespace Xamarin.Essentials
     public static class AppInfo
     {
         public static AppTheme RequestedTheme => StandInDevice.RequestedTheme;
+
+        public static string PackageName => StandInDevice.PackageName;
+
+        public static string VersionString => StandInDevice.VersionString;
     }
 }

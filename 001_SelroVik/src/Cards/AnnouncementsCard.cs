@@ -16,6 +16,7 @@ using System.Reactive.Linq;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Card = SelroVik.Cards.Card;
+using INotificationService = SelroVik.Services.Interface.INotificationService;
 
 namespace SelroVik.Cards
 {

@@ -11,5 +11,9 @@ namespace SelroVik.Controls
     [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class BookingStyles
     {
+        public BookingStyles()
+        {
+            InitializeComponent();
+        }
     }
 }

@@ -73,7 +73,7 @@ namespace SelroVik.Pages
                 if (url.StartsWith("sp="))
                     url = $"roamer://spaces/detail?sp={url.Substring(3)}&loc=confirmed";
                 else if (url.StartsWith("eq="))
-                    url = $"roamer://equipment/detail?id={url.Substring(3)}";
+                    url = $"roamer://scan/equipmentdetail?eq={url.Substring(3)}";
                 else if (url.StartsWith("vi=") && AppRights.CheckRight(VisitRights.VIS_CheckIn))
                     url = $"roamer://scan/visitorcheckin?id={url.Substring(3)}";
             }

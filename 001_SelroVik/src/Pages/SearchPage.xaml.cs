@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reactive.Disposables;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using AppContainer = SelroVik.Services.AppContainer;
+using AppContainer = SelroVik.AppContainer;
 
 namespace SelroVik.Pages
 {

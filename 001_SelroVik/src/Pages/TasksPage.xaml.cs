@@ -96,7 +96,7 @@ namespace SelroVik.Pages
             ((AppShell)Shell.Current).ToggleDrawer();
         }
 
-        private async void tabView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void tabView_SelectionChanged(object sender, Syncfusion.XForms.TabView.SelectionChangedEventArgs e)
         {
             await RefreshTab(e.Index);
         }

@@ -95,7 +95,7 @@ namespace SelroVik.Pages
         public void OnDisappearing()
         {
         }
-        private async void tabView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void tabView_SelectionChanged(object sender, Syncfusion.XForms.TabView.SelectionChangedEventArgs e)
         {
             await RefreshTab(e.Index);
         }

@@ -3,10 +3,6 @@ using ReactiveUI;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using System.Reactive;
-using SelroVik.ViewModels.Equipment.Interface;
-using SelroVik.ViewModels.Interface;
-using SelroVik.ViewModels.Interface.Tenant;
-using SelroVik.Data.Repository.Interface;
 using SelroVik.Helpers;
 using Svg.Skia;
 

@@ -9,7 +9,6 @@ namespace SelroVik.Views
   using SelroVik.Effects;
   using SelroVik.ViewModels;
 
-  [XamlFilePath("Views/NavigationMenuView.xaml")]
   public partial class NavigationMenuView : ReactiveContentView<MasterViewModel>
   {
     private DataTemplate CreateMenuItemTemplate()

@@ -1,4 +1,3 @@
-using SelroVik.Data.Models.Views;
 using SelroVik.ViewModels;
 using ReactiveUI;
 using ReactiveUI.XamForms;

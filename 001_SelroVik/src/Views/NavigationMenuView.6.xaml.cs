@@ -10,7 +10,6 @@ using System.Reactive.Linq;
 
 namespace SelroVik.Views
 {
-    [XamlFilePath("Views/NavigationMenuView.xaml")]
     public partial class NavigationMenuView : ReactiveContentView<MasterViewModel>
     {
         private ViewCell CreateAccountItemCell()

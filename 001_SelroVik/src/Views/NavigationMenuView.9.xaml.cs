@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Views
 {
-    [XamlFilePath("Views/NavigationMenuView.xaml")]
     public partial class NavigationMenuView : ReactiveContentView<ViewModels.MasterViewModel>
     {
         /// <summary>

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace ZallaRa.Models
 {
     /// <summary>
@@ -17,5 +19,9 @@ namespace ZallaRa.Models
     /// </summary>
     public class DeviceInstallation
     {
+        public string InstallationId { get; set; }
+        public string Platform { get; set; }
+        public string PushChannel { get; set; }
+        public List<string> Tags { get; set; } = new List<string>();
     }
 }

@@ -34,19 +34,32 @@ namespace ZallaRa.Services
     //   GET    /api/nodes/{n}/whats-next
     //   GET    /api/nodes/{n}/bookings/mine
     //   GET    /api/nodes/{n}/bookings/for-others?username=&start=&end=&status=
+    //   GET    /api/nodes/{n}/bookings/colleagues?search=&start=&end=  bookings of the people the text finds
+    //   GET    /api/nodes/{n}/bookings?start=&end=&status=            every booking under the node
+    //   GET    /api/nodes/{n}/bookings/{bookingId}
+    //   POST   /api/nodes/{n}/bookings                               {Space_Id, Booking_Name, Booking_Start, Booking_End, Booking_All_Day, Booking_IsPrivate, Booking_Party_Count[, Booking_Owner_Email]}
+    //   PUT    /api/nodes/{n}/bookings/{bookingId}                   the same without Space_Id and owner
+    //   GET    /api/nodes/{n}/spaces/{s}/bookings?start=&end=
     //   DELETE /api/buildings/{b}/bookings/{bookingId}
     //   GET    /api/buildings/{b}/bookings/{bookingId}/equipment
     //   POST   /api/nodes/{n}/bookings/{bookingId}/equipment         {Equip_Id, Booking_Start, Booking_End}
     //   DELETE /api/nodes/{n}/bookings/{bookingId}/equipment/{equipId}
     //   GET    /api/buildings/{b}/equipment/available?type=&start=&end=
+    //   GET    /api/nodes/{n}/equipment                              all equipment of a building
     //   GET    /api/nodes/{n}/equipment/{equipId}
     //   PUT    /api/buildings/{b}/equipment/{equipId}/favourite
     //   DELETE /api/buildings/{b}/equipment/{equipId}/favourite
     //   GET    /api/buildings/{b}/lockers/banks
     //   GET    /api/buildings/{b}/lockers/claimed
+    //   GET    /api/buildings/{b}/lockers/banks/{bankId}/lockers
+    //   PUT    /api/buildings/{b}/lockers/{lockerId}/claim           the signed-in user claims the locker
+    //   DELETE /api/buildings/{b}/lockers/{lockerId}/claim           and releases it
+    //   POST   /api/buildings/{b}/lockers/{lockerId}/unlock
     //   GET    /api/buildings/{b}/cost-codes
     //   GET    /api/buildings/{b}/env-zones/{zoneId}
+    //   GET    /api/buildings/{b}/kpis
     //   GET    /api/buildings/{b}/kpis/values
+    //   GET    /api/buildings/{b}/notifications                    current ones, newest first
     //   GET    /api/buildings/{b}/catering/menu
     //   GET    /api/buildings/{b}/catering/default-tasks?spaceType=
     //   POST   /api/nodes/{n}/spaces/{s}/catering                    catering body with Booking_Id, Booking_Start
@@ -54,6 +67,12 @@ namespace ZallaRa.Services
     //   POST   /api/nodes/{n}/spaces/{s}/clear-room                  {Booking_Id}
     //   DELETE /api/nodes/{n}/tasks/{t}
     //   GET    /api/buildings/{b}/tasks/{t}
+    //   GET    /api/buildings/{b}/tasks?mine=true                   open and closed; mine: those the user took
+    //   GET    /api/buildings/{b}/tasks/categories                  fault categories with their task types
+    //   POST   /api/nodes/{n}/spaces/{s}/tasks                      {Task_Category_Name, Task_Type_Name, Task_Description, Equip_Id}
+    //   PUT    /api/nodes/{n}/tasks/{t}/owner                       the signed-in user takes the task
+    //   DELETE /api/nodes/{n}/tasks/{t}/owner                       and gives it back
+    //   PUT    /api/nodes/{n}/tasks/{t}/resolve                     {Resolve_Notes}
     //   GET    /api/buildings/{b}/visitors/{visitorId}
     //   GET    /api/users?search=
     //   GET    /api/nodes/{n}/spaces/{s}/info
@@ -64,7 +83,7 @@ namespace ZallaRa.Services
     // The catering body: {Catering_Order: {title: quantity}, Catering_Service_Time,
     // Catering_Clearing_Time, Catering_Attendees, Catering_Notes, Task_Cost_Code}. An error
     // answer may carry {"Message": "..."}.
-    public static class IBSSAPIService
+    public static partial class IBSSAPIService
     {
         public const string ApiUrlSetting = "SELROVIK_API_URL";
 
@@ -143,6 +162,16 @@ namespace ZallaRa.Services
             return SendAsync<List<BuildingKPIRefreshModel>>(HttpMethod.Get, $"/api/buildings/{buildingId}/kpis/values");
         }
 
+        public static Task<ResponseModel<List<BuildingKPIModel>>> GetBuildingKPIsAsync(int buildingId)
+        {
+            return SendAsync<List<BuildingKPIModel>>(HttpMethod.Get, $"/api/buildings/{buildingId}/kpis");
+        }
+
+        public static Task<ResponseModel<List<NotificationModel>>> GetNotificationsAsync(int buildingId)
+        {
+            return SendAsync<List<NotificationModel>>(HttpMethod.Get, $"/api/buildings/{buildingId}/notifications");
+        }
+
         public static Task<ResponseModel<EnvZoneDataModel>> GetEnvironmentalZoneDataAsync(int buildingId, int zoneId)
         {
             return SendAsync<EnvZoneDataModel>(HttpMethod.Get, $"/api/buildings/{buildingId}/env-zones/{zoneId}");
@@ -183,6 +212,55 @@ namespace ZallaRa.Services
             return SendAsync<List<BookingModel>>(HttpMethod.Get, path);
         }
 
+        /// <summary>
+        /// Every booking under the node that overlaps start to end; a null status asks for every status.
+        /// </summary>
+        public static Task<ResponseModel<List<BookingModel>>> GetBookingsAsync(int nodeId, DateTime startUtc, DateTime endUtc, string status)
+        {
+            var path = $"/api/nodes/{nodeId}/bookings?start={Iso(startUtc)}&end={Iso(endUtc)}";
+            if (status != null)
+                path += $"&status={Escape(status)}";
+            return SendAsync<List<BookingModel>>(HttpMethod.Get, path);
+        }
+
+        public static Task<ResponseModel<BookingModel>> GetBookingAsync(int nodeId, string bookingId)
+        {
+            return SendAsync<BookingModel>(HttpMethod.Get, $"/api/nodes/{nodeId}/bookings/{Escape(bookingId)}");
+        }
+
+        /// <summary>
+        /// The bookings of a space that overlap start to end.
+        /// </summary>
+        public static Task<ResponseModel<List<BookingModel>>> GetSpaceBookingsAsync(int nodeId, string spaceId, DateTime startUtc, DateTime endUtc)
+        {
+            return SendAsync<List<BookingModel>>(HttpMethod.Get, SpacePath(nodeId, spaceId, $"bookings?start={Iso(startUtc)}&end={Iso(endUtc)}"));
+        }
+
+        /// <summary>
+        /// A null ownerEmail books for the signed-in user.
+        /// </summary>
+        public static Task<ResponseModel<BookingModel>> CreateBookingAsync(int nodeId, string spaceId, string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount, string ownerEmail)
+        {
+            var body = BookingBody(name, startUtc, endUtc, allDay, isPrivate, partyCount);
+            body["Space_Id"] = spaceId;
+            if (ownerEmail != null)
+                body["Booking_Owner_Email"] = ownerEmail;
+            return SendAsync<BookingModel>(HttpMethod.Post, $"/api/nodes/{nodeId}/bookings", body);
+        }
+
+        public static Task<ResponseModel<BookingModel>> UpdateBookingAsync(int nodeId, string bookingId, string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount)
+        {
+            return SendAsync<BookingModel>(HttpMethod.Put, $"/api/nodes/{nodeId}/bookings/{Escape(bookingId)}", BookingBody(name, startUtc, endUtc, allDay, isPrivate, partyCount));
+        }
+
+        /// <summary>
+        /// The bookings, overlapping start to end, of the people whose email or name holds the search text.
+        /// </summary>
+        public static Task<ResponseModel<List<BookingModel>>> GetColleagueBookingsAsync(int nodeId, string search, DateTime startUtc, DateTime endUtc)
+        {
+            return SendAsync<List<BookingModel>>(HttpMethod.Get, $"/api/nodes/{nodeId}/bookings/colleagues?search={Escape(search)}&start={Iso(startUtc)}&end={Iso(endUtc)}");
+        }
+
         public static Task<ResponseModel> CancelBookingSpaceAsync(int buildingId, string bookingId)
         {
             return SendAsync(HttpMethod.Delete, $"/api/buildings/{buildingId}/bookings/{Escape(bookingId)}");
@@ -212,6 +290,11 @@ namespace ZallaRa.Services
             return SendAsync<List<EquipmentModel>>(HttpMethod.Get, $"/api/buildings/{buildingId}/equipment/available?type={Escape(equipType)}&start={Iso(startUtc)}&end={Iso(endUtc)}");
         }
 
+        public static Task<ResponseModel<List<EquipmentModel>>> GetAllEquipmentAsync(int nodeId)
+        {
+            return SendAsync<List<EquipmentModel>>(HttpMethod.Get, $"/api/nodes/{nodeId}/equipment");
+        }
+
         public static Task<ResponseModel<EquipmentModel>> GetEquipmentAsync(int nodeId, string equipId)
         {
             return SendAsync<EquipmentModel>(HttpMethod.Get, $"/api/nodes/{nodeId}/equipment/{Escape(equipId)}");
@@ -235,6 +318,26 @@ namespace ZallaRa.Services
         public static Task<ResponseModel<List<LockerModel>>> GetClaimedLockersAsync(int buildingId)
         {
             return SendAsync<List<LockerModel>>(HttpMethod.Get, $"/api/buildings/{buildingId}/lockers/claimed");
+        }
+
+        public static Task<ResponseModel<List<LockerModel>>> GetLockersAsync(int buildingId, string lockerBankId)
+        {
+            return SendAsync<List<LockerModel>>(HttpMethod.Get, $"/api/buildings/{buildingId}/lockers/banks/{Escape(lockerBankId)}/lockers");
+        }
+
+        public static Task<ResponseModel> ClaimLockerAsync(int buildingId, string lockerId)
+        {
+            return SendAsync(HttpMethod.Put, $"/api/buildings/{buildingId}/lockers/{Escape(lockerId)}/claim");
+        }
+
+        public static Task<ResponseModel> ReleaseLockerAsync(int buildingId, string lockerId)
+        {
+            return SendAsync(HttpMethod.Delete, $"/api/buildings/{buildingId}/lockers/{Escape(lockerId)}/claim");
+        }
+
+        public static Task<ResponseModel> UnlockLockerAsync(int buildingId, string lockerId)
+        {
+            return SendAsync(HttpMethod.Post, $"/api/buildings/{buildingId}/lockers/{Escape(lockerId)}/unlock");
         }
 
         #endregion
@@ -282,6 +385,36 @@ namespace ZallaRa.Services
         public static Task<ResponseModel<TaskModel>> GetTaskAsync(int buildingId, int taskId)
         {
             return SendAsync<TaskModel>(HttpMethod.Get, $"/api/buildings/{buildingId}/tasks/{taskId}");
+        }
+
+        public static Task<ResponseModel<List<TaskModel>>> GetTasksAsync(int buildingId, bool mine)
+        {
+            return SendAsync<List<TaskModel>>(HttpMethod.Get, $"/api/buildings/{buildingId}/tasks" + (mine ? "?mine=true" : ""));
+        }
+
+        public static Task<ResponseModel<List<TaskCategoryModel>>> GetTaskCategoriesAsync(int buildingId)
+        {
+            return SendAsync<List<TaskCategoryModel>>(HttpMethod.Get, $"/api/buildings/{buildingId}/tasks/categories");
+        }
+
+        public static Task<ResponseModel<TaskModel>> CreateTaskAsync(int nodeId, string spaceId, string category, string type, string description, string equipId)
+        {
+            return SendAsync<TaskModel>(HttpMethod.Post, $"/api/nodes/{nodeId}/spaces/{Escape(spaceId)}/tasks", new { Task_Category_Name = category, Task_Type_Name = type, Task_Description = description, Equip_Id = equipId });
+        }
+
+        public static Task<ResponseModel> AssignTaskAsync(int nodeId, int taskId)
+        {
+            return SendAsync(HttpMethod.Put, $"/api/nodes/{nodeId}/tasks/{taskId}/owner");
+        }
+
+        public static Task<ResponseModel> UnassignTaskAsync(int nodeId, int taskId)
+        {
+            return SendAsync(HttpMethod.Delete, $"/api/nodes/{nodeId}/tasks/{taskId}/owner");
+        }
+
+        public static Task<ResponseModel> ResolveTaskAsync(int nodeId, int taskId, string notes)
+        {
+            return SendAsync(HttpMethod.Put, $"/api/nodes/{nodeId}/tasks/{taskId}/resolve", new { Resolve_Notes = notes });
         }
 
         public static Task<ResponseModel<VisitModel>> GetVisitorAsync(int buildingId, string visitorId)
@@ -355,6 +488,19 @@ namespace ZallaRa.Services
         /// A local time is taken to UTC; an unspecified one is taken as UTC already.
         /// </summary>
         private static string Iso(DateTime dateTime) => (dateTime.Kind == DateTimeKind.Local ? dateTime.ToUniversalTime() : dateTime).ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
+
+        private static Dictionary<string, object> BookingBody(string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount)
+        {
+            return new Dictionary<string, object>
+            {
+                ["Booking_Name"] = name,
+                ["Booking_Start"] = Iso(startUtc),
+                ["Booking_End"] = Iso(endUtc),
+                ["Booking_All_Day"] = allDay ? 1 : 0,
+                ["Booking_IsPrivate"] = isPrivate ? 1 : 0,
+                ["Booking_Party_Count"] = partyCount
+            };
+        }
 
         private static Dictionary<string, object> CateringBody(Dictionary<string, int> order, DateTime serviceTime, DateTime clearingTime, int attendees, string notes, string costCode)
         {

@@ -1,6 +1,7 @@
 // Stands in for the building services API, bookings area: the user's bookings and what's next,
-// bookings made for others, making and cancelling a booking (a cancelled booking is gone, with
-// its equipment, and its open tasks are cancelled) and the equipment booked with a booking.
+// bookings made for others, every booking of a node or of a space, making, amending and cancelling
+// a booking (a cancelled booking is gone, with its equipment, and its open tasks are cancelled) and
+// the equipment booked with a booking.
 using System;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -95,6 +96,63 @@ namespace IbssApiServer.Endpoints
                 foreach (var task in store.Items("Tasks").Where(t => Store.Same((string)t["Booking_Id"], bookingId) && TaskEndpoints.IsOpen(t)))
                     task["Task_Status"] = "Cancelled";
                 return Api.NoContent();
+            });
+
+            // Every booking under the node overlapping start to end, of the status if given.
+            api.MapGet("/api/nodes/{n:int}/bookings", (HttpContext context, Store store, int n, string start, string end, string status) =>
+            {
+                var (from, to) = (Api.Time(start), Api.Time(end));
+                if (from == null || to == null)
+                    return Api.BadRequest("start and end are required; times are ISO 8601");
+                if (!store.IsNode(n))
+                    return Api.NotFound($"Node {n}");
+                return Api.Ok<BookingModel>(context, store.Items("Bookings", "Bookings").Where(b => store.IsUnder(b, n)
+                    && Api.Overlaps(b["Booking_Start"], b["Booking_End"], from.Value, to.Value)
+                    && (status == null || Store.Same((string)b["Booking_Status"], status))).OrderBy(b => Api.Time(b["Booking_Start"])));
+            });
+
+            api.MapGet("/api/nodes/{n:int}/bookings/{bookingId}", (HttpContext context, Store store, int n, string bookingId) =>
+            {
+                var booking = Booking(store, n, bookingId);
+                return booking == null ? Api.NotFound($"Booking {bookingId} on node {n}") : Api.Ok<BookingModel>(context, booking);
+            });
+
+            // Amends a booking: Booking_Name, Booking_Start, Booking_End and optionally Booking_All_Day,
+            // Booking_IsPrivate and Booking_Party_Count. The new times may not overlap another booking of the space.
+            api.MapPut("/api/nodes/{n:int}/bookings/{bookingId}", async (HttpContext context, Store store, int n, string bookingId) =>
+            {
+                var body = await Api.BodyAsync(context);
+                var booking = Booking(store, n, bookingId);
+                if (booking == null)
+                    return Api.NotFound($"Booking {bookingId} on node {n}");
+                if (body == null)
+                    return Api.BadRequest("A booking body is required");
+                if (!store.IsUser(booking["Booking_Owner_Email"]) && !store.IsUser(booking["CreatedBy"]))
+                    return Api.Error(StatusCodes.Status403Forbidden, "Only the booking's owner or the one who made it may amend it");
+                var (start, end) = (Api.Time(body["Booking_Start"]), Api.Time(body["Booking_End"]));
+                if (start == null || end == null || end <= start)
+                    return Api.BadRequest("Booking_Start and Booking_End are required, the end after the start");
+                if (store.Items("Bookings", "Bookings").Any(b => b != booking && Store.Same((string)b["Space_Id"], (string)booking["Space_Id"]) && Api.Overlaps(b["Booking_Start"], b["Booking_End"], start.Value, end.Value)))
+                    return Api.Conflict("The space is already booked at that time");
+                booking["Booking_Name"] = (string)body["Booking_Name"] ?? (string)booking["Booking_Name"];
+                booking["Booking_Start"] = start;
+                booking["Booking_End"] = end;
+                foreach (var field in new[] { "Booking_All_Day", "Booking_IsPrivate", "Booking_Party_Count" })
+                    if (body[field] != null && body[field].Type != JTokenType.Null)
+                        booking[field] = (int)body[field];
+                booking["Booking_Status"] = "Amended";
+                return Api.Ok<BookingModel>(context, booking);
+            });
+
+            api.MapGet("/api/nodes/{n:int}/spaces/{s}/bookings", (HttpContext context, Store store, int n, string s, string start, string end) =>
+            {
+                var (from, to) = (Api.Time(start), Api.Time(end));
+                if (from == null || to == null)
+                    return Api.BadRequest("start and end are required; times are ISO 8601");
+                if (BuildingEndpoints.Space(store, n, s) == null)
+                    return Api.NotFound($"Space {s} on node {n}");
+                return Api.Ok<BookingModel>(context, store.Items("Bookings", "Bookings").Where(b => Store.Same((string)b["Space_Id"], s)
+                    && Api.Overlaps(b["Booking_Start"], b["Booking_End"], from.Value, to.Value)).OrderBy(b => Api.Time(b["Booking_Start"])));
             });
 
             api.MapGet("/api/buildings/{b:int}/bookings/{bookingId}/equipment", (HttpContext context, Store store, int b, string bookingId) =>

@@ -111,7 +111,7 @@ namespace IbssApiServer.Endpoints
             task["Catering_Attendees"] = (int?)body["Catering_Attendees"] ?? 0;
             task["Catering_Notes"] = (string)body["Catering_Notes"];
             task["Task_Cost_Code"] = costCode;
-            task["Task_Description"] = string.Join(", ", lines.Select(p => $"{p.Value} x {p.Name}"));
+            task["Task_Description"] = string.Join(",\n", lines.Select(p => $"Item: {p.Name}, Qty: {p.Value}"));
             task["Task_Due_Date"] = service;
             return null;
         }

@@ -1,5 +1,5 @@
-// Stands in for the building services API, equipment area: equipment free to book in a building
-// for a type and time, one piece of equipment, and the user's favourite equipment.
+// Stands in for the building services API, equipment area: a building's equipment, equipment free to
+// book in a building for a type and time, one piece of equipment, and the user's favourite equipment.
 using System;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -23,6 +23,9 @@ namespace IbssApiServer.Endpoints
                 return Api.Ok<EquipmentModel>(context, store.Items("Equipment").Where(e => store.IsUnder(e, b) && (int?)e["Meta_Bookable"] == 1
                     && (string.IsNullOrEmpty(type) || Store.Same((string)e["Equip_Type"], type)) && !IsBooked(store, (string)e["Equip_Id"], from.Value, to.Value)));
             });
+
+            api.MapGet("/api/nodes/{n:int}/equipment", (HttpContext context, Store store, int n) =>
+                store.IsNode(n) ? Api.Ok<EquipmentModel>(context, store.Items("Equipment").Where(e => store.IsUnder(e, n))) : Api.NotFound($"Node {n}"));
 
             api.MapGet("/api/nodes/{n:int}/equipment/{equipId}", (HttpContext context, Store store, int n, string equipId) =>
             {

@@ -1,5 +1,6 @@
 // Stands in for the building services API, notifications area: a building's current
-// notifications, newest first; the Building and Safety ones are its announcements.
+// notifications, newest first; the Building and Safety ones are its announcements. Also the
+// building's KPIs (their names, units and ranges; the values are under kpis/values).
 using System;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -22,6 +23,9 @@ namespace IbssApiServer.Endpoints
                     .Where(x => store.IsUnder(x, b) && Api.Time(x["Available_From"]) <= now && Api.Time(x["Expiry_Date"]) > now)
                     .OrderByDescending(x => Api.Time(x["Available_From"])));
             });
+
+            api.MapGet("/api/buildings/{b:int}/kpis", (HttpContext context, Store store, int b) =>
+                store.IsBuilding(b) ? Api.Ok<BuildingKPIModel>(context, store.Items("KPIs").Where(k => (int)k["Node_Id"] == b)) : Api.NotFound($"Building {b}"));
         }
     }
 }

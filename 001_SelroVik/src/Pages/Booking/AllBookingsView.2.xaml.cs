@@ -5,7 +5,6 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using SelroVik.ViewModels.Bookings;
-using ZallaRa.Constants;
 using ZallaRa.Helpers;
 using ZallaRa.Models;
 using ReactiveUI;
@@ -16,7 +15,6 @@ using ZallaRa.Resources;
 
 namespace SelroVik.Pages.Booking
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AllBookingsView : ReactiveContentView<AllBookingsViewModel>, IRefreshablePage
     {
         public AllBookingsView()

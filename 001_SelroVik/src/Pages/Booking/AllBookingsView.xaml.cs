@@ -208,7 +208,7 @@ namespace SelroVik.Pages.Booking
             Listview.SwipeStarted += listview_SwipeStarted;
             Listview.SwipeEnded += Listview_OnSwipeEnded;
             Listview.SwipeReset += Listview_OnSwipeReset;
-            Listview.SetValue(Layout.PaddingProperty, new Thickness(15, 0));
+            Listview.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15, 0));
             listGrid.Children.Add(Listview);
 
             NoFavouritesPanel = new StackLayout

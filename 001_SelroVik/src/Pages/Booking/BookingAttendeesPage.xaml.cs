@@ -65,7 +65,7 @@ namespace SelroVik.Pages.Booking
             autoCompleteAttendees.Clear();
         }
 
-        private async void autoCompleteAttendees_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void autoCompleteAttendees_SelectionChanged(object sender, Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs e)
         {
             if (e.AddedItems == null)
                 return;

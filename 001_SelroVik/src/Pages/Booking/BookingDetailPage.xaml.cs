@@ -9,8 +9,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 using System.Collections.Specialized;
+using System.Linq;
 using SelroVik.Views.NavigationBar;
-using SelroVik.ViewModels.UserProfile;
 
 namespace SelroVik.Pages.Booking
 {
@@ -85,10 +85,11 @@ namespace SelroVik.Pages.Booking
             string visitors = booking.Booking_Parties_Visitors == null? null : JsonConvert.SerializeObject(booking.Booking_Parties_Visitors);
 
             //Clone
-            SpaceAppointment booking2 = new SpaceAppointment(booking.Space, booking.Id.ToString(), 
+            SpaceAppointment booking2 = new SpaceAppointment(booking.Space, booking.Id?.ToString(), 
                 booking.StartTime, booking.EndTime, booking.Subject, 
                 (string)booking.Detail, booking.IsMyBooking, booking.Color,
                 parties, visitors, isUpdate);
+            booking2.CopyDetailsFrom(booking);
 
             FavouriteButton.IsVisible = AppRights.CheckRight(ZallaRa.Enum.SpaceRights.FAVORITES);
             AllDayCell.IsVisible = AppRights.CheckRight(ZallaRa.Enum.BookingRights.ALL_DAY_BOOKING);
@@ -104,7 +105,67 @@ namespace SelroVik.Pages.Booking
 
         protected async override void OnAppearing()
         {
+            base.OnAppearing();
+            // Opened by its route: the booking named by id, or a new one of spaceid from starttime to endtime.
+            if (BindingContext is SpaceAppointment || (string.IsNullOrEmpty(BookingId) && string.IsNullOrEmpty(SpaceId)))
+                return;
+            var booking = await LoadBookingAsync();
+            if (booking == null)
+                return;
+            booking.Attendees.CollectionChanged += AttendeesOnCollectionChanged;
+            AllDayCell.IsVisible = AppRights.CheckRight(ZallaRa.Enum.BookingRights.ALL_DAY_BOOKING);
+            IsUpdate = booking.IsUpdate;
+            BindingContext = booking;
         }
+
+        private async System.Threading.Tasks.Task<SpaceAppointment> LoadBookingAsync()
+        {
+            foreach (var building in BuildingService.Instance.Buildings.ToList())
+                await building.LoadSpacesAsync();
+            ViewModels.Spaces.SpaceViewModel FindSpace(string spaceId) =>
+                BuildingService.Instance.Buildings.SelectMany(b => b.Spaces).FirstOrDefault(s => s.SpaceId == spaceId);
+
+            if (string.IsNullOrEmpty(BookingId))
+            {
+                var space = FindSpace(Uri.UnescapeDataString(SpaceId));
+                if (space == null || !DateTime.TryParse(Uri.UnescapeDataString(StartTime ?? ""), out var start))
+                    return null;
+                if (!DateTime.TryParse(Uri.UnescapeDataString(EndTime ?? ""), out var end))
+                    end = start.AddHours(1);
+                return new SpaceAppointment(space, null, start, end, space.Name, null, true, App.GetThemeColor("ui-primary"), null, null, false);
+            }
+
+            // Without a node the booking is looked for in the selected building, then in the others.
+            var nodes = NodeId != 0 ? new[] { NodeId } : BuildingService.Instance.Buildings.OrderByDescending(b => b == BuildingService.Instance.SelectedBuilding).Select(b => b.BuildingId).ToArray();
+            ZallaRa.Models.ResponseModel<ZallaRa.Models.BookingModel> response = null;
+            foreach (var node in nodes)
+            {
+                response = await ZallaRa.Services.IBSSAPIService.GetBookingAsync(node, BookingId);
+                if (response.StatusCode != System.Net.HttpStatusCode.NotFound)
+                    break;
+            }
+            if (response == null)
+                return null;
+            if (!response.IsSuccessful || response.Model == null)
+            {
+                await App.HandleError(response, Popups.PopupType.Warning);
+                return null;
+            }
+            var model = response.Model;
+            var isMine = string.Equals(model.Booking_Owner_Email, App.User?.Username, StringComparison.InvariantCultureIgnoreCase);
+            return new SpaceAppointment(FindSpace(model.Space_Id), model.Booking_Id, ToLocal(model.Booking_Start), ToLocal(model.Booking_End),
+                model.Booking_Name, null, isMine, App.GetThemeColor("ui-primary"), null, null, true)
+            {
+                NodeId = model.Node_Id,
+                IsAllDay = model.Booking_All_Day > 0,
+                IsPrivate = model.Booking_IsPrivate > 0,
+                OwnerEmail = model.Booking_Owner_Email,
+                OwnerName = model.Booking_Owner_Name
+            };
+        }
+
+        private static DateTime ToLocal(DateTime? time) =>
+            time == null ? DateTime.Now : (time.Value.Kind == DateTimeKind.Local ? time.Value : DateTime.SpecifyKind(time.Value, DateTimeKind.Utc).ToLocalTime());
 
         private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
         {

@@ -1,5 +1,6 @@
 using SelroVik.Effects;
 using SelroVik.ViewModels.Bookings;
+using SelroVik.ViewModels.Spaces;
 using ReactiveUI.XamForms;
 using Syncfusion.XForms.AvatarView;
 using Syncfusion.XForms.Border;
@@ -18,10 +19,38 @@ namespace SelroVik.Pages.Booking
 			InitializeComponent();
 		}
 
+		/// <summary>
+		/// Picks the colleague the booking is for.
+		/// </summary>
+		public BookingOnBehalfPage(SpaceAppointment booking) : this()
+		{
+			ViewModel = new BookingOnBehalfViewModel(booking);
+			BindingContext = ViewModel;
+			var recentTemplate = CreateRecentSearchTemplate();
+			// A tap on a recent pick selects it; its remove button removes it.
+			BindableLayout.SetItemTemplate(RecentList, new DataTemplate(() =>
+			{
+				var row = (View)recentTemplate.CreateContent();
+				var tap = new TapGestureRecognizer { Command = ViewModel.Select };
+				tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+				row.GestureRecognizers.Add(tap);
+				return row;
+			}));
+		}
+
+		protected override async void OnAppearing()
+		{
+			base.OnAppearing();
+			if (ViewModel != null)
+				await ViewModel.LoadRecentAsync();
+		}
+
 		private void RemoveRecentSearch_Clicked(object sender, EventArgs e)
 		{
 			// A null ViewModel before activation makes the tap do nothing. CanExecute is checked
 			// with the same argument Execute gets.
+			if (ViewModel != null && (sender as Element)?.BindingContext is AttendeeViewModel row)
+				ViewModel.HistoryAttendee = row;
 			if (ViewModel != null && ViewModel.CommandRemoveRecentSearch.CanExecute(ViewModel.HistoryAttendee))
 				ViewModel.CommandRemoveRecentSearch.Execute(ViewModel.HistoryAttendee);
 		}

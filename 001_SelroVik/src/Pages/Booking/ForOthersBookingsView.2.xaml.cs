@@ -29,8 +29,6 @@ namespace SelroVik.Pages.Booking
 
             InitializeComponent();
 
-            Title = AppResources.Booking_Header;
-
             this.WhenActivated(disposables =>
             {
                 this.OneWayBind(ViewModel, vm => vm.AllBookings, v => v.Listview.ItemsSource).DisposeWith(disposables);

@@ -11,7 +11,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Booking
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ForOthersBookingsView : ReactiveContentView<ForOthersBookingsViewModel>, IRefreshablePage
     {        
         private DataTemplate CreateShowDetailSwipeTemplate()

@@ -2,6 +2,7 @@ using FFImageLoading.Forms;
 using SelroVik.Effects;
 using SelroVik.Interface;
 using SelroVik.ViewModels.Bookings;
+using ReactiveUI;
 using ReactiveUI.XamForms;
 using Syncfusion.XForms.Border;
 using Xamarin.Forms;
@@ -9,10 +10,10 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Booking {
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LockersBookingView : ReactiveContentView<LockersBookingViewModel>, IRefreshablePage {
         public LockersBookingView() {
             InitializeComponent();
+            this.WhenActivated(BindViewModel);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Reactive.Disposables;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
-using SelroVik.Data.Interface;
 using SelroVik.ViewModels.Bookings;
 using ReactiveUI;
 using ReactiveUI.XamForms;
@@ -72,7 +72,7 @@ namespace SelroVik.Pages.Booking
                 RightSwipeTemplate = new DataTemplate(CreateRightSwipeView),
                 ItemTemplate = new DataTemplate(CreateBookingItem)
             };
-            Listview.SetValue(Layout.PaddingProperty, new Thickness(15, 15, 15, 0));
+            Listview.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15, 15, 15, 0));
             Listview.SwipeStarted += listview_SwipeStarted;
             Listview.SwipeEnded += Listview_OnSwipeEnded;
             Listview.SwipeReset += Listview_OnSwipeReset;
@@ -133,7 +133,7 @@ namespace SelroVik.Pages.Booking
             // nothing.
             if (PullToRefresh != null)
             {
-                await ViewModel!.Refresh.Execute(null);
+                await ViewModel!.Refresh.Execute();
             }
         }
 

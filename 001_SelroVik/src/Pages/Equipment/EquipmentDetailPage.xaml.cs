@@ -4,6 +4,7 @@ using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using ReactiveUI;
+using ReactiveUI.XamForms;
 using ZallaRa.Resources;
 using SelroVik.Services;
 using SelroVik.ViewModels.Equipment;

@@ -1,3 +1,4 @@
+using System;
 using SelroVik.Effects;
 using SelroVik.ViewModels.Faults;
 using ZallaRa.Models;
@@ -16,8 +17,9 @@ namespace SelroVik.Pages.Faults
     [QueryProperty(nameof(EquipmentId), "eq")]
     public partial class ReportFaultTypePage : ContentPage
     {
-        private string SpaceId { get; set; }
-        private int? EquipmentId { get; set; }
+        // Shell sets only public query properties; the values (URI-escaped) go to the view model.
+        public string SpaceId { set => ((FaultsViewModel)BindingContext).SpaceId = Uri.UnescapeDataString(value ?? string.Empty); }
+        public string EquipmentId { set => ((FaultsViewModel)BindingContext).EquipmentId = Uri.UnescapeDataString(value ?? string.Empty); }
 
         /// <summary>
         /// Builds the cell for one fault category card: a tinted icon over the category name, bound

@@ -10,9 +10,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Faults
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [QueryProperty(nameof(SpaceId), "sp")]
-    [QueryProperty(nameof(EquipmentId), "eq")]
     public partial class ReportFaultTypePage : ContentPage
     {
         public ReportFaultTypePage()

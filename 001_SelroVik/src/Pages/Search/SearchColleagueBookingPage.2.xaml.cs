@@ -20,7 +20,6 @@ namespace SelroVik.Pages.Search
     using SelroVik.ViewModels.Search;
 
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SearchColleagueBookingPage : ReactiveContentPage<SearchColleagueBookingViewModel>
     {
         /// <summary>

@@ -5,7 +5,6 @@ using SelroVik.ViewModels;
 using SelroVik.ViewModels.Search;
 using SelroVik.Views.Map;
 using ReactiveUI;
-using SVG = ZallaRa.Extensions.SVG;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

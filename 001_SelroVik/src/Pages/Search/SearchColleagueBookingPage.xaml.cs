@@ -33,6 +33,7 @@ namespace SelroVik.Pages.Search
 
             this.WhenActivated(d =>
             {
+                BindControls(d);
             });
         }
 

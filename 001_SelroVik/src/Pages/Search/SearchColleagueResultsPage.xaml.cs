@@ -1,12 +1,64 @@
+using System;
+using System.Linq;
+using System.Reactive.Disposables;
+using ReactiveUI;
 using SelroVik.Effects;
+using SelroVik.Services.Interface;
 using SelroVik.ViewModels.Bookings;
 using SelroVik.ViewModels.Search;
+using Splat;
+using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.Border;
 using Xamarin.Forms;
 
 namespace SelroVik.Pages.Search {
 
     public partial class SearchColleagueResultsPage : ReactiveUI.XamForms.ReactiveContentPage<SearchColleagueResultsViewModel> {
+
+        /// <summary>
+        /// The colleagues of the request as chips above their bookings; choosing a booking looks for a space
+        /// near it.
+        /// </summary>
+        public SearchColleagueResultsPage(SearchRequest searchRequest) {
+            InitializeComponent();
+            ViewModel = new SearchColleagueResultsViewModel(searchRequest);
+            ColleaguesList.ItemTemplate = LoadDataTemplate();
+            BookingsList.ItemTemplate = CreateBookingItemTemplate();
+
+            this.WhenActivated(disposables => {
+                this.OneWayBind(ViewModel, vm => vm.Colleagues, v => v.ColleaguesList.ItemsSource).DisposeWith(disposables);
+                this.OneWayBind(ViewModel, vm => vm.Bookings, v => v.BookingsList.ItemsSource).DisposeWith(disposables);
+                this.OneWayBind(ViewModel, vm => vm.HasNoBookings, v => v.NoBookingsLabel.IsVisible).DisposeWith(disposables);
+                this.WhenAnyObservable(x => x.ViewModel.Refresh.IsExecuting).BindTo(this, v => v.BusyIndicator.IsBusy).DisposeWith(disposables);
+            });
+        }
+
+        protected override void OnAppearing() {
+            base.OnAppearing();
+            ViewModel.Refresh.Execute().Subscribe();
+        }
+
+        async void Favourite_Clicked(object sender, EventArgs e) {
+            if (!((sender as Element)?.BindingContext is AttendeeViewModel attendee))
+                return;
+            var preferences = Locator.Current.GetService<IPreferenceService>();
+            if (attendee.IsFavourite)
+                await preferences.RemoveFavouriteColleague(attendee.Email);
+            else
+                await preferences.AddFavouriteColleague(attendee.Email, attendee.FirstName, attendee.LastName, attendee.DisplayName);
+            attendee.IsFavourite = !attendee.IsFavourite;
+        }
+
+        void Remove_Clicked(object sender, EventArgs e) {
+            if ((sender as Element)?.BindingContext is AttendeeViewModel attendee)
+                ViewModel.Colleagues.Remove(attendee);
+        }
+
+        async void BookingsList_OnSelectionChanged(object sender, ItemSelectionChangedEventArgs e) {
+            BookingsList.SelectedItems.Clear();
+            if (e.AddedItems.FirstOrDefault() is BookingViewModel booking)
+                await Navigation.PushAsync(new SearchColleagueBookingPage(booking, booking.Booking_Owner_Name));
+        }
 
         Xamarin.Forms.DataTemplate LoadDataTemplate() {
             // The factory runs once per displayed item, so every chip gets its own controls and

@@ -1,15 +1,14 @@
 using System.Reactive.Disposables;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using SelroVik.Data.Services;
 using ZallaRa;
 using ZallaRa.Services;
 using ReactiveUI;
+using ReactiveUI.XamForms;
 using Splat;
 using Syncfusion.ListView.XForms;
 using System.Reactive.Linq;
 using SelroVik.Interface;
-using SelroVik.Data.Models;
 using SelroVik.ViewModels.Search;
 
 namespace SelroVik.Pages.Search

@@ -1,13 +1,9 @@
 using System.Reactive.Linq;
 using SelroVik.Helpers;
-using SelroVik.Services.Interfaces;
-using SelroVik.Utils;
 using SelroVik.ViewModels;
 using SelroVik.ViewModels.Search;
 using SelroVik.ViewModels.Spaces;
 using SelroVik.ViewModels.Tasks;
-using ZallaRa.Models.Search;
-using ZallaRa.Services.Interfaces;
 using ReactiveUI;
 using ReactiveUI.XamForms;
 using Splat;

@@ -47,7 +47,7 @@ namespace SelroVik.Pages.Search
         /// field. The constructors that take a request, space or equipment replace this initial
         /// instance.
         /// </summary>
-        readonly SearchRequest _searchRequest = new SearchRequest(isInitSearch: true);
+        readonly SearchRequest _searchRequest = new SearchRequest();
         readonly SpaceViewModel _space;
         readonly EquipmentViewModel _equipment;
         private bool _isSwiping = false;
@@ -318,6 +318,7 @@ namespace SelroVik.Pages.Search
         public SearchResultsPage()
         {
             InitializeComponent();
+            FilterContent.Content = CreateFilterView();
             // The view model comes from the XAML BindingContext. If it is not a
             // SearchResultsViewModel, OnAppearing does nothing.
             _viewModel = BindingContext as SearchResultsViewModel;
@@ -341,7 +342,7 @@ namespace SelroVik.Pages.Search
                 _searchRequest = space.SearchRequest;
             else
             {
-                _searchRequest = new SearchRequest(isInitSearch: true)
+                _searchRequest = new SearchRequest()
                 {
                     SearchCategory = ViewModels.Search.SearchType.Workspace,
                     AnyDate = true
@@ -361,7 +362,7 @@ namespace SelroVik.Pages.Search
                 _searchRequest = equipment.SearchRequest;
             else
             {
-                _searchRequest = new SearchRequest(isInitSearch: true)
+                _searchRequest = new SearchRequest()
                 {
                     SearchCategory = ViewModels.Search.SearchType.Equipment,
                     AnyDate = true

@@ -15,17 +15,8 @@ using SelroVik.ViewModels.Tasks;
 
 namespace SelroVik.Pages.Tasks
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MyTasksView : ContentView, ITab
     {
-        /// <summary>
-        /// The view model is created here, so every instance starts with its own task list.
-        /// </summary>
-        public MyTasksView()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Built in code rather than parsed XAML; the name scope must exist before the templates
         /// are loaded so their bindings can find "this" and "listview" by name.
@@ -51,7 +42,7 @@ namespace SelroVik.Pages.Tasks
             listview = new SfListView();
             @this = this;
 
-            var nameScope = new NameScope();
+            INameScope nameScope = new NameScope();
             NameScope.SetNameScope(this, nameScope);
             nameScope.RegisterName("this", this);
             nameScope.RegisterName("listview", listview);
@@ -71,7 +62,7 @@ namespace SelroVik.Pages.Tasks
             listview.SetValue(SfListView.AutoFitModeProperty, AutoFitMode.Height);
             listview.SelectionChanged += TaskItemSelected;
             listview.SetValue(SfListView.SelectionBackgroundColorProperty, Color.Transparent);
-            listview.SetValue(Layout.PaddingProperty, new Thickness(15, 15, 15, 0));
+            listview.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15, 15, 15, 0));
             listview.SetBinding(IsVisibleProperty, "HasAnyTasks");
 
             var dataSource = new DataSource();

@@ -14,7 +14,7 @@ namespace SelroVik.Pages.Tasks
     {
         #region ListView
         // This is the template that displays the individual tasks in the ListView
-        private ViewCell LoadDataTemplate()
+        internal static ViewCell LoadDataTemplate()
         {
             #region Border
             // This creates the frame for the Task

@@ -52,7 +52,7 @@ namespace SelroVik.Pages.Tasks
 
             // Padding is set through the generic Layout.PaddingProperty with SetValue, the same
             // way AutoFitMode and the selection colour are set above.
-            listview.SetValue(Layout.PaddingProperty, new Thickness(15, 15, 15, 0));
+            listview.SetValue(Xamarin.Forms.Layout.PaddingProperty, new Thickness(15, 15, 15, 0));
 
             // The list and the no-results panel share the same grid cell and bind to HasAnyTasks,
             // one directly and one through InvertBoolConverter, so exactly one of them is visible

@@ -10,8 +10,6 @@ using Syncfusion.XForms.Popup;
 using ZallaRa;
 using ZallaRa.Enum;
 using ZallaRa.Services;
-using ZallaRa.Models.Web;
-using ZallaRa.EventArguments;
 using SelroVik.Views;
 using SelroVik.ViewModels.Visitors;
 namespace SelroVik.Pages.Visitors

@@ -7,12 +7,14 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Visitors
 {
-    [XamlCompilation( XamlCompilationOptions.Compile )]
     public partial class MyVisitorsView : ContentView
     {
         public MyVisitorsView ()
         {
             InitializeComponent ();
+            // The XAML's swipe templates are empty shells: approve shows on a swipe to the right, deny to the left.
+            listview.LeftSwipeTemplate = new DataTemplate ( () => new ApproveTemplate ().LoadDataTemplate () );
+            listview.RightSwipeTemplate = new DataTemplate ( CreateDenySwipeView );
         }
 
         private View CreateDenySwipeView ()

@@ -3,7 +3,7 @@ using Xamarin.Forms.Xaml;
 using SelroVik.ViewModels.Spaces;
 using SelroVik.ViewModels.Lockers;
 using System;
-using SelroVik.Data.Models;
+using System.Reactive.Linq;
 using static ZallaRa.Resources.AppResources;
 
 namespace SelroVik.Pages.Workspace

@@ -56,6 +56,8 @@ namespace SelroVik.Pages.Workspace
             base.OnAppearing();
             if (!string.IsNullOrEmpty(_spaceId))
             {
+                foreach (var known in BuildingService.Instance.Buildings.ToList())
+                    await known.LoadSpacesAsync();
                 var spc = BuildingService.Instance.SelectedBuilding.Spaces.FirstOrDefault(s => s.SpaceId == _spaceId);
                 if (spc == null)
                 {
@@ -78,6 +80,11 @@ namespace SelroVik.Pages.Workspace
                 BindingContext = spc;
             }
 
+            if (BindingContext is ViewModels.Spaces.SpaceViewModel shown)
+            {
+                mapView.Floor = shown.Floor;
+                mapView.SelectedSpace = shown;
+            }
             await mapView.LoadMap(MapContext.Spaces, null);
 
             var space = BindingContext as ViewModels.Spaces.SpaceViewModel;

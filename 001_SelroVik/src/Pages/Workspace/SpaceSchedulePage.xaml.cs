@@ -146,9 +146,8 @@ namespace SelroVik.Pages.Workspace
                 {
                     foreach (var parent in parentValues)
                     {
-                        // IsResourcesCreated is checked first so that reading Resources does not
-                        // create an empty dictionary on a parent that never had one.
-                        if (parent is IResourcesProvider provider && provider.IsResourcesCreated && provider.Resources.TryGetValue(key, out var value))
+                        // Only visual elements hold resources of their own here.
+                        if (parent is VisualElement provider && provider.Resources.TryGetValue(key, out var value))
                         {
                             return value;
                         }

@@ -19,7 +19,7 @@ public partial class MySpaceCardTemplate
     /// between cards.
     /// </summary>
     public MySpaceCardTemplate()
-        => LoadTemplate = CreateCard;
+        => ((Xamarin.Forms.Internals.IDataTemplate)this).LoadTemplate = CreateCard;
 
     /// <summary>
     /// Bindings use the card's binding context; nameof paths follow renames of MySpaceCard members,

@@ -59,19 +59,19 @@ namespace SelroVik.ViewModels.Bookings
             CancelBookings = ReactiveCommand.CreateFromTask(CancelBookingsAsync);
         }
 
-        [Reactive] public bool IsRefreshing { get => _isRefreshing; private set => this.RaiseAndSetIfChanged(ref _isRefreshing, value); }
-        [Reactive] public string Status { get => _status; set => this.RaiseAndSetIfChanged(ref _status, value); }
-        [Reactive] public FloorViewModel Floor { get => _floor; set => this.RaiseAndSetIfChanged(ref _floor, value); }
-        [Reactive] public DateTime Date { get => _date; set => this.RaiseAndSetIfChanged(ref _date, value); }
-        [Reactive] public TimeSpan StartTime { get => _startTime; set => this.RaiseAndSetIfChanged(ref _startTime, value); }
-        [Reactive] public TimeSpan EndTime { get => _endTime; set => this.RaiseAndSetIfChanged(ref _endTime, value); }
+        public bool IsRefreshing { get => _isRefreshing; private set => this.RaiseAndSetIfChanged(ref _isRefreshing, value); }
+        public string Status { get => _status; set => this.RaiseAndSetIfChanged(ref _status, value); }
+        public FloorViewModel Floor { get => _floor; set => this.RaiseAndSetIfChanged(ref _floor, value); }
+        public DateTime Date { get => _date; set => this.RaiseAndSetIfChanged(ref _date, value); }
+        public TimeSpan StartTime { get => _startTime; set => this.RaiseAndSetIfChanged(ref _startTime, value); }
+        public TimeSpan EndTime { get => _endTime; set => this.RaiseAndSetIfChanged(ref _endTime, value); }
         public ObservableCollection<FloorViewModel> Floors { get; }
         public string DateText => Date.ToShortDateString();
         public ObservableCollection<string> Statuses { get; }
         public ReactiveCommand<Unit, Unit> Refresh { get; }
         public ReactiveCommand<Unit, Unit> CancelBookings { get; }
         public ObservableCollection<BookingItemViewModel> AllBookings { get; }
-        [Reactive] public ObservableCollection<object> SelectedBookings { get => selectedBookings; set => this.RaiseAndSetIfChanged(ref selectedBookings, value); }
+        public ObservableCollection<object> SelectedBookings { get => selectedBookings; set => this.RaiseAndSetIfChanged(ref selectedBookings, value); }
 
         private async Task RefreshBookingsAsync()
         {
@@ -115,6 +115,7 @@ namespace SelroVik.ViewModels.Bookings
             var response = await IBSSAPIService.GetBookingsMadeForOthersAsync(floorId ?? building.BuildingId, App.User.Username, startTime, endTime, status);
             if (response.IsSuccessful && response.Model != null)
             {
+                await building.LoadSpacesAsync();
                 foreach (var booking in response.Model)
                 {
                     // Space stays null when the booking's space is not in the building's space

@@ -24,7 +24,7 @@ namespace SelroVik.ViewModels.Bookings
             Refresh = ReactiveCommand.CreateFromTask(RefreshMyLockersAsync);
         }
 
-        [Reactive] public bool IsRefreshing { get => _isRefreshing; private set => this.RaiseAndSetIfChanged(ref _isRefreshing, value); }
+        public bool IsRefreshing { get => _isRefreshing; private set => this.RaiseAndSetIfChanged(ref _isRefreshing, value); }
         public ReactiveCommand<Unit, Unit> Refresh { get; }
         public ObservableCollection<LockerViewModel> MyLockers { get; } = new ObservableCollection<LockerViewModel>();
 

@@ -27,9 +27,42 @@ namespace SelroVik.ViewModels.Bookings
         public SpacesBookingViewModel()
         {
             Refresh = ReactiveCommand.CreateFromTask(RefreshBookingsAsync);
+            EditSpace = ReactiveCommand.CreateFromTask<SpaceAppointment>(async booking =>
+            {
+                if (booking != null && Xamarin.Forms.Shell.Current != null)
+                    await Xamarin.Forms.Shell.Current.Navigation.PushAsync(new Pages.Booking.BookingDetailPage(booking, true));
+            });
+            this.WhenAnyValue(x => x.IsRefreshing).Subscribe(refreshing => IsBusy = refreshing);
+            CancelBooking = ReactiveCommand.CreateFromTask<BookingItemViewModel>(CancelBookingAsync);
         }
 
-        [Reactive] public bool IsRefreshing { get => _isRefreshing; set => this.RaiseAndSetIfChanged(ref _isRefreshing, value); }
+        public ReactiveCommand<BookingItemViewModel, Unit> CancelBooking { get; }
+
+        /// <summary>
+        /// Cancels the booking and shows the list again without it.
+        /// </summary>
+        private async Task CancelBookingAsync(BookingItemViewModel booking)
+        {
+            var response = await IBSSAPIService.CancelBookingSpaceAsync(booking.Building?.BuildingId ?? App.LastSelectedBuildingId, booking.BookingId);
+            if (!response.IsSuccessful)
+                await App.HandleError(response, PopupType.Warning);
+            await RefreshBookingsAsync();
+        }
+
+        [Reactive] public bool IsBusy { get; private set; }
+
+        /// <summary>
+        /// Opens a booking of the list for amending.
+        /// </summary>
+        public System.Windows.Input.ICommand EditSpace { get; }
+
+        public async Task GoBack()
+        {
+            if (Xamarin.Forms.Shell.Current?.Navigation.NavigationStack.Count > 1)
+                await Xamarin.Forms.Shell.Current.Navigation.PopAsync();
+        }
+
+        public bool IsRefreshing { get => _isRefreshing; set => this.RaiseAndSetIfChanged(ref _isRefreshing, value); }
         public ReactiveCommand<Unit, Unit> Refresh { get; }
 
         private readonly List<BookingItemViewModel> _myBookings = new List<BookingItemViewModel>();
@@ -101,6 +134,7 @@ namespace SelroVik.ViewModels.Bookings
                         continue;
 
                     // attempt to pull the space from the floor map
+                    await building.LoadSpacesAsync();
                     var space = building.Spaces.FirstOrDefault(s => s.SpaceId == b.Space_Id);
                     var booking = new BookingItemViewModel(building.BuildingId)
                     {

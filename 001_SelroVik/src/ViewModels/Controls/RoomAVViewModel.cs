@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using SelroVik.Pages.Popups;
-using SelroVik.ViewModels.Pages;
 using ZallaRa.Models;
 using ZallaRa.Resources;
 using ZallaRa.Services;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using SelroVik.ViewModels.Pages;
 using ZallaRa.Models;
 using ZallaRa.Resources;
 using ZallaRa.Services;

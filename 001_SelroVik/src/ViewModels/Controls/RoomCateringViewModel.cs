@@ -1,13 +1,11 @@
 using DynamicData;
 using DynamicData.Binding;
-using SelroVik.Abstractions;
 using SelroVik.ViewModels.Bookings.Popups;
 using SelroVik.ViewModels.Equipment;
 using SelroVik.ViewModels.Spaces;
 using SelroVik.ViewModels.Tasks;
 using SelroVik.Helpers;
 using ZallaRa.Enum;
-using ZallaRa.Enum.Attributes.Spaces;
 using ZallaRa.Extensions;
 using ZallaRa.Helpers;
 using ZallaRa.Models;
@@ -24,8 +22,6 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using BookingPage = SelroVik.Pages.Bookings.BookingPage;
-using ImageExtension = SelroVik.Extensions.ImageExtension;
 using CateringCostCodePopup = SelroVik.Pages.Popups.CateringCostCodePopup;
 using PopupType = SelroVik.Pages.Popups.PopupType;
 using RoomCateringDetailPage = SelroVik.Pages.Workspace.Controls.RoomCateringDetailPage;
@@ -212,7 +208,7 @@ namespace SelroVik.ViewModels.Controls
             string taskDescription = cateringTask?.Task_Description;
             if (!string.IsNullOrEmpty(taskDescription))
             {
-                string[] splitRows = taskDescription.Split(",\n");
+                string[] splitRows = taskDescription.Split(new[] { ",\n" }, StringSplitOptions.None);
                 foreach (string row in splitRows)
                 {
                     if (string.IsNullOrEmpty(row))

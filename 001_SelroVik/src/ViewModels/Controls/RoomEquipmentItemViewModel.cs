@@ -1,4 +1,3 @@
-using SelroVik.Abstractions;
 using SelroVik.ViewModels.Equipment;
 using SelroVik.ViewModels.Spaces;
 using ZallaRa;

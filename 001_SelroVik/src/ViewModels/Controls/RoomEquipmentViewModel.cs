@@ -74,28 +74,24 @@ namespace SelroVik.ViewModels.Controls
 
         #region Public Properties
 
-        [Reactive]
         public bool IsRefreshing
         {
             get => _isRefreshing;
             set => this.RaiseAndSetIfChanged(ref _isRefreshing, value);
         }
 
-        [Reactive]
         public bool IsBusy
         {
             get => _isBusy;
             set => this.RaiseAndSetIfChanged(ref _isBusy, value);
         }
 
-        [Reactive]
         public string IsBusyContent
         {
             get => _isBusyContent;
             set => this.RaiseAndSetIfChanged(ref _isBusyContent, value);
         }
 
-        [Reactive]
         public int SectionIndex
         {
             get => _sectionIndex;
@@ -108,7 +104,6 @@ namespace SelroVik.ViewModels.Controls
         [ObservableAsProperty]
         public bool IsAvailableSelected { get; }
 
-        [Reactive]
         public RoomEquipmentItemViewModel SelectedEquipment
         {
             get => _selectedEquipment;

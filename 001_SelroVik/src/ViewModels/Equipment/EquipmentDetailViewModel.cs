@@ -51,6 +51,8 @@ namespace SelroVik.ViewModels.Equipment
             Refresh = ReactiveCommand.CreateFromTask(RefreshImpl);
             Refresh.IsExecuting
                 .ToPropertyEx(this, x => x.IsRefreshing);
+            Refresh.Select(_ => (DateTime?)DateTime.Now)
+                .ToPropertyEx(this, x => x.LastRefreshed);
 
             MakeServiceRequest = ReactiveCommand.CreateFromTask(async () => await App.Navigate($"faults?sp={Space.SpaceId}&eq={_equipId}", true));
 
@@ -74,7 +76,7 @@ namespace SelroVik.ViewModels.Equipment
             _preferenceService.FavouriteEquipments
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToCollection()
-                .Select(x => x.Any(y => _equipId.Equals(y, System.StringComparison.InvariantCultureIgnoreCase)))
+                .Select(x => x.Any(y => string.Equals(_equipId, y, System.StringComparison.InvariantCultureIgnoreCase)))
                 .ToPropertyEx(this, x => x.IsFavourite);
 
             // HasAnyTasks turns false again when the collection empties.

@@ -5,8 +5,6 @@ using DynamicData;
 
 using SelroVik.Cards;
 using SelroVik.Helpers;
-using SelroVik.Pages.BaseTypes;
-using SelroVik.Pages.Cards;
 using SelroVik.Services.Interface;
 using SelroVik.ViewModels.Preferences;
 

@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 
 using DynamicData;
 
-using SelroVik.Pages.BaseTypes;
 using SelroVik.Pages.Preferences;
 using SelroVik.Services.Interface;
 using SelroVik.ViewModels.Preferences;

@@ -89,7 +89,7 @@ namespace SelroVik.Views.Map
 
                     using (var stream = new MemoryStream(Encoding.ASCII.GetBytes(result)))
                     {
-                        _floorPlanSvg = SKSvg.Open(stream);
+                        _floorPlanSvg = SvgDocument.Open<SvgDocument>(stream);
                         // The static layer works on a deep copy, so changes made through it do not
                         // reach the plan that FindElement searches.
                         _staticLayerSvg = _floorPlanSvg?.DeepCopy();
@@ -490,12 +490,12 @@ namespace SelroVik.Views.Map
                     }
 
                 case SvgCircle circle:
-                    return new SKRect((float)circle.CenterX - (float)circle.Radius / 2, (float)circle.CenterY - (float)circle.Radius / 2,
-                                      (float)circle.CenterX + (float)circle.Radius / 2, (float)circle.CenterY + (float)circle.Radius / 2);
+                    return new SKRect(circle.CenterX.Value - circle.Radius.Value / 2, circle.CenterY.Value - circle.Radius.Value / 2,
+                                      circle.CenterX.Value + circle.Radius.Value / 2, circle.CenterY.Value + circle.Radius.Value / 2);
 
                 case SvgEllipse ellipse:
-                    return new SKRect((float)ellipse.CenterX - (float)ellipse.RadiusX / 2, (float)ellipse.CenterY - (float)ellipse.RadiusY / 2,
-                                      (float)ellipse.CenterX + (float)ellipse.RadiusX / 2, (float)ellipse.CenterY + (float)ellipse.RadiusY / 2);
+                    return new SKRect(ellipse.CenterX.Value - ellipse.RadiusX.Value / 2, ellipse.CenterY.Value - ellipse.RadiusY.Value / 2,
+                                      ellipse.CenterX.Value + ellipse.RadiusX.Value / 2, ellipse.CenterY.Value + ellipse.RadiusY.Value / 2);
 
                 default:
                     // Any element that is not a path is logged and given an empty rectangle.

@@ -1,4 +1,5 @@
 using SelroVik.Helpers;
+using SelroVik.Languages;
 using ReactiveUI.Fody.Helpers;
 using ReactiveUI;
 using SkiaSharp;

@@ -7,16 +7,9 @@ using Svg.Skia;
 using Xamarin.Forms;
 
 using SelroVik.Cards;
-using SelroVik.Models.Map;
-using SelroVik.Renderer.Interface.Map;
-using SelroVik.Renderer.Interface.Map.Pins;
 using SelroVik.Services.Interface;
 using SelroVik.ViewModels.Equipment;
-using SelroVik.ViewModels.Equipment.Interface;
-using SelroVik.ViewModels.Interface;
-using SelroVik.ViewModels.Interface.Tenant;
 using SelroVik.ViewModels.Search;
-using SelroVik.ViewModels.Search.Interface;
 using ZallaRa.Models;
 using System.Windows;
 

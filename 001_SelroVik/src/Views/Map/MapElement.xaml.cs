@@ -1,7 +1,6 @@
 using Xamarin.CommunityToolkit.Behaviors;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using inf = SelroVik.Infrastructure;
 using SelroVik.ViewModels.Equipment;
 using SelroVik.ViewModels.Spaces;
 using ReactiveUI;

@@ -99,7 +99,7 @@ namespace SelroVik.Pages.Search.Questions
             }
         }
 
-        private async void AutoCompleteAttendees_OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void AutoCompleteAttendees_OnSelectionChanged(object sender, Syncfusion.SfAutoComplete.XForms.SelectionChangedEventArgs e)
         {
             AttendeeViewModel? attendee = this.AutoCompleteAttendees.SelectedItem as AttendeeViewModel;
 

@@ -1,5 +1,3 @@
-using SelroVik.Pages.Base;
-using SelroVik.Services.RoamerDb;
 using SelroVik.ViewModels.Controls;
 using System.Linq;
 

@@ -9,7 +9,6 @@ using SelroVik.ViewModels.Controls;
 
 namespace SelroVik.Pages.Workspace.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RoomEquipmentPage : ReactiveContentPage<RoomEquipmentViewModel>
     {
         /// <summary>

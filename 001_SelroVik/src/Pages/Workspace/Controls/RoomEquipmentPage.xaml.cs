@@ -5,6 +5,7 @@ using ReactiveUI.XamForms;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using SwipeStartedEventArgs = Syncfusion.ListView.XForms.SwipeStartedEventArgs;
 
 namespace SelroVik.Pages.Workspace.Controls {
     [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -17,6 +18,7 @@ namespace SelroVik.Pages.Workspace.Controls {
 
         public RoomEquipmentPage(int nodeId, string equipType, SelroVik.ViewModels.Spaces.SpaceAppointment booking = null) {
             InitializeComponent();
+            BookedList.RightSwipeTemplate = CreateCancelSwipeTemplate();
             this.ViewModel = new RoomEquipmentViewModel(nodeId, equipType, booking);
 
             this.WhenActivated(disposables => {

@@ -18,13 +18,6 @@ namespace SelroVik.Pages.Workspace.Controls
 {
 	public partial class RoomLightingPage : ContentPage
 	{
-        Worker worker = null;
-
-        public RoomLightingPage()
-		{
-			InitializeComponent();
-		}
-
         private void InitializeComponent()
         {
             SetValue(iOSPage.UseSafeAreaProperty, true);

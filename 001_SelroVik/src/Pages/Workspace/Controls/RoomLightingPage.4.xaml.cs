@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Workspace.Controls {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class RoomLightingPage : ContentPage {
 		private sealed partial class ub {
 			internal object LoadDataTemplate() {

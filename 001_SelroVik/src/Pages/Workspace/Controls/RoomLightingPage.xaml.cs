@@ -11,7 +11,7 @@ namespace SelroVik.Pages.Workspace.Controls
     System.Timers.Timer _refreshTimer;
 
     public RoomLightingPage()
-    : this(new RoomLightingViewModel(17, "17_02-NE-R002"))
+    : this(new RoomLightingViewModel(17, "17_02-NE-R002", 0, null))
     {
     }
 

@@ -4,7 +4,6 @@ using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using DynamicData;
-using SelroVik.ViewModels.Questions;
 using SelroVik.ViewModels.Spaces;
 using ReactiveUI;
 

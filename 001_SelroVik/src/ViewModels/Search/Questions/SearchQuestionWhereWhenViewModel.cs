@@ -1,7 +1,6 @@
 using System;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using SelroVik.ViewModels.Questions;
 using ReactiveUI;
 
 namespace SelroVik.ViewModels.Search.Questions

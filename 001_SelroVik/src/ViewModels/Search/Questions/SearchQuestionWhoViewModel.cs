@@ -10,7 +10,6 @@ using DynamicData;
 using SelroVik.Pages.Popups;
 using SelroVik.Services.Interface;
 using SelroVik.ViewModels.Bookings;
-using SelroVik.ViewModels.Questions;
 using ZallaRa;
 using ZallaRa.Models;
 using ZallaRa.Services;

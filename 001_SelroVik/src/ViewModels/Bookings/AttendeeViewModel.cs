@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using SelroVik.Helpers;
+using Xamarin.Forms;
+using ZallaRa.Models;
+
+namespace SelroVik.ViewModels.Bookings
+{
+    /// <summary>
+    /// A person taking part in a booking: a colleague from the directory or a visitor whose details are
+    /// typed in.
+    /// </summary>
+    public class AttendeeViewModel : ReactiveViewModel
+    {
+        private static readonly string[] AvatarColors = { "#1F78B4", "#33A02C", "#E31A1C", "#FF7F00", "#6A3D9A", "#B15928" };
+
+        public AttendeeViewModel(PersonModel person)
+        {
+            Email = person?.Email;
+            FirstName = person?.FirstName;
+            LastName = person?.LastName;
+            DisplayName = string.IsNullOrWhiteSpace(person?.DisplayName) ? person?.Email : person.DisplayName;
+            Company = person?.CompanyName;
+
+            this.WhenAnyValue(x => x.IsFavourite).Subscribe(_ =>
+            {
+                this.RaisePropertyChanged(nameof(FavouriteIcon));
+                this.RaisePropertyChanged(nameof(FavouriteIconColor));
+            });
+        }
+
+        [Reactive] public string Email { get; set; }
+        [Reactive] public string FirstName { get; set; }
+        [Reactive] public string LastName { get; set; }
+        [Reactive] public string DisplayName { get; set; }
+        [Reactive] public string Company { get; set; }
+        [Reactive] public bool IsFavourite { get; set; }
+        [Reactive] public bool IsAdded { get; set; }
+        [Reactive] public bool IsVisitor { get; set; }
+
+        /// <summary>
+        /// The reason Validate refused the details; null when they are valid.
+        /// </summary>
+        [Reactive] public string ErrorText { get; private set; }
+
+        /// <summary>
+        /// The avatar's colour, the same for the same e-mail.
+        /// </summary>
+        public Color Color => Color.FromHex(AvatarColors[(Email ?? "").ToLowerInvariant().Sum(c => c) % AvatarColors.Length]);
+
+        public string FavouriteIcon => IsFavourite ? "star_filled" : "star";
+
+        public Color FavouriteIconColor => App.GetThemeColor(IsFavourite ? "ui-accent" : "ui-text-alternate");
+
+        /// <summary>
+        /// A visitor needs a first name, a last name and a valid e-mail; ErrorText says what is missing.
+        /// </summary>
+        public bool Validate()
+        {
+            if (string.IsNullOrWhiteSpace(FirstName) || string.IsNullOrWhiteSpace(LastName))
+                ErrorText = "Please enter the visitor's first and last name.";
+            else if (string.IsNullOrWhiteSpace(Email) || !Email.Trim().IsValidEmail())
+                ErrorText = "Please enter a valid e-mail address.";
+            else
+                ErrorText = null;
+            return ErrorText == null;
+        }
+
+        public PersonModel ToPerson() => new PersonModel(Email, FirstName, LastName, DisplayName) { CompanyName = Company };
+    }
+}

@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using IbssApiServer;
+using Newtonsoft.Json.Linq;
+using SelroVik.Pages.Booking;
+using SelroVik.Pages.Popups;
+using SelroVik.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Xunit;
+using ZallaRa.Enum;
+using ZallaRa.Models;
+using ZallaRa.Services;
+
+namespace SelroVik.Tests
+{
+    /// <summary>
+    /// The app core on the headless platform: routes, rights, building switch and error popups.
+    /// </summary>
+    public class CoreTests
+    {
+        [DllImport("libc")]
+        private static extern int setenv(string name, string value, int overwrite);
+
+        static CoreTests()
+        {
+            // The API stand-in's certificate is trusted as the start command does it (SSL_CERT_FILE), before
+            // the first TLS connection of the process.
+            setenv("SSL_CERT_FILE", Path.Combine(AppContext.BaseDirectory, "cert", "server.pem"), 1);
+            Forms.Init(null, null);
+        }
+
+        private class Host : FormsAppCompatActivity
+        {
+            public void Show(Application app) => LoadApplication(app);
+        }
+
+        private static App ShowShell()
+        {
+            App app = null;
+            HeadlessPlatform.RunOnUiThread(() =>
+            {
+                app = new App();
+                new Host().Show(app);
+                app.MainPage = new AppShell();
+                ((AppShell)app.MainPage).Initialize();
+            });
+            HeadlessPlatform.PumpUntilIdle();
+            return app;
+        }
+
+        private static T Ui<T>(Func<T> func) => HeadlessPlatform.RunOnUiThread(func);
+
+        [Fact]
+        public void AbsoluteRoutesSelectTheirTabAndSubTabThenOpenThePage()
+        {
+            AppRights.CreateFullAccess();
+            var app = ShowShell();
+            var routes = new List<string>();
+            var subTabs = new List<(string, string)>();
+            EventHandler<string> onRoute = (s, route) => routes.Add(route);
+            EventHandler<(string, string)> onSubTab = (s, tab) => subTabs.Add(tab);
+            AppContainer.TabRouteChanged += onRoute;
+            AppContainer.SubTabChanged += onSubTab;
+            try
+            {
+                HeadlessPlatform.RunOnUiThread(() => _ = App.Navigate("//tasks?tab=alltasks", true));
+                HeadlessPlatform.PumpUntilIdle();
+                Assert.Equal("tasks", routes.Last());
+                Assert.Equal(("tasks", "alltasks"), subTabs.Last());
+
+                HeadlessPlatform.RunOnUiThread(() => _ = App.NavigateByURI(new Uri("roamer://bookings/booking?id=5")));
+                HeadlessPlatform.PumpUntilIdle();
+                Assert.Equal("bookings", routes.Last());
+                Assert.IsType<BookingDetailPage>(Ui(() => app.MainPage.Navigation.NavigationStack.Last()));
+            }
+            finally
+            {
+                AppContainer.TabRouteChanged -= onRoute;
+                AppContainer.SubTabChanged -= onSubTab;
+            }
+        }
+
+        [Fact]
+        public void SetRightsTakesExactNamesAndNeedsAWidgetRight()
+        {
+            var group = new AppRightsGroupModel();
+            foreach (var area in typeof(AppRightsGroupModel).GetProperties())
+                area.SetValue(group, new List<string>());
+            group.Widgets.AddRange(new[] { "QuickSearch", "scanner", "NoSuchRight" });
+            group.Bookings.Add("ViewIfReceiver");
+
+            Assert.True(AppRights.SetRights(new AppRightsModel { Roamer = group }));
+            Assert.True(AppRights.CheckRight(WidgetsRights.QuickSearch));
+            Assert.False(AppRights.CheckRight(WidgetsRights.Scanner));
+            Assert.True(AppRights.CheckRight(BookingRights.ViewIfReceiver));
+            Assert.False(AppRights.CheckRight(BookingRights.BookSpace));
+
+            group.Widgets.Clear();
+            Assert.False(AppRights.SetRights(new AppRightsModel { Roamer = group }));
+            Assert.False(AppRights.SetRights(null));
+            Assert.False(AppRights.CheckRight(BookingRights.ViewIfReceiver));
+        }
+
+        [Fact]
+        public async Task SwitchingBuildingLoadsItsRightsAndARefusedBuildingSignsOut()
+        {
+            await using var server = await ApiServer.StartAsync();
+            Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, server.ApiUrl);
+            server.Store.Tokens["core-test"] = new JObject { ["User"] = "jordan.hale@selrovik.example", ["Expires"] = DateTime.UtcNow.AddHours(1) };
+            IBSSAPIService.ApiCode = server.ApiCode;
+            IBSSAPIService.Token = "core-test";
+            Assert.True((await BuildingService.Instance.LoadBuildings()).IsSuccessful);
+            var app = ShowShell();
+
+            HeadlessPlatform.RunOnUiThread(() => _ = App.ChangeBuilding(10));
+            Assert.True(HeadlessPlatform.WaitFor(() => BuildingService.Instance.SelectedBuilding?.BuildingId == 10));
+            Assert.True(AppRights.CheckRight(WidgetsRights.QuickSearch));
+
+            // Building 20 grants no rights: the popup says so, the building stays, and accepting signs out.
+            HeadlessPlatform.RunOnUiThread(() => _ = App.ChangeBuilding(20));
+            Assert.True(HeadlessPlatform.WaitFor(() => HeadlessPlatform.CurrentPage is DefaultPopup));
+            Assert.Equal(10, BuildingService.Instance.SelectedBuilding.BuildingId);
+            HeadlessPlatform.RunOnUiThread(() =>
+            {
+                var restart = ((Layout)((Frame)((DefaultPopup)HeadlessPlatform.CurrentPage).Content).Content).Children.OfType<Button>().First();
+                ((IButtonController)restart).SendClicked();
+            });
+            Assert.True(HeadlessPlatform.WaitFor(() => !(app.MainPage is AppShell)));
+        }
+
+        [Fact]
+        public void AnErrorResponseShowsItsPopup()
+        {
+            ShowShell();
+            HeadlessPlatform.RunOnUiThread(() => _ = App.HandleError(new ResponseModel { StatusCode = HttpStatusCode.NotFound }, PopupType.Warning));
+            Assert.True(HeadlessPlatform.WaitFor(() => HeadlessPlatform.CurrentPage is DefaultPopup));
+            Assert.Contains("This item could not be found.", HeadlessPlatform.DescribeScreen());
+        }
+    }
+}
