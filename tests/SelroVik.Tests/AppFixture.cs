@@ -93,6 +93,13 @@ namespace SelroVik.Tests
         public async Task DisposeAsync()
         {
             await Server.DisposeAsync();
+            try
+            {
+                Directory.Delete(DataDirectory, true);
+            }
+            catch (IOException)
+            {
+            }
         }
 
         /// <summary>Hands the Intent to the app as Android does (OnNewIntent of the running MainActivity) and waits for idle.</summary>
@@ -117,6 +124,7 @@ namespace SelroVik.Tests
         public static T WaitForPage<T>() where T : Page
         {
             WaitFor(() => HeadlessPlatform.CurrentPage is T, typeof(T).Name);
+            Pump();
             return (T)HeadlessPlatform.CurrentPage;
         }
 
@@ -154,7 +162,7 @@ namespace SelroVik.Tests
         public static void AnswerAlerts(string button) =>
             HeadlessPlatform.AnswerAlert = button == null ? null : (Func<HeadlessAlert, string>)(alert => button);
 
-        /// <summary>The alerts, action sheets and prompts shown so far.</summary>
+        /// <summary>The last alert, action sheet or prompt shown, with the answer it got.</summary>
         public static HeadlessAlert LastAlert => HeadlessPlatform.Alerts.LastOrDefault();
 
         /// <summary>Opens a route of the app (App.Navigate, e.g. "//bookings/booking?id=B-1003"), then waits for idle.</summary>
@@ -173,8 +181,11 @@ namespace SelroVik.Tests
             for (var step = 0; step < 10 && !IsHome(); step++)
             {
                 WaitFor(() => IsHome() || CurrentPage is OnboardingPage || CurrentPage is FirstSetupPage
-                    || (CurrentPage is LoginPage login && !((ViewModels.LoginViewModel)login.BindingContext).IsBusy), "a page to sign in on");
-                switch (CurrentPage)
+                    || (CurrentPage is LoginPage login && !Login(login).IsBusy), "a page to sign in on");
+                // The page's bindings are made when it appears.
+                Pump();
+                var page = CurrentPage;
+                switch (page)
                 {
                     case OnboardingPage _:
                         Tap(AppResources.Continue);
@@ -188,11 +199,13 @@ namespace SelroVik.Tests
                         Tap(AppResources.Login_Next);
                         break;
                 }
-                WaitFor(() => IsHome() || !(CurrentPage is OnboardingPage || CurrentPage is FirstSetupPage || CurrentPage is LoginPage login && !((ViewModels.LoginViewModel)login.BindingContext).IsBusy), "the next step of signing in");
+                WaitFor(() => IsHome() || CurrentPage != page || page is LoginPage login && Login(login).AreCredentialsInvalid, "the next step of signing in");
             }
             WaitFor(IsHome, "the home tab");
             Pump();
         }
+
+        private static ViewModels.LoginViewModel Login(LoginPage page) => (ViewModels.LoginViewModel)page.BindingContext;
 
         private bool IsHome() => Ui(() => App.User != null && App.MainPage is AppShell && BuildingService.Instance.SelectedBuilding != null);
     }

@@ -107,6 +107,8 @@ namespace SelroVik.Tests
             ShowShell();
 
             HeadlessPlatform.RunOnUiThread(() => _ = App.Navigate("detail?sp=HP-G-MR1", true));
+            HeadlessPlatform.WaitFor(() => false, TimeSpan.FromSeconds(5));
+            Console.WriteLine("DEBUG " + HeadlessPlatform.DescribeScreen() + " ERR " + string.Join("\n", HeadlessPlatform.Errors));
             Assert.True(HeadlessPlatform.WaitFor(() => (HeadlessPlatform.CurrentPage?.BindingContext as SpaceViewModel)?.SpaceId == "HP-G-MR1"));
             Assert.IsType<SpaceDetailPage>(HeadlessPlatform.CurrentPage);
             Assert.Contains("Boardroom", HeadlessPlatform.DescribeScreen());

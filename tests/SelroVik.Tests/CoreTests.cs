@@ -22,36 +22,20 @@ namespace SelroVik.Tests
     /// <summary>
     /// The app core on the headless platform: routes, rights, building switch and error popups.
     /// </summary>
+    [Collection(AppCollection.Name)]
     public class CoreTests
     {
-        [DllImport("libc")]
-        private static extern int setenv(string name, string value, int overwrite);
+        private readonly AppFixture _fixture;
 
-        static CoreTests()
+        public CoreTests(AppFixture fixture)
         {
-            // The API stand-in's certificate is trusted as the start command does it (SSL_CERT_FILE), before
-            // the first TLS connection of the process.
-            setenv("SSL_CERT_FILE", Path.Combine(AppContext.BaseDirectory, "cert", "server.pem"), 1);
-            Forms.Init(null, null);
+            _fixture = fixture;
         }
 
-        private class Host : FormsAppCompatActivity
+        private App ShowShell()
         {
-            public void Show(Application app) => LoadApplication(app);
-        }
-
-        private static App ShowShell()
-        {
-            App app = null;
-            HeadlessPlatform.RunOnUiThread(() =>
-            {
-                app = new App();
-                new Host().Show(app);
-                app.MainPage = new AppShell();
-                ((AppShell)app.MainPage).Initialize();
-            });
-            HeadlessPlatform.PumpUntilIdle();
-            return app;
+            _fixture.SignIn();
+            return _fixture.App;
         }
 
         private static T Ui<T>(Func<T> func) => HeadlessPlatform.RunOnUiThread(func);
@@ -59,7 +43,6 @@ namespace SelroVik.Tests
         [Fact]
         public void AbsoluteRoutesSelectTheirTabAndSubTabThenOpenThePage()
         {
-            AppRights.CreateFullAccess();
             var app = ShowShell();
             var routes = new List<string>();
             var subTabs = new List<(string, string)>();
@@ -110,12 +93,6 @@ namespace SelroVik.Tests
         [Fact]
         public async Task SwitchingBuildingLoadsItsRightsAndARefusedBuildingSignsOut()
         {
-            await using var server = await ApiServer.StartAsync();
-            Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, server.ApiUrl);
-            server.Store.Tokens["core-test"] = new JObject { ["User"] = "jordan.hale@selrovik.example", ["Expires"] = DateTime.UtcNow.AddHours(1) };
-            IBSSAPIService.ApiCode = server.ApiCode;
-            IBSSAPIService.Token = "core-test";
-            Assert.True((await BuildingService.Instance.LoadBuildings()).IsSuccessful);
             var app = ShowShell();
 
             HeadlessPlatform.RunOnUiThread(() => _ = App.ChangeBuilding(10));
@@ -141,6 +118,7 @@ namespace SelroVik.Tests
             HeadlessPlatform.RunOnUiThread(() => _ = App.HandleError(new ResponseModel { StatusCode = HttpStatusCode.NotFound }, PopupType.Warning));
             Assert.True(HeadlessPlatform.WaitFor(() => HeadlessPlatform.CurrentPage is DefaultPopup));
             Assert.Contains("This item could not be found.", HeadlessPlatform.DescribeScreen());
+            AppFixture.Back();
         }
     }
 }

@@ -1,38 +1,110 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using DynamicData;
-using IbssApiServer;
 using Newtonsoft.Json.Linq;
 using SelroVik.Cards;
 using SelroVik.Data;
+using SelroVik.Pages;
+using SelroVik.Pages.Notifications;
 using SelroVik.Services;
 using SelroVik.ViewModels;
 using SelroVik.ViewModels.Notifications;
+using Splat;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 using ZallaRa.Models;
-using ZallaRa.Services;
 using INotificationService = SelroVik.Services.Interface.INotificationService;
 
 namespace SelroVik.Tests
 {
     /// <summary>
-    /// The home cards' rights checks and the notification feed's read/unread count.
+    /// The home tab, its cards and the notifications, signed in to building 10.
     /// </summary>
+    [Collection(AppCollection.Name)]
     public class HomeTests
     {
-        [DllImport("libc")]
-        private static extern int setenv(string name, string value, int overwrite);
+        private readonly AppFixture _app;
 
-        static HomeTests()
+        public HomeTests(AppFixture app)
         {
-            setenv("SSL_CERT_FILE", Path.Combine(AppContext.BaseDirectory, "cert", "server.pem"), 1);
-            Forms.Init(null, null);
+            _app = app;
+            app.SignIn();
+        }
+
+        private MainViewModel Home()
+        {
+            _app.GoTo("//home");
+            AppFixture.WaitFor(() => Find<MainPage>(AppFixture.CurrentPage)?.ViewModel != null, "the home page");
+            return AppFixture.Ui(() => Find<MainPage>(AppFixture.CurrentPage).ViewModel);
+        }
+
+        private static T Find<T>(Element root) where T : Element =>
+            root is T found ? found : ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
+
+        [Fact]
+        public void HomeListsTheCardsWithTheStandInsValues()
+        {
+            Home();
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Lift maintenance"), "the announcement");
+            var screen = AppFixture.Screen;
+            Assert.Contains("Latest announcements", screen);
+            Assert.Contains("Occupancy", screen);
+            Assert.Contains("62", screen);
+            Assert.Contains("Project kick-off", screen);
+            Assert.Contains("Boardroom", screen);
+            Assert.Contains("View building map", screen);
+        }
+
+        [Fact]
+        public void TheBellListsTheNotificationsByTypeAndOneReadStaysRead()
+        {
+            var home = Home();
+            AppFixture.Ui(() => home.ShowNotificationsCommand.Execute(null));
+            AppFixture.WaitForPage<NotificationListPage>();
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Fire alarm test"), "the notifications");
+            var unread = AppFixture.Ui(() => home.NotificationCount);
+
+            AppFixture.Tap("Safety");
+            var screen = AppFixture.Screen;
+            Assert.DoesNotContain("Lift maintenance", screen);
+            AppFixture.Choose("Fire alarm test");
+            AppFixture.WaitForPage<NotificationDetailPage>();
+            Assert.Contains("No need to leave the building.", AppFixture.Screen);
+            AppFixture.Back();
+            AppFixture.Back();
+
+            AppFixture.WaitFor(() => home.NotificationCount == unread - 1, "one notification fewer unread");
+            var feed = Locator.Current.GetService<INotificationService>();
+            AppFixture.Ui(() => _ = feed.ForceRefresh());
+            AppFixture.Pump();
+            Assert.Equal(unread - 1, AppFixture.Ui(() => home.NotificationCount));
+        }
+
+        [Fact]
+        public void PollingPicksUpANotificationAddedOnTheServer()
+        {
+            var home = Home();
+            var feed = Locator.Current.GetService<INotificationService>();
+            var unread = AppFixture.Ui(() => home.NotificationCount);
+            var added = new JObject
+            {
+                ["Notification_Id"] = 901, ["Node_Id"] = 10, ["Classification"] = "Safety", ["Notification_Title"] = "Evacuation drill",
+                ["Notification_Short_Message"] = "Today at noon", ["Available_From"] = DateTime.UtcNow.AddMinutes(-1), ["Expiry_Date"] = DateTime.UtcNow.AddDays(1)
+            };
+            _app.Server.Store.List("Notifications").Add(added);
+            try
+            {
+                AppFixture.Ui(() => feed.Start(10, 1));
+                AppFixture.WaitFor(() => home.NotificationCount == unread + 1 && AppFixture.Screen.Contains("Evacuation drill"), "the new notification");
+            }
+            finally
+            {
+                added.Remove();
+                AppFixture.Ui(() => feed.Start(10));
+                AppFixture.WaitFor(() => home.NotificationCount == unread, "the notification gone");
+            }
         }
 
         /// <summary>A feed the test fills itself.</summary>
@@ -64,56 +136,60 @@ namespace SelroVik.Tests
         {
             var feed = new Feed();
             feed.Items.AddOrUpdate(Item(1, "Visitors"));
-            var announcements = HeadlessPlatform.RunOnUiThread(() => new AnnouncementsCard(feed));
-
-            Grant("Map", "View");
-            Assert.True(new BuildingMapCard().IsCardVisible);
-            Assert.False(new BuildingKPIsCard().IsCardVisible);
-            Assert.False(announcements.IsCardVisible);
-
-            Grant("AnnouncementsOrSafetyPrecautionCard", "View");
-            Assert.False(announcements.IsCardVisible);
-            feed.Items.AddOrUpdate(Item(2, "safety"));
-            Assert.True(HeadlessPlatform.WaitFor(() => announcements.IsCardVisible));
-            Assert.Equal(2, announcements.Notification.Id);
-
-            Grant("AnnouncementsOrSafetyPrecautionCard", "None");
-            Assert.False(announcements.IsCardVisible);
-        }
-
-        [Fact]
-        public async Task UnreadCountDropsWhenANotificationIsReadAndStaysDownAfterARefresh()
-        {
-            await using var server = await ApiServer.StartAsync();
-            Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, server.ApiUrl);
-            server.Store.Tokens["home-test"] = new JObject { ["User"] = "jordan.hale@selrovik.example", ["Expires"] = DateTime.UtcNow.AddHours(1) };
-            IBSSAPIService.ApiCode = server.ApiCode;
-            IBSSAPIService.Token = "home-test";
-            var cache = new CacheDatabase();
-            await cache.InitializeAsync();
-            await cache.ClearNotificationsAsync();
-
-            var service = new NotificationService();
-            var home = HeadlessPlatform.RunOnUiThread(() => new MainViewModel(null, service));
-            service.Start(10);
+            var announcements = AppFixture.Ui(() => new AnnouncementsCard(feed));
             try
             {
-                // Building 10 has three current notifications (a fourth has expired).
-                Assert.True(HeadlessPlatform.WaitFor(() => home.NotificationCount == 3));
-                await service.SetRead(802);
-                Assert.True(HeadlessPlatform.WaitFor(() => home.NotificationCount == 2));
+                Grant("Map", "View");
+                Assert.True(new BuildingMapCard().IsCardVisible);
+                Assert.False(new BuildingKPIsCard().IsCardVisible);
+                Assert.False(announcements.IsCardVisible);
 
-                // A new feed over the same cache still knows it was read.
-                var again = new NotificationService();
-                var unread = 0;
-                again.Connect().Filter(x => !x.IsRead).QueryWhenChanged(x => x.Count).Subscribe(count => unread = count);
-                again.Start(10);
-                Assert.True(HeadlessPlatform.WaitFor(() => unread == 2));
-                again.Stop();
+                Grant("AnnouncementsOrSafetyPrecautionCard", "View");
+                Assert.False(announcements.IsCardVisible);
+                feed.Items.AddOrUpdate(Item(2, "safety"));
+                AppFixture.WaitFor(() => announcements.IsCardVisible, "the announcement");
+                Assert.Equal(2, announcements.Notification.Id);
+
+                Grant("AnnouncementsOrSafetyPrecautionCard", "None");
+                Assert.False(announcements.IsCardVisible);
             }
             finally
             {
-                service.Stop();
+                // Building 10's rights: all of them.
+                AppRights.CreateFullAccess();
+            }
+        }
+
+        [Fact]
+        public async Task ReadNotificationsLowerTheUnreadCountAndStayReadInTheCache()
+        {
+            await new CacheDatabase().ClearNotificationsAsync();
+            var now = DateTime.UtcNow;
+            var current = _app.Server.Store.Items("Notifications")
+                .Count(n => (int)n["Node_Id"] == 10 && (DateTime)n["Available_From"] <= now && (DateTime)n["Expiry_Date"] > now);
+
+            var first = new NotificationService();
+            var home = AppFixture.Ui(() => new MainViewModel(null, first));
+            first.Start(10);
+            try
+            {
+                AppFixture.WaitFor(() => home.NotificationCount == current, "every notification unread");
+                await first.SetRead(803);
+                AppFixture.WaitFor(() => home.NotificationCount == current - 1, "one read");
+            }
+            finally
+            {
+                first.Stop();
+            }
+
+            // A new feed over the same cache still knows it was read.
+            var second = new NotificationService();
+            var unread = -1;
+            using (second.Connect().Filter(x => !x.IsRead).QueryWhenChanged(x => x.Count).Subscribe(count => unread = count))
+            {
+                second.Start(10);
+                AppFixture.WaitFor(() => unread == current - 1, "the read one still read");
+                second.Stop();
             }
         }
     }

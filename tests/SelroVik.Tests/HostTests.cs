@@ -5,6 +5,7 @@ using Android.Gms.Tasks;
 using Firebase.Messaging;
 using SelroVik.Droid.Services;
 using SelroVik.Services;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace SelroVik.Tests
@@ -117,11 +118,13 @@ namespace SelroVik.Tests
             notifications.NotificationReceived += onReceived;
             try
             {
-                var before = AppFixture.Screen;
+                var before = AppFixture.CurrentPage;
+                var alerts = HeadlessPlatform.Alerts.Count;
                 var routes = Routes(() => _app.Launch(new Intent(Intent.ActionView, Android.Net.Uri.Parse("roamer://home"))));
                 Assert.Equal(0, received);
                 Assert.Empty(routes);
-                Assert.Equal(before, AppFixture.Screen);
+                Assert.Same(before, AppFixture.CurrentPage);
+                Assert.Equal(alerts, HeadlessPlatform.Alerts.Count);
             }
             finally
             {

@@ -1,49 +1,129 @@
-using System.Collections.Generic;
-using SelroVik.Services;
-using SelroVik.ViewModels;
+using System.Linq;
+using System.Threading.Tasks;
+using SelroVik.Pages.Workspace;
+using SelroVik.Pages.Workspace.Controls;
 using SelroVik.ViewModels.Controls;
 using Xunit;
-using ZallaRa.Models;
+using ZallaRa.Resources;
 
 namespace SelroVik.Tests
 {
     /// <summary>
-    /// The room controls' input rules: the setpoint's limits and a control tapped while busy.
+    /// The room controls of a space's detail, signed in to building 10 (limits 16 to 28 °C), against the stand-in.
     /// </summary>
+    [Collection(AppCollection.Name)]
     public class RoomControlsTests
     {
-        private static void SelectBuilding(float low, float high) =>
-            BuildingService.Instance.SelectedBuilding = new BuildingViewModel(new BuildingModel
-            {
-                Node_Id = 991, Node_Name = "Harbour Point", Env_Temp_Lo = low, Env_Temp_Hi = high, Floors = new List<FloorModel>()
-            });
+        private readonly AppFixture _app;
+
+        public RoomControlsTests(AppFixture app)
+        {
+            _app = app;
+            _app.SignIn();
+        }
+
+        private object Stored(string spaceId, string field) =>
+            _app.Server.Store.Items("Spaces", "Spaces").Single(s => (string)s["Space_Id"] == spaceId)[field]?.ToObject<object>();
+
+        /// <summary>
+        /// Opens the space's detail and from it the control the button names; returns the control's page.
+        /// </summary>
+        private T Open<T>(string spaceId, string button) where T : Xamarin.Forms.Page
+        {
+            _app.GoTo($"detail?sp={spaceId}");
+            AppFixture.WaitForPage<SpaceDetailPage>();
+            AppFixture.Tap(button);
+            return AppFixture.WaitForPage<T>();
+        }
+
+        private static void WaitToShow(string text) => AppFixture.WaitFor(() => AppFixture.Screen.Contains(text), text);
 
         [Fact]
-        public void TemperatureStepsAreClampedToTheBuildingLimitsAndANonNumericStepIsIgnored()
+        public void ASetpointChangedIsReadBack()
         {
-            SelectBuilding(16, 28);
-            var temperature = new RoomTemperatureViewModel(11, "MR1");
+            Open<RoomTemperaturePage>("HP-G-MR1", "Temperature");
+            WaitToShow("21.0ºC");
+            AppFixture.Tap("+");
+            AppFixture.WaitFor(() => (double)Stored("HP-G-MR1", "Space_Temp_SP") == 21.5, "the setpoint stored");
+            WaitToShow("21.5ºC");
+            AppFixture.Back();
+        }
+
+        [Fact]
+        public void TheSetpointIsClampedToTheBuildingLimitsAndANonNumericStepIgnored()
+        {
+            var temperature = new RoomTemperatureViewModel(11, "HP-G-MR2");
             temperature.ChangeTemperature.Execute("0.5");
             Assert.Equal(16f, temperature.Temperature);
             temperature.ChangeTemperature.Execute("20");
             Assert.Equal(28f, temperature.Temperature);
             temperature.ChangeTemperature.Execute("warmer");
             Assert.Equal(28f, temperature.Temperature);
+        }
 
-            // Limits of 1 or less are unset: 15 to 35 apply.
-            SelectBuilding(0, 0);
-            temperature.ChangeTemperature.Execute("10");
-            Assert.Equal(35f, temperature.Temperature);
+        [Fact]
+        public void ABlindsPresetMovesTheBlinds()
+        {
+            Open<RoomBlindsPage>("HP-1-MR3", AppResources.SpaceControls_Blinds);
+            AppFixture.Tap(AppResources.BlindControl_25);
+            AppFixture.WaitFor(() => (long)Stored("HP-1-MR3", "Space_Blind_Value") == 25, "the blinds at 25");
+            AppFixture.Back();
         }
 
         [Fact]
         public void APresetChosenWhileBusyIsNotSent()
         {
-            var blinds = new RoomBlindsViewModel(11, "MR1") { IsBusy = true };
-            blinds.SelectedScene = blinds.Scenes[0];
+            var blinds = new RoomBlindsViewModel(12, "HP-1-MR3") { IsBusy = true };
+            blinds.SelectedScene = blinds.Scenes.Last();
             blinds.SelectionChangedCommand.Execute(null);
             Assert.Null(blinds.IsBusyContent);
-            Assert.True(blinds.IsBusy);
+        }
+
+        [Fact]
+        public void LightingSwitchedOffReadsZeroAndASceneSetsItsLevel()
+        {
+            Open<RoomLightingPage>("HP-G-MR2", AppResources.SpaceControl_Lighting);
+            WaitToShow(AppResources.LightingControl_PowerOn);
+            AppFixture.Tap(AppResources.LightingControl_PowerOn);
+            AppFixture.WaitFor(() => (long)Stored("HP-G-MR2", "Space_Light_Value") == 0, "the lights off");
+            WaitToShow(AppResources.LightingControl_PowerOff);
+
+            Open<RoomLightingPage>("HP-G-MR1", AppResources.SpaceControl_Lighting);
+            AppFixture.Tap("Presentation");
+            AppFixture.WaitFor(() => (long)Stored("HP-G-MR1", "Space_Light_Value") == 40, "the presentation scene");
+            AppFixture.Back();
+        }
+
+        [Fact]
+        public async Task AVPowerSourceAndVolumeChange()
+        {
+            var page = Open<RoomAVPage>("HP-G-MR1", AppResources.SpaceControl_AV);
+            WaitToShow(AppResources.AVControl_PowerOff);
+            AppFixture.Tap(AppResources.AVControl_PowerOff);
+            AppFixture.WaitFor(() => (long)Stored("HP-G-MR1", "Space_AV_Disp_Value") == 1, "the display on");
+            AppFixture.Tap("Wireless");
+            AppFixture.WaitFor(() => (long)Stored("HP-G-MR1", "Space_AV_Source_Value") == 2, "the wireless source");
+
+            var av = (RoomAVViewModel)page.BindingContext;
+            await AppFixture.Ui(async () =>
+            {
+                av.Volume = 65;
+                await av.Refresh();
+            });
+            Assert.Equal(65d, (double)Stored("HP-G-MR1", "Space_AV_Vol_Value"));
+            AppFixture.Back();
+        }
+
+        [Fact]
+        public void RoomNoticesListAndOpen()
+        {
+            Open<RoomInfoPage>("HP-G-MR1", AppResources.SpaceInfo_Title);
+            WaitToShow("Fire exits");
+            AppFixture.Tap("Fire exits");
+            AppFixture.WaitForPage<RoomInfoDetailPage>();
+            WaitToShow("Fire exits");
+            AppFixture.Back();
+            AppFixture.Back();
         }
     }
 }

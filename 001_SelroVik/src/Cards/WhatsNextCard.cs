@@ -47,6 +47,8 @@ namespace SelroVik.Cards
 
             await MainThread.InvokeOnMainThreadAsync(() => IsRefreshing = true);
             var response = await IBSSAPIService.GetAllWhatsNextItemsAsync(selectedBuilding.BuildingId);
+            if (response.IsSuccessful && response.Model?.Count > 0)
+                await selectedBuilding.LoadSpacesAsync();
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
                 if (response.IsSuccessful && response.Model != null)
@@ -54,7 +56,7 @@ namespace SelroVik.Cards
                     var coming = response.Model.Where(b => b.Booking_End > DateTime.UtcNow).OrderBy(b => b.Booking_Start).ToList();
                     Reservations.Clear();
                     foreach (var booking in coming.Take(ShownCount))
-                        Reservations.Add(new WhatsNextItemViewModel(booking));
+                        Reservations.Add(new WhatsNextItemViewModel(booking, selectedBuilding.Spaces.FirstOrDefault(s => s.SpaceId == booking.Space_Id)?.Name));
                     IsLoadMoreVisible = coming.Count > ShownCount;
                 }
                 IsRefreshing = false;

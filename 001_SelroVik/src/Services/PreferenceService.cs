@@ -108,7 +108,8 @@ namespace SelroVik.Services
             _favouriteEquipments.Edit(list =>
             {
                 list.Clear();
-                list.AddRange(_prefs.FavouriteEquipments);
+                // A copy: the change set keeps the list it was given, and observers on another thread read it later.
+                list.AddRange(_prefs.FavouriteEquipments.ToList());
             });
             _favouriteColleagues.Edit(list =>
             {

@@ -25,10 +25,12 @@ namespace SelroVik.ViewModels
         public ObservableCollection<EquipmentViewModel> Equipment { get; } = new ObservableCollection<EquipmentViewModel>();
 
         /// <summary>
-        /// Loads the building's equipment from the API; on failure the list stays as it was.
+        /// Loads the building's equipment from the API, and the spaces it stands in (the equipment detail reads
+        /// its space); on failure the list stays as it was.
         /// </summary>
         public async Task<ResponseModel> LoadEquipmentAsync()
         {
+            await LoadSpacesAsync();
             var response = await IBSSAPIService.GetAllEquipmentAsync(BuildingId);
             if (!response.IsSuccessful || response.Model == null)
                 return response;

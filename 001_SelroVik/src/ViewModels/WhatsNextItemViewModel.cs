@@ -12,9 +12,15 @@ namespace SelroVik.ViewModels
     /// </summary>
     public class WhatsNextItemViewModel : ReactiveViewModel
     {
-        public WhatsNextItemViewModel(BookingModel booking)
+        private readonly string _spaceName;
+
+        /// <summary>
+        /// spaceName is the booked space's name; without it the space's id is shown.
+        /// </summary>
+        public WhatsNextItemViewModel(BookingModel booking, string spaceName = null)
         {
             Booking = booking;
+            _spaceName = spaceName;
             TapCommand = new Command(async () =>
                 await App.Navigate($"booking?id={Uri.EscapeDataString(booking.Booking_Id ?? "")}&node={booking.Node_Id}&spaceid={Uri.EscapeDataString(booking.Space_Id ?? "")}", true));
         }
@@ -23,7 +29,7 @@ namespace SelroVik.ViewModels
 
         public string Name => Booking.Booking_Name;
 
-        public string Location => Booking.Space_Id;
+        public string Location => _spaceName ?? Booking.Space_Id;
 
         private DateTime Start => Booking.Booking_Start?.ToLocalTime() ?? DateTime.MinValue;
 

@@ -318,7 +318,6 @@ namespace SelroVik.Pages.Search
         public SearchResultsPage()
         {
             InitializeComponent();
-            FilterContent.Content = CreateFilterView();
             // The view model comes from the XAML BindingContext. If it is not a
             // SearchResultsViewModel, OnAppearing does nothing.
             _viewModel = BindingContext as SearchResultsViewModel;
