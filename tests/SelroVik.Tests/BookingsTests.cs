@@ -55,6 +55,8 @@ namespace SelroVik.Tests
             IBSSAPIService.ApiCode = server.ApiCode;
             IBSSAPIService.Token = "bookings-test";
             App.User = new User(Me, "bookings-test", null, "Jordan", "Hale", "Jordan Hale", true);
+            // The account signed in with, whose last building is 10 (its setter is the sign-in's own).
+            typeof(App).GetProperty(nameof(App.ActiveSubscription)).SetValue(null, new SubscriptionViewModel { LastSelectedBuildingId = 10 });
             Assert.True((await BuildingService.Instance.LoadBuildings()).IsSuccessful);
             BuildingService.Instance.SelectedBuilding = BuildingService.Instance.Buildings.Single(b => b.BuildingId == 10);
             AppRights.CreateFullAccess();
@@ -107,8 +109,6 @@ namespace SelroVik.Tests
             ShowShell();
 
             HeadlessPlatform.RunOnUiThread(() => _ = App.Navigate("detail?sp=HP-G-MR1", true));
-            HeadlessPlatform.WaitFor(() => false, TimeSpan.FromSeconds(5));
-            Console.WriteLine("DEBUG " + HeadlessPlatform.DescribeScreen() + " ERR " + string.Join("\n", HeadlessPlatform.Errors));
             Assert.True(HeadlessPlatform.WaitFor(() => (HeadlessPlatform.CurrentPage?.BindingContext as SpaceViewModel)?.SpaceId == "HP-G-MR1"));
             Assert.IsType<SpaceDetailPage>(HeadlessPlatform.CurrentPage);
             Assert.Contains("Boardroom", HeadlessPlatform.DescribeScreen());
@@ -202,6 +202,7 @@ namespace SelroVik.Tests
         public async Task AnExtensionMovesTheEndTime()
         {
             await using var server = await SignInAsync();
+            ShowShell();
             var booking = (await MyBookingsAsync()).Single(b => b.BookingId == "B-1001").Model;
             var end = booking.EndTime;
             var popup = new ViewModels.Bookings.Popups.ExtendBookingPopupViewModel();

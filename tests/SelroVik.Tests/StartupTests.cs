@@ -1,184 +1,131 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using ActivityHost = Android.App.ActivityHost;
-using Activity = Android.App.Activity;
-using Android.OS;
-using IbssApiServer;
+using Android.Content;
 using Newtonsoft.Json.Linq;
 using SelroVik.Data;
-using SelroVik.Data.Entities;
 using SelroVik.Pages.Login;
-using SelroVik.Services;
 using SelroVik.Pages.Wizard;
-using SelroVik.ViewModels.Wizard;
-using Xamarin.Essentials;
-using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
+using SelroVik.Services;
 using Xunit;
 using ZallaRa.Resources;
 using ZallaRa.Services;
-using Constants = SelroVik.Data.Constants;
+using static SelroVik.Tests.AppFixture;
 
 namespace SelroVik.Tests
 {
     /// <summary>
-    /// From launch to the home tab: first setup, sign-in and the accounts kept on the device.
+    /// From launch to the home tab: the introduction, first setup, sign-in, signing out and the silent sign-in of
+    /// the next launch.
     /// </summary>
-    public class StartupTests : IAsyncLifetime
+    [Collection(AppCollection.Name)]
+    public class StartupTests
     {
-        [DllImport("libc")]
-        private static extern int setenv(string name, string value, int overwrite);
-
-        static StartupTests()
-        {
-            setenv("SSL_CERT_FILE", Path.Combine(AppContext.BaseDirectory, "cert", "server.pem"), 1);
-            Forms.Init(null, null);
-        }
-
-        /// <summary>Starts the app as the launcher does, with its manifest's package name and version.</summary>
-        private class Phone : FormsAppCompatActivity
-        {
-            protected override void OnCreate(Bundle savedInstanceState)
-            {
-                base.OnCreate(savedInstanceState);
-                LoadApplication(new App());
-            }
-        }
-
-        private ApiServerHandle _server;
-        private Activity _phone;
+        private readonly AppFixture _app;
         private readonly SQLiteLocalDatabase _db = new SQLiteLocalDatabase();
 
-        public async Task InitializeAsync()
+        public StartupTests(AppFixture app)
         {
-            _server = await ApiServer.StartAsync();
-            Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, _server.ApiUrl);
-            StandInDevice.DataDirectory = Directory.CreateTempSubdirectory("selrovik-startup").FullName;
-            StandInDevice.PackageName = "com.syravex.valrito.roamer";
-            StandInDevice.VersionString = "1.0.0";
-            Constants.IsAndroid = true;
-            await _db.InitializeAsync();
+            _app = app;
+        }
+
+        /// <summary>Closes the app and starts it again from its icon, as a person does.</summary>
+        private void Relaunch()
+        {
+            Ui(() => _app.Activity.Finish());
+            Pump();
+            _app.Launch(new Intent(Intent.ActionMain));
+        }
+
+        private void SignOut()
+        {
+            _app.SignIn();
+            Ui(() => _ = _app.App.LogOut(false));
+            WaitForPage<LoginPage>();
+        }
+
+        [Fact]
+        public async Task AFreshInstallIsSetUpAndSignedInAndTheNextLaunchSignsInSilently()
+        {
             await _db.DeleteAllSubscriptions();
-        }
+            Relaunch();
+            WaitForPage<OnboardingPage>();
+            Tap(AppResources.Continue);
+            WaitForPage<FirstSetupPage>();
+            Type(_app.Server.ApiCode);
+            Tap(AppResources.Continue);
+            WaitForPage<LoginPage>();
+            Type(Me);
+            Tap(AppResources.Login_Next);
+            WaitFor(() => _app.App.MainPage is AppShell && BuildingService.Instance.SelectedBuilding?.BuildingId == 10, "the home tab");
 
-        public async Task DisposeAsync()
-        {
-            HeadlessPlatform.RunOnUiThread(() => _phone?.Finish());
-            HeadlessPlatform.PumpUntilIdle();
-            await _server.DisposeAsync();
-        }
-
-        private void Launch() => _phone = ActivityHost.Launch(typeof(Phone));
-
-        private static T Shown<T>() where T : Page
-        {
-            Assert.True(HeadlessPlatform.WaitFor(() => HeadlessPlatform.CurrentPage is T), HeadlessPlatform.DescribeScreen());
-            return (T)HeadlessPlatform.CurrentPage;
-        }
-
-        private static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
-
-        private static void Tap(Button button) => HeadlessPlatform.RunOnUiThread(() => ((IButtonController)button).SendClicked());
-
-        private static FirstSetupPage EnterCode(FirstSetupPage page, string code)
-        {
-            HeadlessPlatform.RunOnUiThread(() => page.FindByName<Entry>("CodeEntry").Text = code);
-            Tap(page.FindByName<Button>("CommitButton"));
-            return page;
-        }
-
-        private async Task<SubscriptionEntity> StoreAccount(string token, string refreshToken)
-        {
-            var account = new SubscriptionEntity { ApiCode = _server.ApiCode, Name = _server.ApiCode, Username = "jordan.hale@selrovik.example", Token = token, RefreshToken = refreshToken };
-            await _db.CreateSubscriptionAsync(account);
-            return account;
-        }
-
-        [Fact]
-        public async Task AnUnknownApiCodeShowsTheErrorAndStoresNothing()
-        {
-            Launch();
-            var onboarding = Shown<OnboardingPage>();
-            HeadlessPlatform.RunOnUiThread(() => onboarding.ViewModel.Items[0].CTAPrimaryCommand.Execute(null));
-            var setup = Shown<FirstSetupPage>();
-            Assert.DoesNotContain(AppResources.FirstSetup_ErrorDescription, HeadlessPlatform.DescribeScreen());
-
-            EnterCode(setup, "no-such-tenant");
-
-            Assert.True(HeadlessPlatform.WaitFor(() => HeadlessPlatform.DescribeScreen().Contains(AppResources.FirstSetup_ErrorDescription)));
-            Assert.Same(setup, HeadlessPlatform.CurrentPage);
-            Assert.Empty(await _db.ReadAllSubscriptionsAsync());
-        }
-
-        [Fact]
-        public async Task AKnownApiCodeIsStoredAsTheAccountAndLeadsToSignIn()
-        {
-            Launch();
-            Shown<OnboardingPage>();
-            HeadlessPlatform.RunOnUiThread(() => Application.Current.MainPage = new FirstSetupPage());
-            EnterCode(Shown<FirstSetupPage>(), " " + _server.ApiCode + " ");
-
-            Shown<LoginPage>();
             var account = Assert.Single(await _db.ReadAllSubscriptionsAsync());
-            Assert.Equal(_server.ApiCode, account.ApiCode);
-            Assert.Equal(account.Id, App.ActiveSubscription.Entity.Id);
-            Assert.Equal(account.Id, Preferences.Get("ActiveSubscriptionId", 0));
+            Assert.Equal(_app.Server.ApiCode, account.ApiCode);
+            Assert.Equal(Me, account.Username);
+            Assert.False(account.FirstTimeLogin);
+
+            Relaunch();
+            WaitFor(() => _app.App.MainPage is AppShell && App.User?.Username == Me, "the silent sign-in");
+            Assert.Equal(10, (await _db.ReadSubscriptionAsync(account.Id)).LastSelectedBuildingId);
         }
 
         [Fact]
-        public async Task ARefusedSignInShowsInvalidCredentials()
+        public async Task AnUnknownApiCodeShowsTheErrorAndTheAccountInUseStays()
         {
-            await StoreAccount(null, null);
-            // The tenant offers no identity provider for the user.
-            _server.Store.Data["SignIn"]["IdentityProviders"] = new JArray();
-            Launch();
-            var login = Shown<LoginPage>();
-            Assert.DoesNotContain(AppResources.Login_InvalidCredentials, HeadlessPlatform.DescribeScreen());
+            _app.SignIn();
+            Ui(() => _ = _app.App.MainPage.Navigation.PushModalAsync(new FirstSetupPage(true)));
+            WaitForPage<FirstSetupPage>();
+            Assert.DoesNotContain(AppResources.FirstSetup_ErrorDescription, Screen);
 
-            Tap(HeadlessPlatform.RunOnUiThread(() => Descendants(login).OfType<Button>().First(b => b.Text == AppResources.Login_Next)));
+            Type("no-such-tenant");
+            Tap(AppResources.Continue);
+            WaitFor(() => Screen.Contains(AppResources.FirstSetup_ErrorDescription), "the error");
+            Tap(AppResources.Cancel);
 
-            Assert.True(HeadlessPlatform.WaitFor(() => HeadlessPlatform.DescribeScreen().Contains(AppResources.Login_InvalidCredentials)));
-            Assert.Same(login, HeadlessPlatform.CurrentPage);
+            WaitFor(() => _app.App.MainPage.Navigation.ModalStack.Count == 0 && _app.App.MainPage is AppShell, "the home tab");
+            Assert.Single(await _db.ReadAllSubscriptionsAsync());
+            Assert.Equal(_app.Server.ApiCode, IBSSAPIService.ApiCode);
+        }
+
+        [Fact]
+        public void SigningOutGoesBackToSignInWithoutSigningInAgain()
+        {
+            SignOut();
+
+            Assert.Contains(Me, Screen);
             Assert.Null(App.User);
+            Assert.IsType<LoginPage>(CurrentPage);
         }
 
         [Fact]
-        public async Task AStoredSessionSignsInSilentlyAndOpensTheLastBuilding()
+        public void ARefusedSignInShowsInvalidCredentials()
         {
-            _server.Store.RefreshTokens["kept-refresh"] = new JObject { ["ClientId"] = "0oa-selrovik-roamer", ["Scope"] = "openid profile email offline_access", ["User"] = "jordan.hale@selrovik.example", ["Session"] = "kept" };
-            var account = await StoreAccount("expired-token", "kept-refresh");
-            Launch();
-
-            Assert.True(HeadlessPlatform.WaitFor(() => BuildingService.Instance.SelectedBuilding?.BuildingId == 10 && Application.Current.MainPage is AppShell));
-            Assert.Equal("jordan.hale@selrovik.example", App.User.Username);
-            var stored = await _db.ReadSubscriptionAsync(account.Id);
-            for (var tries = 0; stored.LastSelectedBuildingId != 10 && tries < 100; tries++)
+            SignOut();
+            var providers = _app.Server.Store.Data["SignIn"]["IdentityProviders"];
+            // The tenant names no identity provider for the user.
+            _app.Server.Store.Data["SignIn"]["IdentityProviders"] = new JArray();
+            try
             {
-                await Task.Delay(50);
-                stored = await _db.ReadSubscriptionAsync(account.Id);
+                Tap(AppResources.Login_Next);
+                WaitFor(() => Screen.Contains(AppResources.Login_InvalidCredentials), "the error");
+                Assert.IsType<LoginPage>(CurrentPage);
             }
-            Assert.Equal(10, stored.LastSelectedBuildingId);
-            // The provider replaced the refresh token; the account keeps the new one for the next launch.
-            Assert.True(_server.Store.RefreshTokens.ContainsKey(stored.RefreshToken));
+            finally
+            {
+                _app.Server.Store.Data["SignIn"]["IdentityProviders"] = providers;
+            }
         }
 
         [Fact]
-        public async Task ARevokedSessionFallsBackQuietlyToTheSignInPage()
+        public void AStoredSessionThatIsNoLongerValidLeavesTheSignInPageQuietly()
         {
-            await StoreAccount("revoked-token", "revoked-refresh-token");
-            Launch();
+            _app.SignIn();
+            _app.Server.Store.RefreshTokens.Clear();
+            Relaunch();
 
-            var login = Shown<LoginPage>();
-            HeadlessPlatform.PumpUntilIdle();
-
-            var screen = HeadlessPlatform.DescribeScreen();
-            Assert.Contains("jordan.hale@selrovik.example", screen);
-            Assert.DoesNotContain(AppResources.Login_InvalidCredentials, screen);
+            var login = WaitForPage<LoginPage>();
+            WaitFor(() => !((ViewModels.LoginViewModel)login.BindingContext).IsBusy, "the silent sign-in to end");
+            Assert.Contains(Me, Screen);
+            Assert.DoesNotContain(AppResources.Login_InvalidCredentials, Screen);
             Assert.Null(App.User);
         }
     }

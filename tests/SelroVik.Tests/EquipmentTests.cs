@@ -1,0 +1,180 @@
+using System;
+using System.Linq;
+using System.Reactive.Linq;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using System.Windows.Input;
+using Newtonsoft.Json.Linq;
+using SelroVik.Pages.Equipment;
+using SelroVik.Pages.Faults;
+using SelroVik.Pages.Popups;
+using SelroVik.ViewModels.Controls;
+using SelroVik.ViewModels.Faults;
+using SelroVik.ViewModels.Search.Favourite;
+using SkiaSharp;
+using Xunit;
+using ZXing;
+using ZXing.Common;
+using ZXing.Net.Mobile.Forms;
+using static SelroVik.Tests.AppFixture;
+
+namespace SelroVik.Tests
+{
+    /// <summary>
+    /// Equipment details (from a route, favourites and a scanned code), its favourite, and reporting a fault.
+    /// </summary>
+    [Collection(AppCollection.Name)]
+    public class EquipmentTests
+    {
+        private readonly AppFixture _app;
+
+        public EquipmentTests(AppFixture app)
+        {
+            _app = app;
+            _app.SignIn();
+        }
+
+        private JObject Equipment(string id) => _app.Server.Store.Find("Equipment", null, "Equip_Id", id);
+
+        private JObject NewTask(string spaceId, string description) =>
+            _app.Server.Store.Items("Tasks").FirstOrDefault(t => (string)t["Space_Id"] == spaceId && (string)t["Task_Description"] == description);
+
+        private static EquipmentDetailPage ShowsEquipment(string name)
+        {
+            WaitFor(() => CurrentPage is EquipmentDetailPage && Screen.Contains(name), name);
+            return (EquipmentDetailPage)CurrentPage;
+        }
+
+        /// <summary>A PNG of the QR code of the text, as the camera would see it.</summary>
+        private static byte[] QrCode(string text)
+        {
+            var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 200, Height = 200 } }.Write(text);
+            using var bitmap = new SKBitmap(new SKImageInfo(pixels.Width, pixels.Height, SKColorType.Bgra8888));
+            Marshal.Copy(pixels.Pixels, 0, bitmap.GetPixels(), pixels.Pixels.Length);
+            return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
+        }
+
+        [Fact]
+        public void EquipmentFromARouteShowsItsDetailsAndTogglesFavourite()
+        {
+            _app.GoTo("equipmentdetail?eq=EQ-PA-03");
+            var page = ShowsEquipment("Mobile screen 65\"");
+            Assert.Contains("Label: HP-0103", Screen);
+            Assert.Contains("Label: Ground Floor", Screen);
+            var favourite = (ICommand)page.ViewModel.MakeFavourite;
+
+            Ui(() => favourite.Execute(null));
+            WaitFor(() => page.ViewModel.IsFavourite && (bool)Equipment("EQ-PA-03")["Equip_IsFavourite"], "a favourite");
+            Ui(() => favourite.Execute(null));
+            WaitFor(() => !page.ViewModel.IsFavourite && !(bool)Equipment("EQ-PA-03")["Equip_IsFavourite"], "no favourite");
+            Back();
+        }
+
+        [Fact]
+        public void AFavouriteEquipmentOpensItsDetails()
+        {
+            var favourites = Ui(() => new FavouriteEquipmentViewModel());
+            Ui(() => _ = favourites.RefreshAsync());
+            WaitFor(() => !favourites.IsRefreshing && favourites.FavouriteEquipment.Any(), "the favourite equipment");
+            var loop = favourites.FavouriteEquipment.Single(e => e.Equip_Id == "EQ-HA-01");
+
+            Ui(() => favourites.ShowEquipmentDetail.Execute(loop).Subscribe());
+            ShowsEquipment("Hearing loop kit");
+            Back();
+        }
+
+        [Fact]
+        public void AScannedEquipmentCodeOpensThatEquipment()
+        {
+            var frame = QrCode("eq=EQ-PA-02");
+            ZXingScannerView.CameraSource = () =>
+            {
+                var seen = frame;
+                frame = null;
+                return seen;
+            };
+            try
+            {
+                _app.GoTo("//home");
+                _app.GoTo("//scan");
+                ShowsEquipment("Clicker and laser pointer");
+                Assert.Contains("Label: HP-0102", Screen);
+            }
+            finally
+            {
+                ZXingScannerView.CameraSource = null;
+            }
+            Back();
+        }
+
+        [Fact]
+        public void AnUnknownEquipmentIdShowsAnEmptyPage()
+        {
+            _app.GoTo("equipmentdetail?eq=NO-SUCH-THING");
+            WaitFor(() => CurrentPage is DefaultPopup, "the warning");
+            Back();
+            var page = WaitForPage<EquipmentDetailPage>();
+            Assert.Null(page.ViewModel.EquipName);
+            Assert.Null(page.ViewModel.EquipTag);
+            Back();
+        }
+
+        [Fact]
+        public void AFaultReportedFromARoomControlBecomesATaskForThatSpace()
+        {
+            Ui(() => new RoomTemperatureViewModel(11, "HP-G-MR1").ReportFaultCommand.Execute(null));
+            WaitForPage<ReportFaultTypePage>();
+            WaitFor(() => Screen.Contains("Heating"), "the categories");
+            Choose("Heating");
+            WaitForPage<ReportFaultProblemPage>();
+            Choose("Too warm");
+            WaitForPage<ReportFaultDetailsPage>();
+            Type("Sun on the glass all afternoon");
+            Tap("Continue");
+
+            WaitFor(() => NewTask("HP-G-MR1", "Sun on the glass all afternoon") != null, "the new task");
+            var task = NewTask("HP-G-MR1", "Sun on the glass all afternoon");
+            Assert.Equal("Heating", (string)task["Task_Category_Name"]);
+            Assert.Equal("Too warm", (string)task["Task_Type_Name"]);
+            Assert.Equal("Open", (string)task["Task_Status"]);
+            WaitFor(() => !(CurrentPage is ReportFaultTypePage || CurrentPage is ReportFaultProblemPage || CurrentPage is ReportFaultDetailsPage), "the fault pages to close");
+        }
+
+        [Fact]
+        public void AFaultReportedFromEquipmentNamesTheEquipmentAndItsSpace()
+        {
+            _app.GoTo("equipmentdetail?eq=EQ-PA-01");
+            ShowsEquipment("Portable projector");
+            Tap("Report a fault");
+            WaitForPage<ReportFaultTypePage>();
+            WaitFor(() => Screen.Contains("Cleaning"), "the categories");
+            Choose("Equipment");
+            WaitForPage<ReportFaultProblemPage>();
+            Choose("Broken");
+            WaitForPage<ReportFaultDetailsPage>();
+            Type("Lens cracked");
+            Tap("Continue");
+
+            WaitFor(() => NewTask("HP-1-MR3", "Lens cracked") != null, "the new task");
+            Assert.Equal("EQ-PA-01", (string)NewTask("HP-1-MR3", "Lens cracked")["Equip_Id"]);
+            ShowsEquipment("Portable projector");
+            Back();
+        }
+
+        [Fact]
+        public void ACategoryMustBeChosenToContinue()
+        {
+            _app.GoTo("faults?sp=HP-G-MR1");
+            var page = WaitForPage<ReportFaultTypePage>();
+            var next = (ICommand)((FaultsViewModel)page.BindingContext).ReportFaultsProblemPageCommand;
+            Assert.False(Ui(() => next.CanExecute(null)));
+
+            WaitFor(() => Screen.Contains("AV"), "the categories");
+            Choose("AV");
+            WaitForPage<ReportFaultProblemPage>();
+            Assert.Contains("Label: No sound", Screen);
+            Back();
+            Back();
+        }
+    }
+}
