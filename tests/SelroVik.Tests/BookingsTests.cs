@@ -1,97 +1,50 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reactive.Linq;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using IbssApiServer;
-using Newtonsoft.Json.Linq;
 using SelroVik.Pages.Booking;
+using SelroVik.Pages.Popups;
 using SelroVik.Pages.Workspace;
 using SelroVik.Services;
-using SelroVik.ViewModels;
 using SelroVik.ViewModels.Bookings;
+using SelroVik.ViewModels.Bookings.Popups;
 using SelroVik.ViewModels.Spaces;
+using Syncfusion.XForms.Border;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 using ZallaRa.Extensions;
-using ZallaRa.Models;
 using ZallaRa.Resources;
 using ZallaRa.Services;
 
 namespace SelroVik.Tests
 {
     /// <summary>
-    /// Spaces and bookings against the API stand-in, signed in as its seeded user in building 10.
+    /// Spaces and bookings, signed in to building 10. The app and its API stand-in are shared with the other
+    /// areas, so each test makes the bookings it changes, on days and desks of its own.
     /// </summary>
+    [Collection(AppCollection.Name)]
     public class BookingsTests
     {
-        private const string Me = "jordan.hale@selrovik.example";
+        private readonly AppFixture _app;
 
-        [DllImport("libc")]
-        private static extern int setenv(string name, string value, int overwrite);
-
-        static BookingsTests()
+        public BookingsTests(AppFixture app)
         {
-            setenv("SSL_CERT_FILE", Path.Combine(AppContext.BaseDirectory, "cert", "server.pem"), 1);
-            Forms.Init(null, null);
-        }
-
-        private class Host : FormsAppCompatActivity
-        {
-            public void Show(Application app) => LoadApplication(app);
+            _app = app;
+            app.SignIn();
         }
 
         /// <summary>
-        /// The stand-in started and signed in, the buildings loaded and building 10 selected with full rights.
+        /// A booking made through the API, as another device would; ownerEmail books it for a colleague.
         /// </summary>
-        private static async Task<ApiServerHandle> SignInAsync()
+        private static async Task<string> Book(string spaceId, int nodeId, DateTime start, int hours, string name, string ownerEmail = null)
         {
-            var server = await ApiServer.StartAsync();
-            Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, server.ApiUrl);
-            server.Store.Tokens["bookings-test"] = new JObject { ["User"] = Me, ["Expires"] = DateTime.UtcNow.AddHours(1) };
-            IBSSAPIService.ApiCode = server.ApiCode;
-            IBSSAPIService.Token = "bookings-test";
-            App.User = new User(Me, "bookings-test", null, "Jordan", "Hale", "Jordan Hale", true);
-            // The account signed in with, whose last building is 10 (its setter is the sign-in's own).
-            typeof(App).GetProperty(nameof(App.ActiveSubscription)).SetValue(null, new SubscriptionViewModel { LastSelectedBuildingId = 10 });
-            Assert.True((await BuildingService.Instance.LoadBuildings()).IsSuccessful);
-            BuildingService.Instance.SelectedBuilding = BuildingService.Instance.Buildings.Single(b => b.BuildingId == 10);
-            AppRights.CreateFullAccess();
-            return server;
+            var response = await IBSSAPIService.CreateBookingAsync(nodeId, spaceId, name, start.ToUniversalTime(), start.AddHours(hours).ToUniversalTime(), false, false, 1, ownerEmail);
+            Assert.True(response.IsSuccessful, response.Message);
+            return response.Model.Booking_Id;
         }
 
-        private static App ShowShell()
-        {
-            App app = null;
-            HeadlessPlatform.RunOnUiThread(() =>
-            {
-                app = new App();
-                new Host().Show(app);
-                app.MainPage = new AppShell();
-                ((AppShell)app.MainPage).Initialize();
-            });
-            HeadlessPlatform.PumpUntilIdle();
-            return app;
-        }
-
-        /// <summary>
-        /// Runs a command on the UI thread, as a button does, and waits until the condition holds.
-        /// </summary>
-        private static void Click(System.Windows.Input.ICommand command, object parameter, Func<bool> done)
-        {
-            HeadlessPlatform.RunOnUiThread(() => command.Execute(parameter));
-            Assert.True(HeadlessPlatform.WaitFor(done));
-        }
-
-        private static async Task<SpaceViewModel> Space(string spaceId)
-        {
-            var building = BuildingService.Instance.SelectedBuilding;
-            await building.LoadSpacesAsync();
-            return building.Spaces.Single(s => s.SpaceId == spaceId);
-        }
+        private static DateTime DayAt(int days, int hour) => DateTime.Today.AddDays(days).AddHours(hour);
 
         private static async Task<BookingItemViewModel[]> MyBookingsAsync()
         {
@@ -100,188 +53,194 @@ namespace SelroVik.Tests
             return bookings.BookingGroups.ToArray();
         }
 
-        private static DateTime TomorrowAt(int hour) => DateTime.Today.AddDays(1).AddHours(hour);
+        private static T Find<T>(Element root) where T : Element =>
+            root is T found ? found : ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
 
         [Fact]
         public async Task ASpaceDetailOpensFromItsRouteAndFromSearch()
         {
-            await using var server = await SignInAsync();
-            ShowShell();
+            _app.GoTo("detail?sp=HP-G-MR1");
+            AppFixture.WaitFor(() => AppFixture.CurrentPage is SpaceDetailPage && AppFixture.Screen.Contains("Boardroom"), "the Boardroom");
+            Assert.Contains("Capacity 12", AppFixture.Screen);
 
-            HeadlessPlatform.RunOnUiThread(() => _ = App.Navigate("detail?sp=HP-G-MR1", true));
-            Assert.True(HeadlessPlatform.WaitFor(() => (HeadlessPlatform.CurrentPage?.BindingContext as SpaceViewModel)?.SpaceId == "HP-G-MR1"));
-            Assert.IsType<SpaceDetailPage>(HeadlessPlatform.CurrentPage);
-            Assert.Contains("Boardroom", HeadlessPlatform.DescribeScreen());
-
-            var huddle = await Space("HP-G-MR2");
-            HeadlessPlatform.RunOnUiThread(() => huddle.SearchShowDetailCommand.Execute(null));
-            Assert.True(HeadlessPlatform.WaitFor(() => HeadlessPlatform.CurrentPage?.BindingContext == huddle));
+            var building = BuildingService.Instance.SelectedBuilding;
+            await building.LoadSpacesAsync();
+            var huddle = building.Spaces.Single(s => s.SpaceId == "HP-G-MR2");
+            AppFixture.Ui(() => huddle.SearchShowDetailCommand.Execute(null));
+            AppFixture.WaitFor(() => AppFixture.CurrentPage?.BindingContext == huddle, "the Huddle Room");
+            Assert.Contains("Huddle Room", AppFixture.Screen);
         }
 
         [Fact]
         public async Task ABookingMadeShowsInMyBookings()
         {
-            await using var server = await SignInAsync();
-            ShowShell();
-            var space = await Space("HP-G-D02");
-            var appointment = new SpaceAppointment(space, null, TomorrowAt(10), TomorrowAt(11), "Focus time", null, true, Color.Default, null, null, false);
-
-            var page = HeadlessPlatform.RunOnUiThread(() => new BookingDetailPage(appointment));
-            var booking = (SpaceAppointment)page.BindingContext;
-            Click(booking.SaveCommand, null, () => booking.Id != null && !booking.IsBusy);
+            _app.GoTo("detail?sp=HP-1-D12");
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Desk 1.12"), "the desk");
+            AppFixture.Tap(AppResources.Booking_Header);
+            var booking = (SpaceAppointment)AppFixture.WaitForPage<BookingDetailPage>().BindingContext;
+            AppFixture.Ui(() =>
+            {
+                booking.Day = DateTime.Today.AddDays(31);
+                booking.StartTimeOfDay = TimeSpan.FromHours(9);
+                booking.EndTimeOfDay = TimeSpan.FromHours(10);
+                booking.Subject = "Quiet desk";
+            });
+            AppFixture.Tap("Save");
+            AppFixture.WaitFor(() => booking.Id != null && !(AppFixture.CurrentPage is BookingDetailPage), "the booking to be made");
 
             var made = (await MyBookingsAsync()).Single(b => b.BookingId == (string)booking.Id);
-            Assert.Equal("Focus time", made.Title);
-            Assert.Equal("HP-G-D02", made.SpaceId);
+            Assert.Equal("Quiet desk", made.Title);
+            Assert.Equal("HP-1-D12", made.SpaceId);
+            Assert.Equal(DayAt(31, 9).ToUniversalTime(), made.StartTime);
         }
 
         [Fact]
         public async Task AnAmendedBookingKeepsItsChange()
         {
-            await using var server = await SignInAsync();
-            ShowShell();
+            var id = await Book("HP-1-D12", 12, DayAt(32, 9), 1, "Focus");
 
-            HeadlessPlatform.RunOnUiThread(() => _ = App.Navigate("//bookings/booking?id=B-1003", true));
-            Assert.True(HeadlessPlatform.WaitFor(() => HeadlessPlatform.CurrentPage?.BindingContext is SpaceAppointment));
-            var booking = (SpaceAppointment)HeadlessPlatform.CurrentPage.BindingContext;
-            Assert.Equal("Design sprint", booking.Subject);
-            booking.Subject = "Design review";
-            var end = booking.EndTime.AddMinutes(30);
-            booking.EndTime = end;
-            Click(booking.SaveCommand, null, () => !booking.IsBusy);
-            HeadlessPlatform.PumpUntilIdle();
+            _app.GoTo($"//bookings/booking?id={id}");
+            AppFixture.WaitFor(() => (AppFixture.CurrentPage?.BindingContext as SpaceAppointment)?.Subject == "Focus", "the booking");
+            var booking = (SpaceAppointment)AppFixture.CurrentPage.BindingContext;
+            AppFixture.Ui(() =>
+            {
+                booking.Subject = "Focus block";
+                booking.EndTimeOfDay = TimeSpan.FromHours(11);
+            });
+            AppFixture.Tap("Save");
+            AppFixture.WaitFor(() => !(AppFixture.CurrentPage is BookingDetailPage), "the page to close");
 
-            var amended = (await MyBookingsAsync()).Single(b => b.BookingId == "B-1003");
-            Assert.Equal("Design review", amended.Title);
-            Assert.Equal(end.ToUniversalTime(), amended.EndTime);
+            var amended = (await MyBookingsAsync()).Single(b => b.BookingId == id);
+            Assert.Equal("Focus block", amended.Title);
+            Assert.Equal(DayAt(32, 11).ToUniversalTime(), amended.EndTime);
             Assert.Equal("Amended", amended.Status);
         }
 
         [Fact]
         public async Task BookingsForOthersFilterByStatusFloorAndTime()
         {
-            await using var server = await SignInAsync();
-            var forOthers = new ForOthersBookingsViewModel();
+            var day = DateTime.Today.AddDays(33);
+            var ground = await Book("HP-G-D03", 11, day.AddHours(9), 1, "For Sam", "sam.patel@selrovik.example");
+            var first = await Book("HP-1-D12", 12, day.AddHours(14), 1, "For Priya", "priya.nair@selrovik.example");
+            Assert.True((await IBSSAPIService.UpdateBookingAsync(12, first, "For Priya", day.AddHours(14).ToUniversalTime(), day.AddHours(15).ToUniversalTime(), false, false, 1)).IsSuccessful);
+
+            var forOthers = new ForOthersBookingsViewModel { Date = day };
             async Task<string[]> Shown()
             {
                 await forOthers.Refresh.Execute();
-                return forOthers.AllBookings.Select(b => b.BookingId).OrderBy(id => id).ToArray();
+                return forOthers.AllBookings.Select(b => b.BookingId).OrderBy(b => b).ToArray();
             }
 
-            // B-1004 (ground floor, new) and B-1005 (first floor, in progress) are made for others today.
-            forOthers.Date = DateTime.UtcNow.Date;
-            Assert.Contains("B-1005", await Shown());
-            forOthers.Status = AppResources.InProgress;
-            Assert.Equal(new[] { "B-1005" }, await Shown());
+            Assert.Equal(new[] { ground, first }.OrderBy(b => b), await Shown());
+            forOthers.Status = AppResources.Amended;
+            Assert.Equal(new[] { first }, await Shown());
             forOthers.Status = AppResources.All;
-            forOthers.Floor = forOthers.Floors.Single(f => f.NodeId == 12);
-            Assert.Equal(new[] { "B-1005" }, await Shown());
-            forOthers.Date = DateTime.Today.AddDays(5);
-            Assert.Empty(await Shown());
+            forOthers.Floor = forOthers.Floors.Single(f => f.NodeId == 11);
+            Assert.Equal(new[] { ground }, await Shown());
+            forOthers.Floor = forOthers.Floors[0];
+            forOthers.StartTime = TimeSpan.FromHours(12);
+            Assert.Equal(new[] { first }, await Shown());
         }
 
         [Fact]
         public async Task CancelledBookingsAreGone()
         {
-            await using var server = await SignInAsync();
-            var forOthers = new ForOthersBookingsViewModel { Date = DateTime.UtcNow.Date };
-            await forOthers.Refresh.Execute();
-            var priya = forOthers.AllBookings.Single(b => b.BookingId == "B-1005");
-            forOthers.SelectedBookings.Add(priya);
-            await forOthers.CancelBookings.Execute();
-            Assert.DoesNotContain(forOthers.AllBookings, b => b.BookingId == "B-1005");
+            var day = DateTime.Today.AddDays(34);
+            var forTom = await Book("HP-G-D03", 11, day.AddHours(9), 1, "For Tom", "tom.becker@selrovik.example");
+            var forLena = await Book("HP-1-D12", 12, day.AddHours(9), 1, "For Lena", "lena.okafor@selrovik.example");
+            var mine = await Book("HP-G-D03", 11, day.AddHours(13), 1, "Mine");
 
-            var mine = new SpacesBookingViewModel();
-            await mine.RefreshBookingsAsync();
-            var desk = mine.BookingGroups.Single(b => b.BookingId == "B-1002");
-            await mine.CancelBooking.Execute(desk);
-            Assert.DoesNotContain(mine.BookingGroups, b => b.BookingId == "B-1002");
+            // Several at once: the selected bookings made for others.
+            var forOthers = new ForOthersBookingsViewModel { Date = day };
+            await forOthers.Refresh.Execute();
+            foreach (var booking in forOthers.AllBookings.ToList())
+                forOthers.SelectedBookings.Add(booking);
+            await forOthers.CancelBookings.Execute();
+            Assert.DoesNotContain(forOthers.AllBookings, b => b.BookingId == forTom || b.BookingId == forLena);
+
+            // One: a booking of my own.
+            var spaces = new SpacesBookingViewModel();
+            await spaces.RefreshBookingsAsync();
+            await spaces.CancelBooking.Execute(spaces.BookingGroups.Single(b => b.BookingId == mine));
+            Assert.DoesNotContain(spaces.BookingGroups, b => b.BookingId == mine);
         }
 
         [Fact]
         public async Task AnExtensionMovesTheEndTime()
         {
-            await using var server = await SignInAsync();
-            ShowShell();
-            var booking = (await MyBookingsAsync()).Single(b => b.BookingId == "B-1001").Model;
-            var end = booking.EndTime;
-            var popup = new ViewModels.Bookings.Popups.ExtendBookingPopupViewModel();
-            Assert.False(popup.IsChoiceSelected);
-            popup.Choice = popup.BookingItems.Single(i => i.Text == "30 mins");
-            Assert.True(popup.IsChoiceSelected);
+            var id = await Book("HP-G-D03", 11, DayAt(35, 9), 1, "Extend me");
+            _app.GoTo($"//bookings/booking?id={id}");
+            AppFixture.WaitFor(() => AppFixture.CurrentPage?.BindingContext is SpaceAppointment, "the booking");
+            var booking = (SpaceAppointment)AppFixture.CurrentPage.BindingContext;
 
-            Click(booking.ExtendCommand, popup.Choice.Value, () => booking.EndTime != end);
-            Assert.Equal(end.AddMinutes(30), booking.EndTime);
-            Assert.Equal(end.AddMinutes(30).ToUniversalTime(), (await MyBookingsAsync()).Single(b => b.BookingId == "B-1001").EndTime);
+            AppFixture.Tap("Extend");
+            var popup = AppFixture.WaitForPage<ExtendBookingPopup>();
+            Assert.False(popup.ViewModel.IsChoiceSelected);
+            AppFixture.Tap("30 mins");
+            AppFixture.Tap(AppResources.OK);
+            AppFixture.WaitFor(() => booking.EndTime == DayAt(35, 10).AddMinutes(30), "the new end");
+
+            Assert.Equal(DayAt(35, 10).AddMinutes(30).ToUniversalTime(), (await MyBookingsAsync()).Single(b => b.BookingId == id).EndTime);
         }
 
         [Fact]
-        public async Task AnInvalidAttendeeEmailSetsHasError()
+        public void AnInvalidAttendeeEmailSetsHasError()
         {
-            await using var server = await SignInAsync();
-            ShowShell();
-            var space = await Space("HP-G-MR1");
-            var appointment = new SpaceAppointment(space, null, TomorrowAt(9), TomorrowAt(10), "Review", null, true, Color.Default, null, null, false);
-            var page = HeadlessPlatform.RunOnUiThread(() => new BookingAttendeesPage(appointment));
-            HeadlessPlatform.RunOnUiThread(() => Shell.Current.Navigation.PushAsync(page));
-            HeadlessPlatform.PumpUntilIdle();
+            _app.GoTo("detail?sp=HP-G-MR2");
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Huddle Room"), "the Huddle Room");
+            AppFixture.Tap(AppResources.Booking_Header);
+            AppFixture.WaitForPage<BookingDetailPage>();
+            AppFixture.Tap("Attendees");
+            var page = AppFixture.WaitForPage<BookingAttendeesPage>();
+            var input = AppFixture.Ui(() => Find<SfTextInputLayout>(page));
+            var entry = AppFixture.Ui(() => Find<Entry>(input));
 
-            var input = page.FindByName<SfTextInputLayout>("attendeeTextInput");
-            var entry = page.FindByName<Syncfusion.SfAutoComplete.XForms.SfAutoComplete>("autoCompleteAttendees");
-            HeadlessPlatform.RunOnUiThread(() =>
-            {
-                entry.Text = "not-an-email";
-                ((IEntryController)FindEntry(entry)).SendCompleted();
-            });
-            HeadlessPlatform.PumpUntilIdle();
+            AppFixture.Ui(() => entry.Text = "not-an-email");
+            AppFixture.Ui(() => ((IEntryController)entry).SendCompleted());
+            AppFixture.Pump();
             Assert.True(input.HasError);
 
-            HeadlessPlatform.RunOnUiThread(() =>
-            {
-                entry.Text = "visitor@example.com";
-                ((IEntryController)FindEntry(entry)).SendCompleted();
-            });
-            HeadlessPlatform.PumpUntilIdle();
+            AppFixture.Ui(() => entry.Text = "visitor@example.com");
+            AppFixture.Ui(() => ((IEntryController)entry).SendCompleted());
+            AppFixture.Pump();
             Assert.False(input.HasError);
         }
-
-        private static Entry FindEntry(Element element) =>
-            element as Entry ?? (element as IElementController)?.LogicalChildren.Select(FindEntry).FirstOrDefault(e => e != null);
 
         [Fact]
         public async Task TheCancelButtonOnlyShowsWithASelection()
         {
-            await using var server = await SignInAsync();
-            ShowShell();
-            var view = HeadlessPlatform.RunOnUiThread(() => new AllBookingsView());
-            HeadlessPlatform.RunOnUiThread(() => Shell.Current.Navigation.PushAsync(new ContentPage { Content = view }));
-            HeadlessPlatform.PumpUntilIdle();
-            var refresh = HeadlessPlatform.RunOnUiThread(() => view.Refresh());
-            Assert.True(HeadlessPlatform.WaitFor(() => refresh.IsCompleted));
+            await Book("HP-G-D03", 11, DayAt(36, 9), 1, "Listed");
+            _app.GoTo("//bookings?tab=3");
+            AppFixture.WaitFor(() => Find<AllBookingsView>(AppFixture.CurrentPage) != null, "all bookings");
+            var view = AppFixture.Ui(() => Find<AllBookingsView>(AppFixture.CurrentPage));
+            var refresh = AppFixture.Ui(() => view.Refresh());
+            AppFixture.WaitFor(() => refresh.IsCompleted, "the list");
+            AppFixture.Ui(() => view.ViewModel.Date = DateTime.Today.AddDays(36));
+            refresh = AppFixture.Ui(() => view.Refresh());
+            AppFixture.WaitFor(() => refresh.IsCompleted, "the list of that day");
+            AppFixture.Pump();
 
             // The code-built view keeps its bottom panel in a field.
-            var panel = (Syncfusion.XForms.Border.SfBorder)typeof(AllBookingsView)
-                .GetField("BottomPanel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
+            var panel = (SfBorder)typeof(AllBookingsView).GetField("BottomPanel", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(view);
             Assert.NotEmpty(view.ViewModel.AllBookings);
             Assert.False(panel.IsVisible);
-            HeadlessPlatform.RunOnUiThread(() => view.ViewModel.SelectedBookings.Add(view.ViewModel.AllBookings.First()));
-            HeadlessPlatform.PumpUntilIdle();
+            AppFixture.Ui(() => view.ViewModel.SelectedBookings.Add(view.ViewModel.AllBookings.First()));
+            AppFixture.Pump();
             Assert.True(panel.IsVisible);
         }
 
         [Fact]
         public async Task BookingTimesKeepTheBuildingsMinimum()
         {
-            await using var server = await SignInAsync();
-            var space = await Space("HP-G-MR2");
-            var start = TomorrowAt(10).AddMinutes(7);
+            await BuildingService.Instance.SelectedBuilding.LoadSpacesAsync();
+            var space = BuildingService.Instance.SelectedBuilding.Spaces.First(s => s.IsBookable);
+            var step = SpaceAppointment.Interval(space.Building);
+            var start = DayAt(1, 10).AddMinutes(7);
             var booking = new SpaceAppointment(space, null, start, start.AddMinutes(3), "Short", null, true, Color.Default, null, null, false);
 
-            var step = SpaceAppointment.Interval(space.Building);
             Assert.Equal(0, booking.StartTime.Minute % step);
-            Assert.True(booking.StartTime >= start);
+            Assert.InRange(booking.StartTime, start, start.AddMinutes(step));
             Assert.True(booking.EndTime - booking.StartTime >= TimeSpan.FromMinutes(Math.Max(15, step)));
-
             booking.EndTime = booking.StartTime.AddMinutes(1);
             Assert.True(booking.EndTime - booking.StartTime >= TimeSpan.FromMinutes(Math.Max(15, step)));
         }
@@ -289,27 +248,26 @@ namespace SelroVik.Tests
         [Fact]
         public async Task MyBookingsAreGroupedTodayTomorrowAndByDate()
         {
-            await using var server = await SignInAsync();
-            var bookings = await MyBookingsAsync();
+            var tomorrow = await Book("HP-G-D03", 11, DayAt(1, 6), 1, "Early desk");
+            var later = await Book("HP-G-D03", 11, DayAt(37, 9), 1, "Later desk");
             var building = BuildingService.Instance.SelectedBuilding;
             var today = DateTime.UtcNow.ToTimeZone(building.TimeZone, building.TimeZoneDST).Date;
             string Expected(BookingItemViewModel b)
             {
                 var day = b.StartTime.ToTimeZone(building.TimeZone, building.TimeZoneDST).Date;
-                return day == today ? "Today" : day == today.AddDays(1) ? "Tomorrow" : day.ToLongDateString();
+                return day == today ? AppResources.Booking_Today : day == today.AddDays(1) ? AppResources.Booking_Tomorrow : day.ToLongDateString();
             }
 
-            Assert.Contains(bookings, b => b.Day == AppResources.Booking_Tomorrow);
-            Assert.Contains(bookings, b => b.Day != AppResources.Booking_Today && b.Day != AppResources.Booking_Tomorrow);
+            var bookings = await MyBookingsAsync();
+            Assert.Equal(DayAt(37, 9).ToUniversalTime().ToTimeZone(building.TimeZone, building.TimeZoneDST).ToLongDateString(), bookings.Single(b => b.BookingId == later).Day);
+            Assert.Equal(Expected(bookings.Single(b => b.BookingId == tomorrow)), bookings.Single(b => b.BookingId == tomorrow).Day);
             Assert.All(bookings, b => Assert.Equal(Expected(b), b.Day));
-            // Past bookings are not listed.
             Assert.DoesNotContain(bookings, b => b.EndTime < DateTime.UtcNow);
         }
 
         [Fact]
-        public async Task TheFiltersStartOnTheWholeOfTodayForAnyFloorAndStatus()
+        public void TheFiltersStartOnTheWholeOfTodayForAnyFloorAndStatus()
         {
-            await using var server = await SignInAsync();
             var forOthers = new ForOthersBookingsViewModel();
             var all = new AllBookingsViewModel();
             foreach (var (status, floor, date, start, end) in new[]

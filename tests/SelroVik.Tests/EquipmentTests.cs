@@ -112,7 +112,7 @@ namespace SelroVik.Tests
         {
             _app.GoTo("equipmentdetail?eq=NO-SUCH-THING");
             WaitFor(() => CurrentPage is DefaultPopup, "the warning");
-            Back();
+            Tap("OK");
             var page = WaitForPage<EquipmentDetailPage>();
             Assert.Null(page.ViewModel.EquipName);
             Assert.Null(page.ViewModel.EquipTag);

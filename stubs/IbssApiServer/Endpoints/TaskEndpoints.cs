@@ -107,7 +107,7 @@ namespace IbssApiServer.Endpoints
                 return Api.NotFound($"Task {taskId} on node {nodeId}");
             if (!IsOpen(task))
                 return Api.Conflict($"Task {taskId} is {((string)task["Task_Status"]).ToLowerInvariant()}");
-            if (user != null && task["Task_Owner"]?.Type == JTokenType.String && !Store.Same((string)task["Task_Owner"], (string)user["Email"]))
+            if (user != null && !string.IsNullOrEmpty((string)task["Task_Owner"]) && !Store.Same((string)task["Task_Owner"], (string)user["Email"]))
                 return Api.Conflict($"Task {taskId} is taken");
             task["Task_Owner"] = user?["Email"];
             return Api.NoContent();
