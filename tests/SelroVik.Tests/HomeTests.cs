@@ -58,6 +58,16 @@ namespace SelroVik.Tests
         }
 
         [Fact]
+        public void TheMapCardOpensTheWholeBuildingMap()
+        {
+            Home();
+            AppFixture.Tap("View building map");
+            AppFixture.WaitForPage<Pages.Search.SearchResultsPage>();
+            Assert.Contains(ZallaRa.Resources.AppResources.Map_BuildingMap, AppFixture.Screen);
+            AppFixture.Back();
+        }
+
+        [Fact]
         public void TheBellListsTheNotificationsByTypeAndOneReadStaysRead()
         {
             var home = Home();

@@ -78,11 +78,12 @@ namespace SelroVik.ViewModels
             if (building == null)
                 return;
 
+            // The notifications first: the announcements card shows only with one.
+            if (_notificationService != null)
+                await _notificationService.ForceRefresh();
             await building.RefreshKPIs();
             if (_preferenceService != null)
                 await _preferenceService.UpdateCards(building);
-            if (_notificationService != null)
-                await _notificationService.ForceRefresh();
         }
     }
 }

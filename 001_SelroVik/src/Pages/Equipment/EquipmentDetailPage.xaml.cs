@@ -26,6 +26,7 @@ namespace SelroVik.Pages.Equipment
     {
         bool _locationConfirmed;
         bool _isFromSearch;
+        string _equipmentId;
 
 
         public string EquipmentId
@@ -34,8 +35,11 @@ namespace SelroVik.Pages.Equipment
             // there already exists here.
             set
             {
-                if (!string.IsNullOrEmpty(value))
+                // Shell sets the query again when the page shows again (e.g. after the warning popup of a
+                // failed refresh closes); the same id is not loaded again.
+                if (!string.IsNullOrEmpty(value) && value != _equipmentId)
                 {
+                    _equipmentId = value;
                     // The query value arrives URI-escaped, so it is unescaped before lookup. An
                     // unknown id falls back to an empty EquipmentViewModel, so UpdateEquipment
                     // never receives null.
