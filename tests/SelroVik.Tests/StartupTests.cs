@@ -1,9 +1,12 @@
+using System;
 using System.Linq;
+using System.Net;
 using System.Threading.Tasks;
 using Android.Content;
 using Newtonsoft.Json.Linq;
 using SelroVik.Data;
 using SelroVik.Pages.Login;
+using SelroVik.Pages.Popups;
 using SelroVik.Pages.Wizard;
 using SelroVik.Services;
 using Xunit;
@@ -84,6 +87,23 @@ namespace SelroVik.Tests
             WaitFor(() => _app.App.MainPage.Navigation.ModalStack.Count == 0 && _app.App.MainPage is AppShell, "the home tab");
             Assert.Single(await _db.ReadAllSubscriptionsAsync());
             Assert.Equal(_app.Server.ApiCode, IBSSAPIService.ApiCode);
+        }
+
+        [Fact]
+        public async Task AnUnauthorisedAnswerGetsANewTokenFromTheProvider()
+        {
+            _app.SignIn();
+            // The session's token runs out.
+            _app.Server.Store.Tokens[IBSSAPIService.Token]["Expires"] = DateTime.UtcNow.AddMinutes(-1);
+            var refused = await IBSSAPIService.GetAppRightsAsync(10);
+            Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
+
+            var handled = Ui(() => App.HandleError(refused, PopupType.Warning));
+            WaitFor(() => handled.IsCompleted, "the refresh");
+
+            Assert.True((await IBSSAPIService.GetAppRightsAsync(10)).IsSuccessful);
+            Assert.Equal(IBSSAPIService.Token, App.User.Token);
+            Assert.IsNotType<DefaultPopup>(CurrentPage);
         }
 
         [Fact]
