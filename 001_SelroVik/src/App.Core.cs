@@ -7,6 +7,7 @@ using SelroVik.Pages.Booking;
 using SelroVik.Pages.Equipment;
 using SelroVik.Pages.Faults;
 using SelroVik.Pages.Popups;
+using SelroVik.Pages.Preferences;
 using SelroVik.Pages.Search;
 using SelroVik.Pages.Tasks;
 using SelroVik.Pages.Visitors;
@@ -89,6 +90,8 @@ namespace SelroVik
             Routing.RegisterRoute("searchquestions", typeof(SearchQuestionsPage));
             Routing.RegisterRoute("taskdetail", typeof(TaskDetailPage));
             Routing.RegisterRoute("visitorcheckin", typeof(CheckinVisitorPage));
+            Routing.RegisterRoute("addvisitor", typeof(AddVisitorPage));
+            Routing.RegisterRoute("preferences", typeof(PreferencesPage));
         }
 
         /// <summary>

@@ -87,6 +87,7 @@ namespace SelroVik
                 var preferenceService = Locator.Current.GetService<IPreferenceService>();
                 await preferenceService.RefreshUserPreferences();
                 await preferenceService.RefreshCards();
+                await building.RefreshKPIs();
                 await preferenceService.UpdateCards(building);
                 await building.LoadEquipmentAsync();
             }

@@ -7,14 +7,18 @@ using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using IbssApiServer;
 using Newtonsoft.Json.Linq;
+using SelroVik.DEBUG.Pages;
 using SelroVik.Pages.Booking;
 using SelroVik.Pages.Popups;
+using SelroVik.Pages.Preferences;
 using SelroVik.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
+using ZallaRa;
 using ZallaRa.Enum;
 using ZallaRa.Models;
+using ZallaRa.Resources;
 using ZallaRa.Services;
 
 namespace SelroVik.Tests
@@ -70,8 +74,9 @@ namespace SelroVik.Tests
         }
 
         [Fact]
-        public void SetRightsTakesExactNamesAndNeedsAWidgetRight()
+        public async Task SetRightsTakesExactNamesAndNeedsAWidgetRight()
         {
+            ShowShell();
             var group = new AppRightsGroupModel();
             foreach (var area in typeof(AppRightsGroupModel).GetProperties())
                 area.SetValue(group, new List<string>());
@@ -88,6 +93,9 @@ namespace SelroVik.Tests
             Assert.False(AppRights.SetRights(new AppRightsModel { Roamer = group }));
             Assert.False(AppRights.SetRights(null));
             Assert.False(AppRights.CheckRight(BookingRights.ViewIfReceiver));
+
+            // The rights are the whole app's: the signed-in building's go back for the tests after this one.
+            Assert.True(AppRights.SetRights((await IBSSAPIService.GetAppRightsAsync(BuildingService.Instance.SelectedBuilding.BuildingId)).Model));
         }
 
         [Fact]
@@ -109,6 +117,36 @@ namespace SelroVik.Tests
                 ((IButtonController)restart).SendClicked();
             });
             Assert.True(HeadlessPlatform.WaitFor(() => !(app.MainPage is AppShell)));
+        }
+
+        [Fact]
+        public void TheDrawersPreferencesListThePreferencePagesAndInDebugModeTheDebugPages()
+        {
+            ShowShell();
+            _fixture.GoTo("//home");
+            AppFixture.Ui(() => ((AppShell)Shell.Current).ToggleDrawer(true));
+            AppFixture.Tap(AppResources.UserPreferences);
+            AppFixture.WaitForPage<PreferencesPage>();
+            Assert.DoesNotContain("DEBUG", AppFixture.Screen);
+            SharedGlobal.SetDebugMode(true);
+            try
+            {
+                foreach (var (entry, page) in new[] { (AppResources.Building_Header, typeof(BuildingPreferencesPage)),
+                    (AppResources.UserPreferences_CalendarSync, typeof(CalendarIntegrationPage)), (AppResources.Preferences_Cards, typeof(CardsPreferencesPage)),
+                    (AppResources.Env_Header, typeof(EnvironmentalPreferencesPage)), (AppResources.Diagnostics_Header, typeof(DiagnosticsPreferencesPage)),
+                    ("DEBUG", typeof(DEBUGSettingsPage)) })
+                {
+                    AppFixture.Tap(entry);
+                    AppFixture.WaitFor(() => page.IsInstanceOfType(AppFixture.CurrentPage), page.Name);
+                    AppFixture.Back();
+                    AppFixture.WaitForPage<PreferencesPage>();
+                }
+            }
+            finally
+            {
+                SharedGlobal.SetDebugMode(false);
+                AppFixture.Back();
+            }
         }
 
         [Fact]

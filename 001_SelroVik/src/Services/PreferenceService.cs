@@ -114,16 +114,16 @@ namespace SelroVik.Services
             _favouriteColleagues.Edit(list =>
             {
                 list.Clear();
-                list.AddRange(_prefs.FavouriteColleagues);
+                list.AddRange(_prefs.FavouriteColleagues.ToList());
             });
+            ApplyCardSettings();
             return Task.CompletedTask;
         }
 
         /// <summary>
-        /// Orders the cards as the user left them and lists on the home screen those the user shows and the
-        /// rights allow.
+        /// Shows and orders the cards as the user left them.
         /// </summary>
-        public Task RefreshCards()
+        private void ApplyCardSettings()
         {
             var order = _prefs.Cards ?? new List<CardSetting>();
             foreach (var card in AllCards)
@@ -137,9 +137,16 @@ namespace SelroVik.Services
                 if (index != i)
                     AllCards.Move(index, i);
             }
+        }
 
+        /// <summary>
+        /// Lists on the home screen, in their order, the cards the user shows; each card's template hides it
+        /// while it has nothing to show or the rights don't allow it.
+        /// </summary>
+        public Task RefreshCards()
+        {
             Cards.Clear();
-            foreach (var card in AllCards.Where(c => c.IsVisible && c.IsCardVisible))
+            foreach (var card in AllCards.Where(c => c.IsVisible))
                 Cards.Add(card);
             return Task.CompletedTask;
         }

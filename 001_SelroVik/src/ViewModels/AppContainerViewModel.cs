@@ -38,6 +38,11 @@ namespace SelroVik.ViewModels
         [Reactive] public bool IsMoreSelected { get; set; }
 
         /// <summary>
+        /// The selected tab's index in the tab bar; the first (home) at the start.
+        /// </summary>
+        [Reactive] public int SelectedViewModelIndex { get; set; }
+
+        /// <summary>
         /// Opens the tab of the More item chosen (its route, or the selected item's).
         /// </summary>
         public ICommand GoToURICommand { get; }

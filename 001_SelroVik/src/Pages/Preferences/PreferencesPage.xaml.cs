@@ -1,0 +1,30 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using ZallaRa;
+
+namespace SelroVik.Pages.Preferences
+{
+    /// <summary>
+    /// The "preferences" route (the drawer's Preferences): lists the preference pages, and the DEBUG pages in
+    /// debug mode (SharedGlobal.SetDebugMode).
+    /// </summary>
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PreferencesPage : ContentPage
+    {
+        public PreferencesPage()
+        {
+            InitializeComponent();
+            OpenCommand = new Command<Type>(async type => await Navigation.PushAsync((Page)Activator.CreateInstance(type)));
+            BindingContext = this;
+        }
+
+        public Command<Type> OpenCommand { get; }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            DebugCell.IsVisible = SharedGlobal.GetIsDebugMode();
+        }
+    }
+}
