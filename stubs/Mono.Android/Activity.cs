@@ -125,12 +125,14 @@ namespace Android.App
         {
             OnResume();
             State = ActivityState.Resumed;
+            Plugin.CurrentActivity.CrossCurrentActivity.Raise(this, Plugin.CurrentActivity.ActivityEvent.Resumed);
         }
 
         internal void DispatchPause()
         {
             OnPause();
             State = ActivityState.Paused;
+            Plugin.CurrentActivity.CrossCurrentActivity.Raise(this, Plugin.CurrentActivity.ActivityEvent.Paused);
         }
 
         internal void DispatchStop()

@@ -7,7 +7,9 @@
 //   intent has ClearTop), finishing the activities above it;
 // - an ACTION_VIEW link goes to the loaded Activity whose [IntentFilter] declares its DataScheme (and DataHost);
 //   an http(s) link goes to the browser, which follows it with HttpClient (cookies kept, redirects followed by
-//   hand) until a redirect leaves http(s): that link is then opened as an ACTION_VIEW intent, as Android does.
+//   hand) until a redirect leaves http(s): that link is then opened as an ACTION_VIEW intent, as Android does;
+// - a custom tab is that browser over the top activity, which stays covered (paused, stopped) until the tab hands a
+//   link to an app, or ends on a page of its own and the user closes it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,6 +93,28 @@ namespace Android.App
 
         /// <summary>The browser: follows an http(s) link in the background (see the top of this file).</summary>
         public static Task OpenInBrowser(string url) => Task.Run(() => FollowAsync(url));
+
+        /// <summary>
+        /// A custom tab: the browser over the top activity, which it covers (pauses and stops) while it follows the
+        /// link. A redirect to an app's scheme goes to that app; a tab that ends on a page of its own is closed by the
+        /// user, which brings the covered activity back.
+        /// </summary>
+        public static Task OpenTab(string url)
+        {
+            Main.Post(() =>
+            {
+                var top = Top;
+                if (top?.State == ActivityState.Resumed)
+                    top.DispatchPause();
+                if (top?.State == ActivityState.Paused)
+                    top.DispatchStop();
+            });
+            return Task.Run(async () =>
+            {
+                if (!await FollowAsync(url).ConfigureAwait(false))
+                    Main.Post(ResumeTop);
+            });
+        }
 
         internal static void Finish(Activity activity)
         {
@@ -229,7 +253,8 @@ namespace Android.App
             return null;
         }
 
-        static async Task FollowAsync(string url)
+        /// <summary>Follows the link; true when it ended in a link handed to an app.</summary>
+        static async Task<bool> FollowAsync(string url)
         {
             try
             {
@@ -250,12 +275,13 @@ namespace Android.App
                             }
                             var link = location.IsAbsoluteUri ? location.OriginalString : next.ToString();
                             Record($"redirect {link}");
-                            if (!OpenLink(link))
-                                Console.WriteLine("[browser] no app handles " + link);
-                            return;
+                            if (OpenLink(link))
+                                return true;
+                            Console.WriteLine("[browser] no app handles " + link);
+                            return false;
                         }
                         Record($"{status} {current}");
-                        return;
+                        return false;
                     }
                 }
                 Record("too many redirects " + current);
@@ -264,6 +290,7 @@ namespace Android.App
             {
                 Record($"error {url}: {e.GetBaseException().Message}");
             }
+            return false;
         }
 
         static void Record(string line)

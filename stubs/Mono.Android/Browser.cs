@@ -1,6 +1,6 @@
 // Stand-in for AndroidX.Browser.CustomTabs.CustomTabsIntent (a Chrome custom tab) and for the Android-only
 // part of MSAL (Microsoft.Identity.Client.AuthenticationContinuationHelper). A custom tab is the host's
-// browser (ActivityHost.OpenInBrowser). MSAL's interactive sign-in cannot run on this host, so there is never a
+// browser over the app (ActivityHost.OpenTab). MSAL's interactive sign-in cannot run on this host, so there is never a
 // pending request to continue and the continuation is ignored.
 using Android.App;
 using Android.Content;
@@ -13,7 +13,7 @@ namespace AndroidX.Browser.CustomTabs
         {
         }
 
-        public void LaunchUrl(Context context, Android.Net.Uri url) => ActivityHost.OpenInBrowser(url.ToString());
+        public void LaunchUrl(Context context, Android.Net.Uri url) => ActivityHost.OpenTab(url.ToString());
 
         public class Builder : Java.Lang.Object
         {

@@ -2,7 +2,7 @@
 // device id, DEVICE_ANDROID_ID or one made from the machine name), Google Play services availability
 // (Android.Gms.Common) and tasks (Android.Gms.Tasks), Firebase Messaging (the push token is DEVICE_PUSH_TOKEN or
 // one made for this run, delivered to the listener on the main looper while its activity is not stopped) and
-// Plugin.CurrentActivity.
+// Plugin.CurrentActivity (the current activity, and its pause and resume as they happen).
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -128,12 +128,38 @@ namespace Plugin.CurrentActivity
     {
         Activity Activity { get; set; }
 
+        /// <summary>Raised on the main looper as an activity is paused or resumed.</summary>
+        event EventHandler<ActivityEventArgs> ActivityStateChanged;
+
         void Init(Activity activity, Bundle bundle);
+    }
+
+    public enum ActivityEvent
+    {
+        Resumed,
+        Paused
+    }
+
+    public class ActivityEventArgs : EventArgs
+    {
+        internal ActivityEventArgs(Activity activity, ActivityEvent ev)
+        {
+            Activity = activity;
+            Event = ev;
+        }
+
+        public Activity Activity { get; }
+
+        public ActivityEvent Event { get; }
     }
 
     public static class CrossCurrentActivity
     {
-        public static ICurrentActivity Current { get; } = new CurrentActivityTracker();
+        static readonly CurrentActivityTracker tracker = new CurrentActivityTracker();
+
+        public static ICurrentActivity Current => tracker;
+
+        internal static void Raise(Activity activity, ActivityEvent ev) => tracker.Raise(activity, ev);
 
         sealed class CurrentActivityTracker : ICurrentActivity
         {
@@ -146,7 +172,11 @@ namespace Plugin.CurrentActivity
                 set => activity = value;
             }
 
+            public event EventHandler<ActivityEventArgs> ActivityStateChanged;
+
             public void Init(Activity activity, Bundle bundle) => this.activity = activity;
+
+            internal void Raise(Activity activity, ActivityEvent ev) => ActivityStateChanged?.Invoke(this, new ActivityEventArgs(activity, ev));
         }
     }
 }

@@ -3,8 +3,10 @@
 //
 // The camera: whoever plays the device (the launcher, a test) sets the static CameraSource to a function that returns the
 // picture the camera sees now, as PNG or JPEG bytes (null when it sees nothing). The view reads one frame from it each time
-// scanning starts (IsScanning and IsAnalyzing both on). A frame shown later is handed to the view with AnalyzeFrame.
+// scanning starts (IsScanning and IsAnalyzing both on) in a page of the running app. A frame shown later is handed to the
+// view with AnalyzeFrame.
 using System;
+using System.Linq;
 using SkiaSharp;
 using Xamarin.Forms;
 using ZXing.Common;
@@ -55,10 +57,23 @@ namespace ZXing.Net.Mobile.Forms
 
         private void OnScanStateChanged()
         {
-            if (!IsScanning || !IsAnalyzing) return;
+            if (!IsScanning || !IsAnalyzing || !IsInRunningApp()) return;
 
             var frame = CameraSource?.Invoke();
             if (frame != null) AnalyzeFrame(frame);
+        }
+
+        /// <summary>
+        /// The camera shows its picture only to a view of the running app, not to one left in the pages of an app that
+        /// has ended (its activity finished).
+        /// </summary>
+        private bool IsInRunningApp()
+        {
+            Element root = this;
+            while (root.Parent != null)
+                root = root.Parent;
+            var app = Application.Current;
+            return root == app || root is Page page && app?.MainPage?.Navigation.ModalStack.Contains(page) == true;
         }
 
         /// <summary>

@@ -1,14 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
 using Xunit;
 using ZallaRa.Services;
-
-// The API client, the app and the device stand-ins keep process-wide state, so tests run one at a
-// time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SelroVik.Tests
 {
@@ -25,17 +22,24 @@ namespace SelroVik.Tests
             using var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();
-            var served = Task.Run(async () =>
+            // Every request is answered (the app, if it runs, may poll meanwhile); the paths asked for are kept.
+            var asked = new ConcurrentQueue<string>();
+            _ = Task.Run(async () =>
             {
-                var context = await listener.GetContextAsync();
-                context.Response.StatusCode = 404;
-                context.Response.ContentType = "application/json";
-                await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes("{\"Message\":\"No such building\"}"));
-                context.Response.Close();
-                return context.Request.Url.AbsolutePath;
+                while (true)
+                {
+                    var context = await listener.GetContextAsync();
+                    asked.Enqueue(context.Request.Url.AbsolutePath);
+                    context.Response.StatusCode = 404;
+                    context.Response.ContentType = "application/json";
+                    await context.Response.OutputStream.WriteAsync(Encoding.UTF8.GetBytes("{\"Message\":\"No such building\"}"));
+                    context.Response.Close();
+                }
             });
 
+            // The client's settings are the process's: the app's are put back afterwards.
             var setting = Environment.GetEnvironmentVariable(IBSSAPIService.ApiUrlSetting);
+            var code = IBSSAPIService.ApiCode;
             Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, $"http://127.0.0.1:{port}/{{code}}");
             try
             {
@@ -46,11 +50,12 @@ namespace SelroVik.Tests
                 Assert.Equal(HttpStatusCode.NotFound, response.StatusCode);
                 Assert.Equal("No such building", response.Message);
                 Assert.Null(response.Model);
-                Assert.Equal("/tenant1/api/buildings/99/rights", await served);
+                Assert.Contains("/tenant1/api/buildings/99/rights", asked);
             }
             finally
             {
                 Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, setting);
+                IBSSAPIService.ApiCode = code;
             }
         }
     }

@@ -19,6 +19,9 @@ using ZallaRa.Resources;
 using ZallaRa.Services;
 using Application = Xamarin.Forms.Application;
 
+// The API client, the app and the device stand-ins keep process-wide state, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace SelroVik.Tests
 {
     /// <summary>

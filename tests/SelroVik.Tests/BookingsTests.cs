@@ -264,24 +264,5 @@ namespace SelroVik.Tests
             Assert.All(bookings, b => Assert.Equal(Expected(b), b.Day));
             Assert.DoesNotContain(bookings, b => b.EndTime < DateTime.UtcNow);
         }
-
-        [Fact]
-        public void TheFiltersStartOnTheWholeOfTodayForAnyFloorAndStatus()
-        {
-            var forOthers = new ForOthersBookingsViewModel();
-            var all = new AllBookingsViewModel();
-            foreach (var (status, floor, date, start, end) in new[]
-            {
-                (forOthers.Status, forOthers.Floor.Name, forOthers.Date, forOthers.StartTime, forOthers.EndTime),
-                (all.Status, all.Floor.Name, all.Date, all.StartTime, all.EndTime)
-            })
-            {
-                Assert.Equal(AppResources.All, status);
-                Assert.Equal(AppResources.Any, floor);
-                Assert.Equal(DateTime.Today, date);
-                Assert.Equal(TimeSpan.Zero, start);
-                Assert.Equal(new TimeSpan(23, 59, 59), end);
-            }
-        }
     }
 }

@@ -15,14 +15,13 @@ namespace SelroVik.Tests
 {
     using Constants = SelroVik.Data.Constants;
 
+    /// <summary>
+    /// The local databases, on the device of the running app (the fixture has set its folders up): the accounts in the
+    /// app's own file, rows of their own; the cache in a file of its own, so the app's cache stays as it is.
+    /// </summary>
+    [Collection(AppCollection.Name)]
     public class DataTests
     {
-        public DataTests()
-        {
-            // As on the Android head, where the database goes in the app's own folder.
-            Constants.IsAndroid = true;
-        }
-
         [Fact]
         public async Task SubscriptionIsStoredReadUpdatedAndDeleted()
         {
@@ -49,22 +48,43 @@ namespace SelroVik.Tests
         [Fact]
         public async Task CacheIsWipedWhenItsVersionChanges()
         {
-            // A cache file written by a build with another CacheVersion, holding one building.
-            using (var file = new SQLiteConnection(Constants.CacheDatabasePath))
+            // A device of its own (its local application data folder), with a cache file written by a build with
+            // another CacheVersion, holding one building.
+            var device = Directory.CreateTempSubdirectory("selrovik-cache-").FullName;
+            var appData = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+            try
             {
-                file.CreateTable<CacheVersionEntity>();
-                file.InsertOrReplace(new CacheVersionEntity(Constants.CacheVersion - 1));
-                file.CreateTable<BuildingModelCache>();
-                file.InsertOrReplace(new BuildingModelCache { Node_Id = 1, Json = "{\"Node_Id\":1}" });
+                using (var file = new SQLiteConnection(Path.Combine(device, Constants.CacheDatabaseFilename)))
+                {
+                    file.CreateTable<CacheVersionEntity>();
+                    file.InsertOrReplace(new CacheVersionEntity(Constants.CacheVersion - 1));
+                    file.CreateTable<BuildingModelCache>();
+                    file.InsertOrReplace(new BuildingModelCache { Node_Id = 1, Json = "{\"Node_Id\":1}" });
+                }
+
+                // The next start: the data layer and SQLite-net loaded afresh, as in a new process, which opens its
+                // cache file (in that folder) on first use.
+                var data = new NewProcess().LoadFromAssemblyName(new AssemblyName("SelroVik.Data"));
+                dynamic cache = Activator.CreateInstance(data.GetType("SelroVik.Data.CacheDatabase"));
+                Task opening;
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", device);
+                try
+                {
+                    opening = cache.InitializeAsync();
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("XDG_DATA_HOME", appData);
+                }
+                await opening;
+                List<BuildingModel> buildings = await cache.GetBuildingsAsync();
+
+                Assert.Empty(buildings);
             }
-
-            // The next start: the data layer and SQLite-net loaded afresh, as in a new process.
-            var data = new NewProcess().LoadFromAssemblyName(new AssemblyName("SelroVik.Data"));
-            dynamic cache = Activator.CreateInstance(data.GetType("SelroVik.Data.CacheDatabase"));
-            await cache.InitializeAsync();
-            List<BuildingModel> buildings = await cache.GetBuildingsAsync();
-
-            Assert.Empty(buildings);
+            finally
+            {
+                Directory.Delete(device, true);
+            }
         }
 
         private class NewProcess : AssemblyLoadContext

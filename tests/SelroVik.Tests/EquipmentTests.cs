@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Reactive.Linq;
-using System.Runtime.InteropServices;
-using System.Threading.Tasks;
 using System.Windows.Input;
 using Newtonsoft.Json.Linq;
 using SelroVik.Pages.Equipment;
@@ -11,17 +9,14 @@ using SelroVik.Pages.Popups;
 using SelroVik.ViewModels.Controls;
 using SelroVik.ViewModels.Faults;
 using SelroVik.ViewModels.Search.Favourite;
-using SkiaSharp;
 using Xunit;
-using ZXing;
-using ZXing.Common;
-using ZXing.Net.Mobile.Forms;
 using static SelroVik.Tests.AppFixture;
 
 namespace SelroVik.Tests
 {
     /// <summary>
-    /// Equipment details (from a route, favourites and a scanned code), its favourite, and reporting a fault.
+    /// Equipment details (from a route and from favourites; a scanned code: ScanAndPreferencesTests), its favourite, and
+    /// reporting a fault.
     /// </summary>
     [Collection(AppCollection.Name)]
     public class EquipmentTests
@@ -43,15 +38,6 @@ namespace SelroVik.Tests
         {
             WaitFor(() => CurrentPage is EquipmentDetailPage && Screen.Contains(name), name);
             return (EquipmentDetailPage)CurrentPage;
-        }
-
-        /// <summary>A PNG of the QR code of the text, as the camera would see it.</summary>
-        private static byte[] QrCode(string text)
-        {
-            var pixels = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 200, Height = 200 } }.Write(text);
-            using var bitmap = new SKBitmap(new SKImageInfo(pixels.Width, pixels.Height, SKColorType.Bgra8888));
-            Marshal.Copy(pixels.Pixels, 0, bitmap.GetPixels(), pixels.Pixels.Length);
-            return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
         }
 
         [Fact]
@@ -80,30 +66,6 @@ namespace SelroVik.Tests
 
             Ui(() => favourites.ShowEquipmentDetail.Execute(loop).Subscribe());
             ShowsEquipment("Hearing loop kit");
-            Back();
-        }
-
-        [Fact]
-        public void AScannedEquipmentCodeOpensThatEquipment()
-        {
-            var frame = QrCode("eq=EQ-PA-02");
-            ZXingScannerView.CameraSource = () =>
-            {
-                var seen = frame;
-                frame = null;
-                return seen;
-            };
-            try
-            {
-                _app.GoTo("//home");
-                _app.GoTo("//scan");
-                ShowsEquipment("Clicker and laser pointer");
-                Assert.Contains("Label: HP-0102", Screen);
-            }
-            finally
-            {
-                ZXingScannerView.CameraSource = null;
-            }
             Back();
         }
 

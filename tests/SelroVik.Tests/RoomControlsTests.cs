@@ -26,14 +26,17 @@ namespace SelroVik.Tests
             _app.Server.Store.Items("Spaces", "Spaces").Single(s => (string)s["Space_Id"] == spaceId)[field]?.ToObject<object>();
 
         /// <summary>
-        /// Opens the space's detail and from it the control the button names; returns the control's page.
+        /// Opens the space's detail and from it the control the button names; returns the control's page once it has
+        /// read the control's state (a control ignores a press while it is busy reading).
         /// </summary>
         private T Open<T>(string spaceId, string button) where T : Xamarin.Forms.Page
         {
             _app.GoTo($"detail?sp={spaceId}");
             AppFixture.WaitForPage<SpaceDetailPage>();
             AppFixture.Tap(button);
-            return AppFixture.WaitForPage<T>();
+            var page = AppFixture.WaitForPage<T>();
+            AppFixture.WaitFor(() => !((dynamic)page.BindingContext).IsBusy, "the control's state");
+            return page;
         }
 
         private static void WaitToShow(string text) => AppFixture.WaitFor(() => AppFixture.Screen.Contains(text), text);

@@ -77,6 +77,7 @@ namespace SelroVik.Tests
         {
             Scan("eq=EQ-PA-02");
             AppFixture.WaitForPage<EquipmentDetailPage>();
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Clicker and laser pointer") && AppFixture.Screen.Contains("Label: HP-0102"), "the equipment");
             Scan("vi=V-3002");
             AppFixture.WaitForPage<CheckinVisitorPage>();
             Scan("roamer://spaces/detail?sp=HP-G-MR1");

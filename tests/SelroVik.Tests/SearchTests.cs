@@ -68,7 +68,7 @@ namespace SelroVik.Tests
         [Fact]
         public void GuidedSearchEndsInResultsForItsAnswers()
         {
-            _app.GoTo("//search");
+            _app.GoTo("//search?tab=menu");
             var questions = OpenCategory("Workspaces");
             Assert.False(CanContinue(questions));
 

@@ -117,6 +117,19 @@ namespace SelroVik.Tests
         }
 
         [Fact]
+        public async Task ASignOutTheProviderRefusesEndsOnTheSignInPageAtOnce()
+        {
+            _app.SignIn();
+            // A token the provider did not issue: its sign-out page shows an error instead of coming back to the app.
+            await Xamarin.Essentials.SecureStorage.SetAsync("OktaIdentityToken", "e30.e30.c2lnbmF0dXJl");
+            Ui(() => _ = _app.App.LogOut(false));
+
+            // The user closes the tab; the app does not wait for the sign-in's time-out.
+            WaitForPage<LoginPage>();
+            Assert.StartsWith("400 ", Android.App.ActivityHost.BrowserLog.Last());
+        }
+
+        [Fact]
         public void ARefusedSignInShowsInvalidCredentials()
         {
             SignOut();

@@ -9,7 +9,8 @@ namespace SelroVik.Droid.Browsers
 {
     /// <summary>
     /// The sign-in browser on Android: opens the sign-in page in a Chrome custom tab and waits for the
-    /// redirect to the app's own scheme, which Android hands to OidcCallbackActivity.
+    /// redirect to the app's own scheme, which Android hands to OidcCallbackActivity. The tab covers the
+    /// app; when the app comes back without the redirect, the user has closed the tab.
     /// </summary>
     public class ChromeCustomTabsBrowser : IBrowser
     {
@@ -17,7 +18,16 @@ namespace SelroVik.Droid.Browsers
         {
             var redirect = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
             Action<string> callback = url => redirect.TrySetResult(url);
+            var covered = false;
+            EventHandler<ActivityEventArgs> closed = (sender, e) =>
+            {
+                if (e.Event == ActivityEvent.Paused)
+                    covered = true;
+                else if (e.Event == ActivityEvent.Resumed && covered)
+                    redirect.TrySetResult(null);
+            };
             OidcCallbackActivity.Callbacks += callback;
+            CrossCurrentActivity.Current.ActivityStateChanged += closed;
             try
             {
                 var tab = new CustomTabsIntent.Builder().Build();
@@ -29,7 +39,9 @@ namespace SelroVik.Droid.Browsers
                         waiting.CancelAfter(options.Timeout);
                     var ended = await Task.WhenAny(redirect.Task, Task.Delay(Timeout.Infinite, waiting.Token));
                     if (ended == redirect.Task)
-                        return new BrowserResult { ResultType = BrowserResultType.Success, Response = redirect.Task.Result };
+                        return redirect.Task.Result != null
+                            ? new BrowserResult { ResultType = BrowserResultType.Success, Response = redirect.Task.Result }
+                            : new BrowserResult { ResultType = BrowserResultType.UserCancel, Error = "The sign-in page was closed." };
                 }
 
                 return cancellationToken.IsCancellationRequested
@@ -39,6 +51,7 @@ namespace SelroVik.Droid.Browsers
             finally
             {
                 OidcCallbackActivity.Callbacks -= callback;
+                CrossCurrentActivity.Current.ActivityStateChanged -= closed;
             }
         }
     }

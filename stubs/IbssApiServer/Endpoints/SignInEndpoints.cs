@@ -151,17 +151,23 @@ namespace IbssApiServer.Endpoints
         private static IResult Logout(HttpContext context, Store store)
         {
             var q = context.Request.Query;
-            if (!store.Tokens.TryGetValue((string)q["id_token_hint"] ?? "", out var grant))
+            // Any id token signed here is a hint, also one whose session has ended or been refreshed since.
+            var hint = (string)q["id_token_hint"] ?? "";
+            var claims = SignedHere(store, hint);
+            if (claims == null)
                 return Results.BadRequest("id_token_hint is not a token issued here");
             string redirectUri = q["post_logout_redirect_uri"];
-            if (redirectUri != null && !Client(store, (string)grant["ClientId"])["PostLogoutRedirectUris"].Values<string>().Contains(redirectUri))
+            if (redirectUri != null && Client(store, (string)claims["aud"])?["PostLogoutRedirectUris"].Values<string>().Contains(redirectUri) != true)
                 return Results.BadRequest("post_logout_redirect_uri is not registered for this client");
 
-            var session = (string)grant["Session"];
-            foreach (var tokens in new[] { store.Tokens, store.RefreshTokens })
+            if (store.Tokens.TryGetValue(hint, out var grant))
             {
-                foreach (var token in tokens.Where(t => (string)t.Value["Session"] == session).Select(t => t.Key).ToList())
-                    tokens.Remove(token);
+                var session = (string)grant["Session"];
+                foreach (var tokens in new[] { store.Tokens, store.RefreshTokens })
+                {
+                    foreach (var token in tokens.Where(t => (string)t.Value["Session"] == session).Select(t => t.Key).ToList())
+                        tokens.Remove(token);
+                }
             }
             if (redirectUri == null)
                 return Results.Text("Signed out");
@@ -217,6 +223,23 @@ namespace IbssApiServer.Endpoints
             var payload = Base64Url(Encoding.UTF8.GetBytes(claims.ToString(Formatting.None)));
             var signature = store.SigningKey.SignData(Encoding.ASCII.GetBytes(header + "." + payload), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
             return header + "." + payload + "." + Base64Url(signature);
+        }
+
+        /// <summary>The claims of a JWT signed with this server's key, else null.</summary>
+        private static JObject SignedHere(Store store, string jwt)
+        {
+            var parts = jwt.Split('.');
+            if (parts.Length != 3)
+                return null;
+            try
+            {
+                var signed = store.SigningKey.VerifyData(Encoding.ASCII.GetBytes(parts[0] + "." + parts[1]), WebEncoders.Base64UrlDecode(parts[2]), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                return signed ? JObject.Parse(Encoding.UTF8.GetString(WebEncoders.Base64UrlDecode(parts[1]))) : null;
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
         }
 
         private static IResult TokenAnswer(JObject answer) => Results.Content(answer.ToString(Formatting.None), "application/json");
