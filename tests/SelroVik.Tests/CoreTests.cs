@@ -61,7 +61,7 @@ namespace SelroVik.Tests
                 Assert.Equal("tasks", routes.Last());
                 Assert.Equal(("tasks", "alltasks"), subTabs.Last());
 
-                HeadlessPlatform.RunOnUiThread(() => _ = App.NavigateByURI(new Uri("roamer://bookings/booking?id=5")));
+                HeadlessPlatform.RunOnUiThread(() => _ = App.NavigateByURI(new Uri("roamer://bookings/booking?id=B-1002")));
                 HeadlessPlatform.PumpUntilIdle();
                 Assert.Equal("bookings", routes.Last());
                 Assert.IsType<BookingDetailPage>(Ui(() => app.MainPage.Navigation.NavigationStack.Last()));
