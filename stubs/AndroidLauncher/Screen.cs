@@ -134,23 +134,16 @@ namespace AndroidLauncher
             }
         }
 
-        // A list's items made from its item template, as its native view makes them (and ScreenPrinter prints them).
+        // A list's items made from its item template, as ScreenPrinter prints them.
         static IEnumerable<(object, View)> Realize(ItemsView items)
         {
             if (items.ItemsSource == null || items.ItemTemplate == null)
                 yield break;
             foreach (var item in items.ItemsSource.Cast<object>().Take(100).ToList())
             {
-                var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
-                var content = template?.CreateContent();
-                if (content is ViewCell cell)
-                    content = cell.View;
-                if (content is View view)
-                {
-                    view.BindingContext = item;
-                    view.Parent = items;
+                var view = ScreenPrinter.Realize(items, item);
+                if (view != null)
                     yield return (item, view);
-                }
             }
         }
 

@@ -114,8 +114,6 @@ namespace IbssApiServer
         /// <summary>The live data, for a test to look at or arrange.</summary>
         public Store Store { get; }
 
-        public Task StopAsync() => _app.StopAsync();
-
         public async ValueTask DisposeAsync()
         {
             await _app.StopAsync();

@@ -9,9 +9,6 @@ namespace Microsoft.AppCenter
     {
         private static readonly List<Type> _services = new List<Type>();
 
-        /// <summary>The services started so far (Analytics, Crashes ...).</summary>
-        public static IReadOnlyList<Type> StartedServices => _services;
-
         public static void Start(string appSecret, params Type[] services)
         {
             foreach (var service in services ?? new Type[0])

@@ -53,9 +53,6 @@ namespace Android.App
             }
         }
 
-        /// <summary>Raised on the main looper after an activity has been created.</summary>
-        public static event Action<Activity> ActivityCreated;
-
         /// <summary>Starts an activity the way the launcher does and waits until it is resumed; returns it.</summary>
         public static Activity Launch(Type activityType, Intent intent = null)
         {
@@ -181,7 +178,6 @@ namespace Android.App
             {
                 creating = null;
             }
-            ActivityCreated?.Invoke(activity);
             if (activity.IsFinishing)
             {
                 Destroy(activity);

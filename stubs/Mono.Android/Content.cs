@@ -9,16 +9,11 @@ namespace Android.Content
 {
     public class Context : Java.Lang.Object
     {
-        public const string NotificationService = "notification";
-
         public virtual Context ApplicationContext => Android.App.Application.Context;
 
         public ContentResolver ContentResolver { get; } = new ContentResolver();
 
         public virtual void StartActivity(Intent intent) => ActivityHost.StartActivity(this, intent);
-
-        public virtual object GetSystemService(string name) =>
-            name == NotificationService ? NotificationManager.Instance : null;
     }
 
     public class ContentResolver : Java.Lang.Object
@@ -82,12 +77,6 @@ namespace Android.Content
             return this;
         }
 
-        public Intent AddFlags(ActivityFlags flags)
-        {
-            Flags |= flags;
-            return this;
-        }
-
         public Intent SetData(Android.Net.Uri data)
         {
             Data = data;
@@ -97,12 +86,6 @@ namespace Android.Content
         public Intent PutExtra(string name, string value)
         {
             (extras ?? (extras = new Bundle())).PutString(name, value);
-            return this;
-        }
-
-        public Intent PutExtras(Bundle bundle)
-        {
-            (extras ?? (extras = new Bundle())).PutAll(bundle);
             return this;
         }
 

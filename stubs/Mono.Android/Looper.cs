@@ -12,7 +12,6 @@ namespace Android.OS
     public sealed class Looper
     {
         static readonly Lazy<Looper> main = new Lazy<Looper>(() => new Looper("main"));
-        [ThreadStatic] static Looper current;
 
         readonly object gate = new object();
         readonly SortedDictionary<(long due, long seq), Action> queue = new SortedDictionary<(long, long), Action>();
@@ -28,8 +27,6 @@ namespace Android.OS
         }
 
         public static Looper MainLooper => main.Value;
-
-        public static Looper MyLooper() => current;
 
         public Thread Thread { get; }
 
@@ -148,7 +145,6 @@ namespace Android.OS
 
         void Loop()
         {
-            current = this;
             SynchronizationContext.SetSynchronizationContext(new LooperSynchronizationContext(this));
             while (true)
             {
@@ -221,36 +217,7 @@ namespace Android.OS
 
             public override void Post(SendOrPostCallback d, object state) => looper.Enqueue(() => d(state), 0);
 
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (looper.IsCurrentThread)
-                {
-                    d(state);
-                    return;
-                }
-                using (var done = new ManualResetEventSlim())
-                {
-                    Exception error = null;
-                    looper.Enqueue(() =>
-                    {
-                        try
-                        {
-                            d(state);
-                        }
-                        catch (Exception e)
-                        {
-                            error = e;
-                        }
-                        finally
-                        {
-                            done.Set();
-                        }
-                    }, 0);
-                    done.Wait();
-                    if (error != null)
-                        throw error;
-                }
-            }
+            public override void Send(SendOrPostCallback d, object state) => looper.Invoke(() => d(state));
 
             public override SynchronizationContext CreateCopy() => this;
         }

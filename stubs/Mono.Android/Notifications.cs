@@ -126,7 +126,6 @@ namespace AndroidX.Core.App
     public static class NotificationCompat
     {
         public const int PriorityDefault = 0;
-        public const int PriorityHigh = 1;
 
         public class Builder : Java.Lang.Object
         {

@@ -1,5 +1,4 @@
-// Stand-in for Android.OS.Bundle and Android.OS.Build: a bundle is a plain key-value map; the build reports
-// a current Android version.
+// Stand-in for Android.OS.Bundle: a plain key-value map.
 using System.Collections.Generic;
 
 namespace Android.OS
@@ -13,29 +12,5 @@ namespace Android.OS
         public void PutString(string key, string value) => values[key] = value;
 
         public string GetString(string key) => values.TryGetValue(key, out var value) ? value as string : null;
-
-        internal void PutAll(Bundle other)
-        {
-            foreach (var pair in other.values)
-                values[pair.Key] = pair.Value;
-        }
-    }
-
-    public enum BuildVersionCodes
-    {
-        O = 26,
-        P = 28,
-        Q = 29,
-        R = 30,
-        S = 31,
-        Tiramisu = 33
-    }
-
-    public static class Build
-    {
-        public static class VERSION
-        {
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
-        }
     }
 }

@@ -113,10 +113,6 @@ namespace Firebase.Messaging
         {
         }
 
-        public virtual void OnNewToken(string token)
-        {
-        }
-
         public void Deliver(RemoteMessage message) =>
             Looper.MainLooper.Invoke(() => OnMessageReceived(message));
     }

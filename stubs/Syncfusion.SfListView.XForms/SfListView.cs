@@ -3,7 +3,7 @@
 // sorts and groups the items through its DataSource (a GroupHeaderTemplate row before each group),
 // adds HeaderTemplate and FooterTemplate rows, lays the rows out in a line or in GridLayout columns,
 // keeps SelectedItem/SelectedItems, and raises ItemTapped, ItemHolding, SelectionChanged and the
-// swipe events. A tap on a row (its TapGestureRecognizer) or TapItem/HoldItem/SwipeItem/ResetSwipe
+// swipe events. A tap on a row (its TapGestureRecognizer) or HoldItem/SwipeItem/ResetSwipe
 // drive it without a device.
 using System;
 using System.Collections;
@@ -98,14 +98,6 @@ namespace Syncfusion.ListView.XForms
         public double ScrollY => scroller.ScrollY;
 
         internal IList<ListViewItem> Rows => rows;
-
-        /// <summary>Taps the row of the given record or group: raises ItemTapped and changes the selection as SelectionMode says.</summary>
-        public void TapItem(object itemData)
-        {
-            var row = FindRow(itemData);
-            if (row != null)
-                Tap(row);
-        }
 
         /// <summary>A long press on the row of the given record: raises ItemHolding, then runs HoldCommand with the record.</summary>
         public void HoldItem(object itemData)

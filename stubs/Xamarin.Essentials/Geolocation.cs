@@ -22,17 +22,12 @@ namespace Xamarin.Essentials
         Miles
     }
 
+    /// <summary>The stand-in's fix is at hand at once, the same whatever accuracy is asked for.</summary>
     public class GeolocationRequest
     {
         public GeolocationRequest(GeolocationAccuracy accuracy, TimeSpan timeout)
         {
-            DesiredAccuracy = accuracy;
-            Timeout = timeout;
         }
-
-        public GeolocationAccuracy DesiredAccuracy { get; set; }
-
-        public TimeSpan Timeout { get; set; }
     }
 
     public class Location

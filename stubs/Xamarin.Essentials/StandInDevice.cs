@@ -65,9 +65,6 @@ namespace Xamarin.Essentials
         /// </summary>
         public static Func<string, bool> OpenHandler { get; set; }
 
-        /// <summary>Raised with each link the app asks the device to open.</summary>
-        public static event Action<string> Opening;
-
         /// <summary>Every link opened through Browser or Launcher, in order.</summary>
         public static IReadOnlyList<string> Opened
         {
@@ -83,7 +80,6 @@ namespace Xamarin.Essentials
             lock (gate)
                 opened.Add(uri);
             Console.WriteLine($"[device] {kind} opens {uri}");
-            Opening?.Invoke(uri);
             var handler = OpenHandler;
             return handler == null || handler(uri);
         }

@@ -77,7 +77,20 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        // A list's items, made from its item template as its native view would.
+        /// <summary>A list item's view, made from the list's item template as its native view would; null when it makes none.</summary>
+        public static View Realize(ItemsView items, object item)
+        {
+            var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+            var content = template?.CreateContent();
+            if (content is ViewCell cell)
+                content = cell.View;
+            if (!(content is View view))
+                return null;
+            view.BindingContext = item;
+            view.Parent = items;
+            return view;
+        }
+
         static void Items(StringBuilder text, ItemsView items, int depth)
         {
             if (items.ItemsSource == null || items.ItemTemplate == null)
@@ -86,16 +99,9 @@ namespace Xamarin.Forms.Platform.Android
             {
                 try
                 {
-                    var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
-                    var content = template?.CreateContent();
-                    if (content is ViewCell cell)
-                        content = cell.View;
-                    if (content is View view)
-                    {
-                        view.BindingContext = item;
-                        view.Parent = items;
+                    var view = Realize(items, item);
+                    if (view != null)
                         Walk(text, view, depth + 1);
-                    }
                 }
                 catch (System.Exception e)
                 {

@@ -77,7 +77,6 @@ namespace ZallaRa.Models
         public string Notification_Title { get; set; }
         public string Notification_Short_Message { get; set; }
         public string Notification_Message { get; set; }
-        public int Notification_Priority { get; set; }
         public DateTime Available_From { get; set; }
         public DateTime? Expiry_Date { get; set; }
         public string ImageURI { get; set; }

@@ -12,7 +12,6 @@ namespace ZallaRa.Models
         public string Space_Id { get; set; }
         public string Space_Name { get; set; }
         public string Space_Type { get; set; }
-        public string Space_Work_Type { get; set; }
         public int Space_Capacity { get; set; }
         public int Node_Id { get; set; }
         public string Meta_Loc_Zone { get; set; }

@@ -27,6 +27,12 @@ namespace ZallaRa.Extensions
         }
 
         /// <summary>
+        /// An API time (UTC; an unspecified one is taken as UTC) as the device's time; a missing one is now.
+        /// </summary>
+        public static DateTime UtcToLocal(this DateTime? time) =>
+            time == null ? DateTime.Now : (time.Value.Kind == DateTimeKind.Local ? time.Value : DateTime.SpecifyKind(time.Value, DateTimeKind.Utc).ToLocalTime());
+
+        /// <summary>
         /// E.g. "2d 3h", "1h 05m" or "12m"; a negative span reads as "0m".
         /// </summary>
         public static string ToStringDuration(this TimeSpan timeSpan)

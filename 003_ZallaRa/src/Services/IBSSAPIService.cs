@@ -399,7 +399,7 @@ namespace ZallaRa.Services
 
         public static Task<ResponseModel<TaskModel>> CreateTaskAsync(int nodeId, string spaceId, string category, string type, string description, string equipId)
         {
-            return SendAsync<TaskModel>(HttpMethod.Post, $"/api/nodes/{nodeId}/spaces/{Escape(spaceId)}/tasks", new { Task_Category_Name = category, Task_Type_Name = type, Task_Description = description, Equip_Id = equipId });
+            return SendAsync<TaskModel>(HttpMethod.Post, SpacePath(nodeId, spaceId, "tasks"), new { Task_Category_Name = category, Task_Type_Name = type, Task_Description = description, Equip_Id = equipId });
         }
 
         public static Task<ResponseModel> AssignTaskAsync(int nodeId, int taskId)

@@ -48,7 +48,7 @@ namespace IbssApiServer.Endpoints
             app.MapGet("/oauth2/v1/keys", (Store store) =>
             {
                 var key = store.SigningKey.ExportParameters(false);
-                return Results.Json(new { keys = new[] { new { kty = "RSA", use = "sig", alg = "RS256", kid = store.KeyId, n = Base64Url(key.Modulus), e = Base64Url(key.Exponent) } } });
+                return Results.Json(new { keys = new[] { new { kty = "RSA", use = "sig", alg = "RS256", kid = store.KeyId, n = WebEncoders.Base64UrlEncode(key.Modulus), e = WebEncoders.Base64UrlEncode(key.Exponent) } } });
             });
 
             app.MapGet("/oauth2/v1/authorize", Authorize);
@@ -124,7 +124,7 @@ namespace IbssApiServer.Endpoints
                     if ((string)grant["RedirectUri"] != form["redirect_uri"])
                         return OAuthError("invalid_grant", "redirect_uri differs from the authorize request's");
                     string verifier = form["code_verifier"];
-                    var challenge = (string)grant["Method"] == "S256" && verifier != null ? Base64Url(SHA256.HashData(Encoding.ASCII.GetBytes(verifier))) : verifier;
+                    var challenge = (string)grant["Method"] == "S256" && verifier != null ? WebEncoders.Base64UrlEncode(SHA256.HashData(Encoding.ASCII.GetBytes(verifier))) : verifier;
                     if (verifier == null || challenge != (string)grant["Challenge"])
                         return OAuthError("invalid_grant", "PKCE verification failed");
                     grant["Session"] = Store.NewSecret();
@@ -219,10 +219,10 @@ namespace IbssApiServer.Endpoints
 
         private static string Jwt(Store store, JObject claims)
         {
-            var header = Base64Url(Encoding.UTF8.GetBytes(new JObject { ["alg"] = "RS256", ["kid"] = store.KeyId, ["typ"] = "JWT" }.ToString(Formatting.None)));
-            var payload = Base64Url(Encoding.UTF8.GetBytes(claims.ToString(Formatting.None)));
+            var header = WebEncoders.Base64UrlEncode(Encoding.UTF8.GetBytes(new JObject { ["alg"] = "RS256", ["kid"] = store.KeyId, ["typ"] = "JWT" }.ToString(Formatting.None)));
+            var payload = WebEncoders.Base64UrlEncode(Encoding.UTF8.GetBytes(claims.ToString(Formatting.None)));
             var signature = store.SigningKey.SignData(Encoding.ASCII.GetBytes(header + "." + payload), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-            return header + "." + payload + "." + Base64Url(signature);
+            return header + "." + payload + "." + WebEncoders.Base64UrlEncode(signature);
         }
 
         /// <summary>The claims of a JWT signed with this server's key, else null.</summary>
@@ -246,7 +246,5 @@ namespace IbssApiServer.Endpoints
 
         private static IResult OAuthError(string error, string description, int status = StatusCodes.Status400BadRequest) =>
             Results.Json(new { error, error_description = description }, statusCode: status);
-
-        private static string Base64Url(byte[] bytes) => Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
     }
 }

@@ -11,6 +11,7 @@ using Xamarin.Forms.Internals;
 using System.Collections.Specialized;
 using System.Linq;
 using SelroVik.Views.NavigationBar;
+using ZallaRa.Extensions;
 
 namespace SelroVik.Pages.Booking
 {
@@ -153,7 +154,7 @@ namespace SelroVik.Pages.Booking
             }
             var model = response.Model;
             var isMine = string.Equals(model.Booking_Owner_Email, App.User?.Username, StringComparison.InvariantCultureIgnoreCase);
-            return new SpaceAppointment(FindSpace(model.Space_Id), model.Booking_Id, ToLocal(model.Booking_Start), ToLocal(model.Booking_End),
+            return new SpaceAppointment(FindSpace(model.Space_Id), model.Booking_Id, model.Booking_Start.UtcToLocal(), model.Booking_End.UtcToLocal(),
                 model.Booking_Name, null, isMine, App.GetThemeColor("ui-primary"), null, null, true)
             {
                 NodeId = model.Node_Id,
@@ -163,9 +164,6 @@ namespace SelroVik.Pages.Booking
                 OwnerName = model.Booking_Owner_Name
             };
         }
-
-        private static DateTime ToLocal(DateTime? time) =>
-            time == null ? DateTime.Now : (time.Value.Kind == DateTimeKind.Local ? time.Value : DateTime.SpecifyKind(time.Value, DateTimeKind.Utc).ToLocalTime());
 
         private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
         {

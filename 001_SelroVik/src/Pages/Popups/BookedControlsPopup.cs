@@ -23,24 +23,12 @@ namespace SelroVik.Pages.Popups
                 if (Shell.Current?.Navigation.NavigationStack.Count > 1)
                     await Shell.Current.Navigation.PopAsync();
             };
-            Content = new Frame
-            {
-                Margin = new Thickness(30),
-                CornerRadius = 8,
-                VerticalOptions = LayoutOptions.Center,
-                Content = new StackLayout
-                {
-                    Spacing = 15,
-                    Children =
-                    {
-                        new Label { Text = "Your booking is confirmed. Add to it?", Style = Resource("Heading3") },
-                        Choice("Catering", viewModel.IsCateringVisible, viewModel.AddCatering),
-                        Choice("Presentation aids", viewModel.IsPresentationAidsVisible, viewModel.AddPresentationAids),
-                        Choice("Hearing aids", viewModel.IsHearingAidsVisible, viewModel.AddHearingAids),
-                        done
-                    }
-                }
-            };
+            Content = Card(
+                new Label { Text = "Your booking is confirmed. Add to it?", Style = Resource("Heading3") },
+                Choice("Catering", viewModel.IsCateringVisible, viewModel.AddCatering),
+                Choice("Presentation aids", viewModel.IsPresentationAidsVisible, viewModel.AddPresentationAids),
+                Choice("Hearing aids", viewModel.IsHearingAidsVisible, viewModel.AddHearingAids),
+                done);
         }
 
         /// <summary>

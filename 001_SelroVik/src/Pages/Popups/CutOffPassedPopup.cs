@@ -11,21 +11,7 @@ namespace SelroVik.Pages.Popups
         {
             var ok = new Button { Text = ZallaRa.Resources.AppResources.OK, Style = Resource("ButtonPrimary") };
             ok.Clicked += async (sender, e) => await CloseAsync();
-            Content = new Frame
-            {
-                Margin = new Thickness(30),
-                CornerRadius = 8,
-                VerticalOptions = LayoutOptions.Center,
-                Content = new StackLayout
-                {
-                    Spacing = 15,
-                    Children =
-                    {
-                        new Label { Text = App.ErrorResources["Catering_CutOffPassed"], Style = Resource("Paragraph") },
-                        ok
-                    }
-                }
-            };
+            Content = Card(new Label { Text = App.ErrorResources["Catering_CutOffPassed"], Style = Resource("Paragraph") }, ok);
         }
     }
 }

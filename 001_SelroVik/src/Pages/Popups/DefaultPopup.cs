@@ -21,28 +21,10 @@ namespace SelroVik.Pages.Popups
 
             var titleLabel = new Label { Text = title, Style = Resource("Heading3"), IsVisible = !string.IsNullOrEmpty(title) };
             titleLabel.SetAppThemeColor(Label.TextColorProperty, ThemeColor(type, "Light"), ThemeColor(type, "Dark"));
-            var frame = new Frame
-            {
-                Margin = new Thickness(30),
-                CornerRadius = 8,
-                VerticalOptions = LayoutOptions.Center,
-                Content = new StackLayout
-                {
-                    Spacing = 15,
-                    Children =
-                    {
-                        titleLabel,
-                        new Label { Text = message, Style = Resource("Paragraph") },
-                        accept,
-                        cancel
-                    }
-                }
-            };
+            var frame = Card(titleLabel, new Label { Text = message, Style = Resource("Paragraph") }, accept, cancel);
             frame.SetAppThemeColor(Frame.BackgroundColorProperty, ThemeColor(null, "Light"), ThemeColor(null, "Dark"));
             Content = frame;
         }
-
-        public PopupType Type { get; private set; }
 
         /// <summary>
         /// Shows the popup and returns whether it was accepted; onAccept runs after an accept, once the popup
@@ -50,7 +32,7 @@ namespace SelroVik.Pages.Popups
         /// </summary>
         public static async Task<bool> Show(string title, string message, PopupType type, Func<Task> onAccept = null, string acceptButton = null, string cancelButton = null, bool showCancel = true)
         {
-            var popup = new DefaultPopup(title, message, type, acceptButton ?? ZallaRa.Resources.AppResources.OK, cancelButton ?? ZallaRa.Resources.AppResources.Cancel, showCancel) { Type = type };
+            var popup = new DefaultPopup(title, message, type, acceptButton ?? ZallaRa.Resources.AppResources.OK, cancelButton ?? ZallaRa.Resources.AppResources.Cancel, showCancel);
             await popup.OpenAsync();
             var accepted = await popup._result.Task;
             if (accepted && onAccept != null)

@@ -40,17 +40,7 @@ namespace SelroVik.Pages.Popups
             var chosen = new Label { Style = Resource("Paragraph") };
             chosen.SetBinding(Label.TextProperty, "Choice.Text");
 
-            Content = new Frame
-            {
-                Margin = new Thickness(30),
-                CornerRadius = 8,
-                VerticalOptions = LayoutOptions.Center,
-                Content = new StackLayout
-                {
-                    Spacing = 15,
-                    Children = { new Label { Text = "Extend booking", Style = Resource("Heading3") }, choices, chosen, confirm, cancel }
-                }
-            };
+            Content = Card(new Label { Text = "Extend booking", Style = Resource("Heading3") }, choices, chosen, confirm, cancel);
         }
 
         public ExtendBookingPopupViewModel ViewModel { get; }

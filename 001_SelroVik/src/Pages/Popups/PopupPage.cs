@@ -47,6 +47,17 @@ namespace SelroVik.Pages.Popups
             return true;
         }
 
+        /// <summary>
+        /// The popup's card: a rounded frame in the middle of the screen with the views one under the other.
+        /// </summary>
+        protected static Frame Card(params View[] views)
+        {
+            var stack = new StackLayout { Spacing = 15 };
+            foreach (var view in views)
+                stack.Children.Add(view);
+            return new Frame { Margin = new Thickness(30), CornerRadius = 8, VerticalOptions = LayoutOptions.Center, Content = stack };
+        }
+
         protected static Style Resource(string key) =>
             Application.Current.Resources.TryGetValue(key, out var value) ? value as Style : null;
     }

@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using Akavache;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using SelroVik.Helpers;
@@ -69,5 +73,24 @@ namespace SelroVik.ViewModels.Bookings
         }
 
         public PersonModel ToPerson() => new PersonModel(Email, FirstName, LastName, DisplayName) { CompanyName = Company };
+
+        /// <summary>
+        /// The people kept on the device under the key (those with an e-mail); none when nothing is kept.
+        /// </summary>
+        public static async Task<IEnumerable<AttendeeViewModel>> LoadCachedAsync(string key)
+        {
+            try
+            {
+                var people = await BlobCache.LocalMachine.GetObject<List<PersonModel>>(key);
+                return people.Where(p => !string.IsNullOrEmpty(p.Email)).Select(p => new AttendeeViewModel(p)).ToList();
+            }
+            catch (KeyNotFoundException)
+            {
+                return Enumerable.Empty<AttendeeViewModel>();
+            }
+        }
+
+        public static async Task SaveCachedAsync(string key, IEnumerable<AttendeeViewModel> attendees) =>
+            await BlobCache.LocalMachine.InsertObject(key, attendees.Select(a => a.ToPerson()).ToList());
     }
 }

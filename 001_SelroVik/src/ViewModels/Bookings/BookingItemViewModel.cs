@@ -64,8 +64,6 @@ namespace SelroVik.ViewModels.Bookings
 
         public string Time => IsAllDay ? ZallaRa.Resources.AppResources.Booking_IsAllDay : $"{LocalStart:HH:mm} - {LocalEnd:HH:mm}";
 
-        public string TimeZoneText => Building?.TimeZone;
-
         public bool IsCancelled => string.Equals(Status, "Cancelled", StringComparison.InvariantCultureIgnoreCase);
 
         /// <summary>

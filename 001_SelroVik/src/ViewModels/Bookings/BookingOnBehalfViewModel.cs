@@ -1,12 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Akavache;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using SelroVik.Pages.Popups;
@@ -60,15 +58,8 @@ namespace SelroVik.ViewModels.Bookings
         {
             if (RecentSearches.Count > 0)
                 return;
-            try
-            {
-                var people = await BlobCache.LocalMachine.GetObject<List<PersonModel>>(RecentCacheKey);
-                foreach (var person in people.Where(p => !string.IsNullOrEmpty(p.Email)))
-                    RecentSearches.Add(new AttendeeViewModel(person));
-            }
-            catch (KeyNotFoundException)
-            {
-            }
+            foreach (var attendee in await AttendeeViewModel.LoadCachedAsync(RecentCacheKey))
+                RecentSearches.Add(attendee);
         }
 
         private async Task SearchAsync()
@@ -107,7 +98,6 @@ namespace SelroVik.ViewModels.Bookings
                 await Shell.Current.Navigation.PopAsync();
         }
 
-        private async Task SaveRecentAsync() =>
-            await BlobCache.LocalMachine.InsertObject(RecentCacheKey, RecentSearches.Select(a => a.ToPerson()).ToList());
+        private Task SaveRecentAsync() => AttendeeViewModel.SaveCachedAsync(RecentCacheKey, RecentSearches);
     }
 }

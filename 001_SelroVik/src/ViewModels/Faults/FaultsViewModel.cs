@@ -51,11 +51,6 @@ namespace SelroVik.ViewModels.Faults
         [Reactive] public string Description { get; set; }
         [Reactive] public bool IsBusy { get; set; }
 
-        /// <summary>
-        /// The task the report created, once sent.
-        /// </summary>
-        [Reactive] public TaskModel CreatedTask { get; private set; }
-
         public ReactiveCommand<object, Unit> ReportFaultsProblemPageCommand { get; }
         public ReactiveCommand<object, Unit> ReportFaultDetailsPageCommand { get; }
         public ReactiveCommand<Unit, Unit> ReportCommand { get; }
@@ -99,8 +94,6 @@ namespace SelroVik.ViewModels.Faults
                     await App.HandleError(response, PopupType.Warning);
                     return;
                 }
-                CreatedTask = response.Model;
-
                 // Back to the page the report started from.
                 var navigation = Shell.Current.Navigation;
                 foreach (var page in navigation.NavigationStack.Where(p => p is ReportFaultTypePage || p is ReportFaultProblemPage).ToList())

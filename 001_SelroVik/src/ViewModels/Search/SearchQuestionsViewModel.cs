@@ -40,8 +40,6 @@ namespace SelroVik.ViewModels.Search
 
         [Reactive] public LocalizedString PageTitle { get; private set; } = new LocalizedString(() => string.Empty);
 
-        public SearchCategory Category { get; private set; }
-
         public SearchRequest SearchRequest { get; private set; }
 
         public List<IQuestion> Questions { get; } = new List<IQuestion>();
@@ -65,7 +63,6 @@ namespace SelroVik.ViewModels.Search
             if (category == null || BuildingService.Instance.SelectedBuilding == null)
                 return false;
 
-            Category = category;
             SearchRequest = new SearchRequest() { SearchCategory = category.Type };
             PageTitle = category.Title;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reactive;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Akavache;
 using Newtonsoft.Json;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -287,15 +286,8 @@ namespace SelroVik.ViewModels.Spaces
         {
             if (AutoCompleteSource.Count > 0)
                 return;
-            try
-            {
-                var people = await BlobCache.LocalMachine.GetObject<List<PersonModel>>(AttendeeCacheKey);
-                foreach (var person in people.Where(p => !string.IsNullOrEmpty(p.Email)))
-                    AutoCompleteSource.Add(new AttendeeViewModel(person));
-            }
-            catch (KeyNotFoundException)
-            {
-            }
+            foreach (var attendee in await AttendeeViewModel.LoadCachedAsync(AttendeeCacheKey))
+                AutoCompleteSource.Add(attendee);
         }
 
         /// <summary>
@@ -309,7 +301,7 @@ namespace SelroVik.ViewModels.Spaces
                     AutoCompleteSource.Add(attendee);
             }
             if (AutoCompleteSource.Count > 0)
-                await BlobCache.LocalMachine.InsertObject(AttendeeCacheKey, AutoCompleteSource.Select(a => a.ToPerson()).ToList());
+                await AttendeeViewModel.SaveCachedAsync(AttendeeCacheKey, AutoCompleteSource);
         }
 
         private void AddFoundPeople(ResponseModel<List<PersonModel>> response)

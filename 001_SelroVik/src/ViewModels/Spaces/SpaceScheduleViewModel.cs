@@ -8,6 +8,7 @@ using ReactiveUI.Fody.Helpers;
 using SelroVik.Pages.Popups;
 using SelroVik.Services;
 using Xamarin.Forms;
+using ZallaRa.Extensions;
 using ZallaRa.Services;
 
 namespace SelroVik.ViewModels.Spaces
@@ -47,7 +48,7 @@ namespace SelroVik.ViewModels.Spaces
                 foreach (var b in response.Model.OrderBy(b => b.Booking_Start))
                 {
                     var isMine = string.Equals(b.Booking_Owner_Email, App.User?.Username, StringComparison.InvariantCultureIgnoreCase);
-                    Appointments.Add(new SpaceAppointment(Space, b.Booking_Id, ToLocal(b.Booking_Start), ToLocal(b.Booking_End),
+                    Appointments.Add(new SpaceAppointment(Space, b.Booking_Id, b.Booking_Start.UtcToLocal(), b.Booking_End.UtcToLocal(),
                         b.Booking_IsPrivate > 0 && !isMine ? b.Booking_Owner_Name : b.Booking_Name, null, isMine,
                         App.GetThemeColor(isMine ? "ui-primary" : "ui-mid-tone"), null, null, true)
                     {
@@ -60,8 +61,5 @@ namespace SelroVik.ViewModels.Spaces
                 await App.HandleError(response, PopupType.Warning);
             IsRefreshing = false;
         }
-
-        private static DateTime ToLocal(DateTime? time) =>
-            time == null ? DateTime.Now : DateTime.SpecifyKind(time.Value, time.Value.Kind == DateTimeKind.Unspecified ? DateTimeKind.Utc : time.Value.Kind).ToLocalTime();
     }
 }

@@ -96,8 +96,6 @@ namespace SelroVik.ViewModels.Spaces
 
         public string SpaceType => Model.Space_Type;
 
-        [Reactive] public string SpaceWorkType { get; set; }
-
         [Reactive] public string Space_Custom_Info { get; set; }
 
         public bool IsBookable => Model.Meta_Bookable > 0;

@@ -25,7 +25,6 @@ namespace SelroVik.ViewModels.Visitors
         public const string StatusAwaitingApproval = "Awaiting approval";
         public const string StatusApproved = "Approved";
         public const string StatusCheckedIn = "Checked in";
-        public const string StatusCheckedOut = "Checked out";
         public const string StatusCancelled = "Cancelled";
         public const string StatusDenied = "Denied";
 
