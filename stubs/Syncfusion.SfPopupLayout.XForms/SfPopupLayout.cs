@@ -5,13 +5,18 @@ using Xamarin.Forms;
 
 namespace Syncfusion.XForms.PopupLayout
 {
-    /// <summary>The popup's own view: its content, and where it starts from the top of the layout.</summary>
+    /// <summary>The popup's own view: its content (or the template that makes it), and where it starts from the top of the layout.</summary>
     public class PopupView : ContentView
     {
         public static readonly BindableProperty StartYProperty =
             BindableProperty.Create(nameof(StartY), typeof(int), typeof(PopupView), 0);
 
+        public static readonly BindableProperty ContentTemplateProperty = BindableProperty.Create(nameof(ContentTemplate), typeof(DataTemplate), typeof(PopupView), null,
+            propertyChanged: (b, o, n) => ((PopupView)b).Content = ((DataTemplate)n)?.CreateContent() as View);
+
         public int StartY { get => (int)GetValue(StartYProperty); set => SetValue(StartYProperty, value); }
+
+        public DataTemplate ContentTemplate { get => (DataTemplate)GetValue(ContentTemplateProperty); set => SetValue(ContentTemplateProperty, value); }
     }
 
     [ContentProperty(nameof(Content))]

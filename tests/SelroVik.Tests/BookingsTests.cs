@@ -8,10 +8,13 @@ using SelroVik.Pages.Workspace;
 using SelroVik.Services;
 using SelroVik.ViewModels.Bookings;
 using SelroVik.ViewModels.Bookings.Popups;
+using SelroVik.ViewModels.Search;
 using SelroVik.ViewModels.Spaces;
+using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.Border;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
+using SwipeDirection = Syncfusion.ListView.XForms.SwipeDirection;
 using Xunit;
 using ZallaRa.Extensions;
 using ZallaRa.Resources;
@@ -85,7 +88,7 @@ namespace SelroVik.Tests
                 booking.EndTimeOfDay = TimeSpan.FromHours(10);
                 booking.Subject = "Quiet desk";
             });
-            AppFixture.Tap("Save");
+            AppFixture.Tap(AppResources.Booking_Save);
             AppFixture.WaitFor(() => booking.Id != null && !(AppFixture.CurrentPage is BookingDetailPage), "the booking to be made");
 
             var made = (await MyBookingsAsync()).Single(b => b.BookingId == (string)booking.Id);
@@ -107,13 +110,90 @@ namespace SelroVik.Tests
                 booking.Subject = "Focus block";
                 booking.EndTimeOfDay = TimeSpan.FromHours(11);
             });
-            AppFixture.Tap("Save");
+            AppFixture.Tap(AppResources.Booking_Save);
             AppFixture.WaitFor(() => !(AppFixture.CurrentPage is BookingDetailPage), "the page to close");
 
             var amended = (await MyBookingsAsync()).Single(b => b.BookingId == id);
             Assert.Equal("Focus block", amended.Title);
             Assert.Equal(DayAt(32, 11).ToUniversalTime(), amended.EndTime);
             Assert.Equal("Amended", amended.Status);
+        }
+
+        [Fact]
+        public async Task AttendeesAndVisitorsAreKeptWithTheBooking()
+        {
+            var id = await Book("HP-G-MR2", 11, DayAt(38, 9), 1, "Team sync");
+            _app.GoTo($"//bookings/booking?id={id}");
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Team sync"), "the booking");
+            AppFixture.Tap(AppResources.Booking_Attendees);
+            var page = AppFixture.WaitForPage<BookingAttendeesPage>();
+            AppFixture.Tap(AppResources.Booking_Add);
+            AppFixture.Type("Sam");
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Sam Patel"), "Sam Patel offered");
+            AppFixture.Tap("Sam Patel");
+            AppFixture.WaitFor(() => ((SpaceAppointment)page.BindingContext).Attendees.Any(), "Sam Patel added");
+
+            // A visitor: an e-mail not in the directory, then the details the popup asks for.
+            AppFixture.Type("ana.lopez@example.com");
+            AppFixture.Ui(() => ((IEntryController)Find<Entry>(Find<SfTextInputLayout>(page))).SendCompleted());
+            AppFixture.Pump();
+            AppFixture.Type("Ana", 2);
+            AppFixture.Type("Lopez", 3);
+            AppFixture.Tap(AppResources.Booking_AddVisitor);
+            AppFixture.Back();
+            AppFixture.Tap(AppResources.Booking_Save);
+            AppFixture.WaitFor(() => !(AppFixture.CurrentPage is BookingDetailPage), "the booking to be saved");
+
+            // Opened again from my bookings ("View" beside the swiped booking) and from its link.
+            _app.GoTo("//bookings");
+            var list = AppFixture.Ui(() => ((Element)AppFixture.CurrentPage).Descendants().OfType<SfListView>().Single(l => l.ItemsSource is System.Collections.Generic.IEnumerable<BookingItemViewModel>));
+            AppFixture.WaitFor(() => ((System.Collections.Generic.IEnumerable<BookingItemViewModel>)list.ItemsSource).Any(b => b.BookingId == id), "the booking listed");
+            AppFixture.Ui(() => list.SwipeItem(((System.Collections.Generic.IEnumerable<BookingItemViewModel>)list.ItemsSource).Single(b => b.BookingId == id), SwipeDirection.Left));
+            AppFixture.Tap(AppResources.Swipe_View);
+            AppFixture.WaitForPage<BookingDetailPage>();
+            Assert.Contains("Sam Patel, Ana Lopez", AppFixture.Screen);
+            _app.GoTo($"//bookings/booking?id={id}");
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Sam Patel, Ana Lopez"), "the attendees from the link");
+        }
+
+        [Fact]
+        public async Task AnOpenedBookingKeepsTimesOffTheInterval()
+        {
+            var start = DayAt(39, 0).AddMinutes(53);
+            var id = await Book("HP-G-D03", 11, start, 1, "Odd times");
+            _app.GoTo($"//bookings/booking?id={id}");
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Odd times"), "the booking");
+            AppFixture.Type("Odd times renamed");
+            AppFixture.Tap(AppResources.Booking_Save);
+            AppFixture.WaitFor(() => !(AppFixture.CurrentPage is BookingDetailPage), "the booking to be saved");
+
+            var saved = (await MyBookingsAsync()).Single(b => b.BookingId == id);
+            Assert.Equal(start.ToUniversalTime(), saved.StartTime);
+            Assert.Equal(start.AddHours(1).ToUniversalTime(), saved.EndTime);
+        }
+
+        [Fact]
+        public async Task AnEndBeforeTheStartFallsOnTheNextDay()
+        {
+            await BuildingService.Instance.SelectedBuilding.LoadSpacesAsync();
+            var space = BuildingService.Instance.SelectedBuilding.Spaces.Single(s => s.SpaceId == "HP-G-D03");
+            var day = DateTime.Today.AddDays(40);
+            AppFixture.Ui(() => space.BookFromSearchCommand.Execute(new SearchRequest { Date = day, StartTime = new TimeSpan(23, 30, 0), EndTime = new TimeSpan(0, 30, 0) }));
+            var booking = (SpaceAppointment)AppFixture.WaitForPage<BookingDetailPage>().BindingContext;
+            Assert.Equal(day.AddDays(1).AddMinutes(30), booking.EndTime);
+
+            AppFixture.Ui(() => booking.EndTimeOfDay = TimeSpan.FromMinutes(15));
+            Assert.Equal(day.AddDays(1).AddMinutes(15), booking.EndTime);
+        }
+
+        [Fact]
+        public void AnUnknownBookingSaysSoOnceAndGoesBack()
+        {
+            _app.GoTo("//bookings/booking?id=B-9999");
+            AppFixture.WaitForPage<DefaultPopup>();
+            Assert.Contains(App.ErrorResources["Error_NotFound"], AppFixture.Screen);
+            AppFixture.Tap(AppResources.OK);
+            AppFixture.WaitFor(() => !(AppFixture.CurrentPage is BookingDetailPage || AppFixture.CurrentPage is DefaultPopup), "the page to go back");
         }
 
         [Fact]
@@ -173,7 +253,7 @@ namespace SelroVik.Tests
             AppFixture.WaitFor(() => AppFixture.CurrentPage?.BindingContext is SpaceAppointment, "the booking");
             var booking = (SpaceAppointment)AppFixture.CurrentPage.BindingContext;
 
-            AppFixture.Tap("Extend");
+            AppFixture.Tap(AppResources.Booking_Extend);
             var popup = AppFixture.WaitForPage<ExtendBookingPopup>();
             Assert.False(popup.ViewModel.IsChoiceSelected);
             AppFixture.Tap("30 mins");
@@ -190,7 +270,7 @@ namespace SelroVik.Tests
             AppFixture.WaitFor(() => AppFixture.Screen.Contains("Huddle Room"), "the Huddle Room");
             AppFixture.Tap(AppResources.Booking_Header);
             AppFixture.WaitForPage<BookingDetailPage>();
-            AppFixture.Tap("Attendees");
+            AppFixture.Tap(AppResources.Booking_Attendees);
             var page = AppFixture.WaitForPage<BookingAttendeesPage>();
             var input = AppFixture.Ui(() => Find<SfTextInputLayout>(page));
             var entry = AppFixture.Ui(() => Find<Entry>(input));

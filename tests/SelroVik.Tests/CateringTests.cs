@@ -50,7 +50,7 @@ namespace SelroVik.Tests
             AppFixture.Tap(AppResources.Booking_Header);
             var booking = (SpaceAppointment)AppFixture.WaitForPage<BookingDetailPage>().BindingContext;
             AppFixture.Ui(() => booking.Day = DateTime.Today.AddDays(days));
-            AppFixture.Tap("Save");
+            AppFixture.Tap(AppResources.Booking_Save);
             AppFixture.WaitForPage<BookedControlsPopup>();
             return booking;
         }
@@ -71,46 +71,74 @@ namespace SelroVik.Tests
         private static void Order(RoomCateringPage page, string item, int quantity)
         {
             AppFixture.Ui(() => page.ViewModel.RoomServiceItems.Single(i => i.Space_Catering_Title == item).OrderNum = quantity);
-            AppFixture.Tap("Confirm order");
+            AppFixture.Tap(AppResources.SpaceCatering_ConfirmOrder);
         }
 
-        private JObject CateringOf(SpaceAppointment booking) =>
-            AppFixture.Ui(() => _app.Server.Store.Items("Tasks").LastOrDefault(t => (string)t["Booking_Id"] == (string)booking.Id && (string)t["Task_Type_Name"] == "Catering"));
+        /// <summary>
+        /// A booking of the Boardroom, days from today at 10:00, with an order of four coffees, both made through the
+        /// API as another device would; it returns the booking's id.
+        /// </summary>
+        private static async Task<string> BookWithCatering(int days)
+        {
+            var start = DateTime.Today.AddDays(days).AddHours(10);
+            var booking = await IBSSAPIService.CreateBookingAsync(11, "HP-G-MR1", "Catered", start.ToUniversalTime(), start.AddHours(1).ToUniversalTime(), false, false, 4, null);
+            var order = new System.Collections.Generic.Dictionary<string, int> { ["Coffee and tea"] = 4 };
+            Assert.True((await IBSSAPIService.RequestCateringAsync(11, "HP-G-MR1", order, start.ToUniversalTime(), booking.Model.Booking_Id, start, start.AddHours(1), 4, null, "CC-100")).IsSuccessful);
+            return booking.Model.Booking_Id;
+        }
+
+        /// <summary>
+        /// Opens the booking from its link and its catering from the booking's page; returns the catering page, loaded.
+        /// </summary>
+        private RoomCateringPage OpenCatering(string bookingId)
+        {
+            _app.GoTo($"//bookings/booking?id={bookingId}");
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains(AppResources.Search_Question3Catering), "the booking's extras");
+            AppFixture.Tap(AppResources.Search_Question3Catering);
+            return EnterCostCode();
+        }
+
+        private JObject CateringOf(string bookingId) =>
+            AppFixture.Ui(() => _app.Server.Store.Items("Tasks").LastOrDefault(t => (string)t["Booking_Id"] == bookingId && (string)t["Task_Type_Name"] == "Catering"));
 
         [Fact]
-        public async Task ACateringOrderPlacedShowsOnTheBookingAndIsAmendedAndCancelled()
+        public void ACateringOrderPlacedShowsOnTheBooking()
         {
             var booking = Book(3);
-            AppFixture.Tap("Catering");
+            AppFixture.Tap(AppResources.Search_Question3Catering);
             Order(EnterCostCode(), "Coffee and tea", 4);
             AppFixture.WaitForPage<BookingDetailPage>();
-            Assert.Equal("Item: Coffee and tea, Qty: 4", (string)CateringOf(booking)["Task_Description"]);
+            Assert.Equal("Item: Coffee and tea, Qty: 4", (string)CateringOf((string)booking.Id)["Task_Description"]);
+        }
 
-            // The booking with its order, as its detail holds it.
-            var order = (await IBSSAPIService.GetTaskAsync(10, (int)CateringOf(booking)["Task_Id"])).Model;
-            booking.CateringTask = new TaskViewModel(order, booking.Space.SpaceId);
-            var extras = new BookedControlsPopupViewModel(booking.Space, booking);
-            AppFixture.Ui(() => extras.AddCatering.Execute().Subscribe());
-            var page = EnterCostCode();
+        [Fact]
+        public async Task ACateringOrderIsAmendedFromItsBooking()
+        {
+            var id = await BookWithCatering(8);
+            var page = OpenCatering(id);
             Assert.Equal(4, page.ViewModel.RoomServiceItems.Single(i => i.Space_Catering_Title == "Coffee and tea").OrderNum);
             Order(page, "Still water", 2);
             AppFixture.WaitForPage<BookingDetailPage>();
-            Assert.Equal("Item: Coffee and tea, Qty: 4,\nItem: Still water, Qty: 2", (string)CateringOf(booking)["Task_Description"]);
+            Assert.Equal("Item: Coffee and tea, Qty: 4,\nItem: Still water, Qty: 2", (string)CateringOf(id)["Task_Description"]);
+        }
 
-            AppFixture.Ui(() => extras.AddCatering.Execute().Subscribe());
-            EnterCostCode();
-            AppFixture.Tap("Cancel order");
+        [Fact]
+        public async Task ACateringOrderIsCancelledFromItsBooking()
+        {
+            var id = await BookWithCatering(9);
+            OpenCatering(id);
+            AppFixture.Tap(AppResources.SpaceCatering_CancelOrder);
             AppFixture.WaitForPage<BookingDetailPage>();
-            Assert.Equal("Cancelled", (string)CateringOf(booking)["Task_Status"]);
+            Assert.Equal("Cancelled", (string)CateringOf(id)["Task_Status"]);
         }
 
         [Fact]
         public void ARoomClearRequestReachesTheServer()
         {
             var booking = Book(4);
-            AppFixture.Tap("Catering");
+            AppFixture.Tap(AppResources.Search_Question3Catering);
             EnterCostCode();
-            AppFixture.Tap("Clear room");
+            AppFixture.Tap(AppResources.SpaceCatering_ClearRoom);
             AppFixture.WaitFor(() => _app.Server.Store.Items("Tasks").Any(t => (string)t["Booking_Id"] == (string)booking.Id && (string)t["Task_Type_Name"] == "Clear Room"), "the clearing task");
         }
 
@@ -118,7 +146,7 @@ namespace SelroVik.Tests
         public void APassedCutOffBlocksANewOrder()
         {
             Book(0, "HP-1-MR3");
-            AppFixture.Tap("Catering");
+            AppFixture.Tap(AppResources.Search_Question3Catering);
             AppFixture.WaitForPage<CutOffPassedPopup>();
             Assert.Contains("has passed", AppFixture.Screen);
             AppFixture.Tap(AppResources.OK);
@@ -128,7 +156,7 @@ namespace SelroVik.Tests
         public void AnAidAddedIsListedAsBookedAndCanBeCancelled()
         {
             var booking = Book(5);
-            AppFixture.Tap("Presentation aids");
+            AppFixture.Tap(AppResources.Search_Question3PresentationAids);
             var page = AppFixture.WaitForPage<RoomEquipmentPage>();
             AppFixture.WaitFor(() => AppFixture.Screen.Contains("Portable projector"), "the available aids");
             AppFixture.Tap("Portable projector");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace ZallaRa.Models
 {
@@ -19,6 +20,8 @@ namespace ZallaRa.Models
         public string CreatedBy { get; set; }
         public int Node_Id { get; set; }
         public string Space_Id { get; set; }
+        public List<PersonModel> Booking_Parties { get; set; }
+        public List<PersonModel> Booking_Parties_Visitors { get; set; }
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace ZallaRa.Services
     //   GET    /api/nodes/{n}/bookings/colleagues?search=&start=&end=  bookings of the people the text finds
     //   GET    /api/nodes/{n}/bookings?start=&end=&status=            every booking under the node
     //   GET    /api/nodes/{n}/bookings/{bookingId}
-    //   POST   /api/nodes/{n}/bookings                               {Space_Id, Booking_Name, Booking_Start, Booking_End, Booking_All_Day, Booking_IsPrivate, Booking_Party_Count[, Booking_Owner_Email]}
+    //   POST   /api/nodes/{n}/bookings                               {Space_Id, Booking_Name, Booking_Start, Booking_End, Booking_All_Day, Booking_IsPrivate, Booking_Party_Count, Booking_Parties, Booking_Parties_Visitors[, Booking_Owner_Email]}
     //   PUT    /api/nodes/{n}/bookings/{bookingId}                   the same without Space_Id and owner
     //   GET    /api/nodes/{n}/spaces/{s}/bookings?start=&end=
     //   DELETE /api/buildings/{b}/bookings/{bookingId}
@@ -239,18 +239,18 @@ namespace ZallaRa.Services
         /// <summary>
         /// A null ownerEmail books for the signed-in user.
         /// </summary>
-        public static Task<ResponseModel<BookingModel>> CreateBookingAsync(int nodeId, string spaceId, string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount, string ownerEmail)
+        public static Task<ResponseModel<BookingModel>> CreateBookingAsync(int nodeId, string spaceId, string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount, string ownerEmail, List<PersonModel> parties = null, List<PersonModel> visitors = null)
         {
-            var body = BookingBody(name, startUtc, endUtc, allDay, isPrivate, partyCount);
+            var body = BookingBody(name, startUtc, endUtc, allDay, isPrivate, partyCount, parties, visitors);
             body["Space_Id"] = spaceId;
             if (ownerEmail != null)
                 body["Booking_Owner_Email"] = ownerEmail;
             return SendAsync<BookingModel>(HttpMethod.Post, $"/api/nodes/{nodeId}/bookings", body);
         }
 
-        public static Task<ResponseModel<BookingModel>> UpdateBookingAsync(int nodeId, string bookingId, string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount)
+        public static Task<ResponseModel<BookingModel>> UpdateBookingAsync(int nodeId, string bookingId, string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount, List<PersonModel> parties = null, List<PersonModel> visitors = null)
         {
-            return SendAsync<BookingModel>(HttpMethod.Put, $"/api/nodes/{nodeId}/bookings/{Escape(bookingId)}", BookingBody(name, startUtc, endUtc, allDay, isPrivate, partyCount));
+            return SendAsync<BookingModel>(HttpMethod.Put, $"/api/nodes/{nodeId}/bookings/{Escape(bookingId)}", BookingBody(name, startUtc, endUtc, allDay, isPrivate, partyCount, parties, visitors));
         }
 
         /// <summary>
@@ -489,7 +489,7 @@ namespace ZallaRa.Services
         /// </summary>
         private static string Iso(DateTime dateTime) => (dateTime.Kind == DateTimeKind.Local ? dateTime.ToUniversalTime() : dateTime).ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture);
 
-        private static Dictionary<string, object> BookingBody(string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount)
+        private static Dictionary<string, object> BookingBody(string name, DateTime startUtc, DateTime endUtc, bool allDay, bool isPrivate, int partyCount, List<PersonModel> parties, List<PersonModel> visitors)
         {
             return new Dictionary<string, object>
             {
@@ -498,7 +498,9 @@ namespace ZallaRa.Services
                 ["Booking_End"] = Iso(endUtc),
                 ["Booking_All_Day"] = allDay ? 1 : 0,
                 ["Booking_IsPrivate"] = isPrivate ? 1 : 0,
-                ["Booking_Party_Count"] = partyCount
+                ["Booking_Party_Count"] = partyCount,
+                ["Booking_Parties"] = parties,
+                ["Booking_Parties_Visitors"] = visitors
             };
         }
 

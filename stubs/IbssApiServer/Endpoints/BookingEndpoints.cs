@@ -42,7 +42,8 @@ namespace IbssApiServer.Endpoints
             });
 
             // Body: Space_Id, Booking_Name, Booking_Start, Booking_End and optionally Booking_All_Day,
-            // Booking_IsPrivate, Booking_Party_Count and Booking_Owner_Email (booking for someone else).
+            // Booking_IsPrivate, Booking_Party_Count, Booking_Parties and Booking_Parties_Visitors (lists of
+            // people) and Booking_Owner_Email (booking for someone else).
             api.MapPost("/api/nodes/{n:int}/bookings", async (HttpContext context, Store store, int n) =>
             {
                 var body = await Api.BodyAsync(context);
@@ -77,7 +78,9 @@ namespace IbssApiServer.Endpoints
                     ["Booking_Owner_Name"] = owner["DisplayName"],
                     ["CreatedBy"] = user["Email"],
                     ["Node_Id"] = space["Node_Id"],
-                    ["Space_Id"] = space["Space_Id"]
+                    ["Space_Id"] = space["Space_Id"],
+                    ["Booking_Parties"] = body["Booking_Parties"],
+                    ["Booking_Parties_Visitors"] = body["Booking_Parties_Visitors"]
                 };
                 store.List("Bookings", "Bookings").Add(booking);
                 return Api.Json(context, booking.ToObject<BookingModel>(), StatusCodes.Status201Created);
@@ -118,7 +121,8 @@ namespace IbssApiServer.Endpoints
             });
 
             // Amends a booking: Booking_Name, Booking_Start, Booking_End and optionally Booking_All_Day,
-            // Booking_IsPrivate and Booking_Party_Count. The new times may not overlap another booking of the space.
+            // Booking_IsPrivate, Booking_Party_Count, Booking_Parties and Booking_Parties_Visitors. The new times may
+            // not overlap another booking of the space.
             api.MapPut("/api/nodes/{n:int}/bookings/{bookingId}", async (HttpContext context, Store store, int n, string bookingId) =>
             {
                 var body = await Api.BodyAsync(context);
@@ -140,6 +144,9 @@ namespace IbssApiServer.Endpoints
                 foreach (var field in new[] { "Booking_All_Day", "Booking_IsPrivate", "Booking_Party_Count" })
                     if (body[field] != null && body[field].Type != JTokenType.Null)
                         booking[field] = (int)body[field];
+                foreach (var field in new[] { "Booking_Parties", "Booking_Parties_Visitors" })
+                    if (body[field] != null && body[field].Type != JTokenType.Null)
+                        booking[field] = body[field];
                 booking["Booking_Status"] = "Amended";
                 return Api.Ok<BookingModel>(context, booking);
             });

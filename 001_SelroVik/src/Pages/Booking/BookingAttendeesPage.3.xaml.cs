@@ -12,6 +12,8 @@ namespace SelroVik.Pages.Booking
 	{
 		private sealed partial class AddVisitorTemplate
 		{
+			internal BookingAttendeesPage root;
+
 			internal object LoadDataTemplate()
 			{
 				var sectionTitle = new Label

@@ -18,6 +18,7 @@ namespace SelroVik.Pages.Booking
         public BookingAttendeesPage(SpaceAppointment app)
         {
             InitializeComponent();
+            PopupLayout.PopupView.ContentTemplate = new DataTemplate(() => new AddVisitorTemplate { root = this }.LoadDataTemplate());
             BindingContext = app;
         }
 

@@ -91,6 +91,8 @@ namespace SelroVik.Pages.Booking
                 (string)booking.Detail, booking.IsMyBooking, booking.Color,
                 parties, visitors, isUpdate);
             booking2.CopyDetailsFrom(booking);
+            if (isUpdate)
+                _ = booking2.LoadCateringTaskAsync();
 
             FavouriteButton.IsVisible = AppRights.CheckRight(ZallaRa.Enum.SpaceRights.FAVORITES);
             AllDayCell.IsVisible = AppRights.CheckRight(ZallaRa.Enum.BookingRights.ALL_DAY_BOOKING);
@@ -107,17 +109,24 @@ namespace SelroVik.Pages.Booking
         protected async override void OnAppearing()
         {
             base.OnAppearing();
-            // Opened by its route: the booking named by id, or a new one of spaceid from starttime to endtime.
-            if (BindingContext is SpaceAppointment || (string.IsNullOrEmpty(BookingId) && string.IsNullOrEmpty(SpaceId)))
+            // Opened by its route: the booking named by id, or a new one of spaceid from starttime to endtime. It is
+            // loaded once; a failed load has said why and goes back.
+            if (BindingContext is SpaceAppointment || _isLoadStarted || (string.IsNullOrEmpty(BookingId) && string.IsNullOrEmpty(SpaceId)))
                 return;
+            _isLoadStarted = true;
             var booking = await LoadBookingAsync();
             if (booking == null)
+            {
+                await Navigation.PopAsync();
                 return;
+            }
             booking.Attendees.CollectionChanged += AttendeesOnCollectionChanged;
             AllDayCell.IsVisible = AppRights.CheckRight(ZallaRa.Enum.BookingRights.ALL_DAY_BOOKING);
             IsUpdate = booking.IsUpdate;
             BindingContext = booking;
         }
+
+        private bool _isLoadStarted;
 
         private async System.Threading.Tasks.Task<SpaceAppointment> LoadBookingAsync()
         {
@@ -154,8 +163,8 @@ namespace SelroVik.Pages.Booking
             }
             var model = response.Model;
             var isMine = string.Equals(model.Booking_Owner_Email, App.User?.Username, StringComparison.InvariantCultureIgnoreCase);
-            return new SpaceAppointment(FindSpace(model.Space_Id), model.Booking_Id, model.Booking_Start.UtcToLocal(), model.Booking_End.UtcToLocal(),
-                model.Booking_Name, null, isMine, App.GetThemeColor("ui-primary"), null, null, true)
+            var booking = new SpaceAppointment(FindSpace(model.Space_Id), model.Booking_Id, model.Booking_Start.UtcToLocal(), model.Booking_End.UtcToLocal(),
+                model.Booking_Name, null, isMine, App.GetThemeColor("ui-primary"), JsonConvert.SerializeObject(model.Booking_Parties), JsonConvert.SerializeObject(model.Booking_Parties_Visitors), true)
             {
                 NodeId = model.Node_Id,
                 IsAllDay = model.Booking_All_Day > 0,
@@ -163,6 +172,8 @@ namespace SelroVik.Pages.Booking
                 OwnerEmail = model.Booking_Owner_Email,
                 OwnerName = model.Booking_Owner_Name
             };
+            await booking.LoadCateringTaskAsync();
+            return booking;
         }
 
         private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)

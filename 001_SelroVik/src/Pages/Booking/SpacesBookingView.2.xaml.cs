@@ -15,34 +15,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Booking
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SpacesBookingView : ReactiveContentView<SpacesBookingViewModel>, IRefreshablePage
     {
-        public SpacesBookingView()
-        {
-            InitializeComponent();
-
-            // The view model is resolved from the Splat service locator rather than passed in, so
-            // the view can be created from XAML with no arguments.
-            ViewModel = Locator.Current.GetService<SpacesBookingViewModel>();
-
-            this.WhenActivated(disposableRegistration =>
-            {
-                // Mirrors ViewModel into BindingContext so plain XAML bindings see the same
-                // object; disposed on deactivation.
-                this.WhenAnyValue(v => v.ViewModel)
-                    .BindTo(this, v => v.BindingContext)
-                    .DisposeWith(disposableRegistration);
-            });
-        }
-
-        public async Task Refresh()
-        {
-            // Execute is cold, so Subscribe is what actually starts the reload; without it nothing
-            // runs. The returned task completes before the reload finishes.
-            this.ViewModel?.ItemRefreshCommand.Execute().Subscribe();
-        }
-
         private sealed partial class ShowDetailItemTemplate
         {
             internal object LoadDataTemplate()

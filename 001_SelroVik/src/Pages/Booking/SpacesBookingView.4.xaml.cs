@@ -4,7 +4,6 @@ using DynamicData.Binding;
 using Newtonsoft.Json;
 using FFImageLoading.Forms;
 using ReactiveUI.XamForms;
-using Sharpnado.Presentation.Forms.CustomViews;
 using Splat;
 using Syncfusion.XForms.Border;
 using Syncfusion.XForms.Buttons;
@@ -14,32 +13,20 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using SelroVik.Areas.Admin.ViewModels.Bookings;
-using SelroVik.Models.Resources;
-
 using ZallaRa;
 using ZallaRa.Models;
-using ZallaRa.Models.API;
 
 using SelroVik.Controls;
-using SelroVik.Controls.Checkbox;
 using SelroVik.Effects;
 using SelroVik.Interface;
-using SelroVik.Popups;
 using SelroVik.Services;
 using SelroVik.ViewModels;
-using SelroVik.ViewModels.AdminTools;
 using SelroVik.ViewModels.Bookings;
-using SelroVik.ViewModels.Common;
-using SelroVik.ViewModels.Resources;
-using SelroVik.ViewModels.Resources.Booking;
-using SelroVik.ViewModels.Tester;
 
 using ViewCell = Xamarin.Forms.ViewCell;
 
 namespace SelroVik.Pages.Booking
 {
-    [XamlCompilation (XamlCompilationOptions.Compile)]
     public partial class SpacesBookingView : ReactiveContentView<SpacesBookingViewModel>, IRefreshablePage
     {
         #region BookingItemTemplate

@@ -31,11 +31,11 @@ namespace SelroVik.Pages.Booking
 
         private object CreateGroupHeader() => BookingCards.GroupHeader();
 
-        private object CreateBookingItem() => BookingCards.Card(false);
+        private object CreateBookingItem() => CreateBookingItemCell();
 
         private object CreateLeftSwipeView() => BookingCards.Swipe("Swipe_Cancel", TapCancel_OnTapped, null, true);
 
-        private object CreateRightSwipeView() => BookingCards.Swipe("Swipe_View", null, nameof(BookingItemViewModel.ShowDetail), false);
+        private object CreateRightSwipeView() => new ShowDetailItemTemplate().LoadDataTemplate();
 
         private async void TapCancel_OnTapped(object sender, EventArgs e)
         {

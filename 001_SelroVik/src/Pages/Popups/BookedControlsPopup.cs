@@ -24,10 +24,10 @@ namespace SelroVik.Pages.Popups
                     await Shell.Current.Navigation.PopAsync();
             };
             Content = Card(
-                new Label { Text = "Your booking is confirmed. Add to it?", Style = Resource("Heading3") },
-                Choice("Catering", viewModel.IsCateringVisible, viewModel.AddCatering),
-                Choice("Presentation aids", viewModel.IsPresentationAidsVisible, viewModel.AddPresentationAids),
-                Choice("Hearing aids", viewModel.IsHearingAidsVisible, viewModel.AddHearingAids),
+                new Label { Text = ZallaRa.Resources.AppResources.Booking_AddToBooking, Style = Resource("Heading3") },
+                Choice(ZallaRa.Resources.AppResources.Search_Question3Catering, viewModel.IsCateringVisible, viewModel.AddCatering),
+                Choice(ZallaRa.Resources.AppResources.Search_Question3PresentationAids, viewModel.IsPresentationAidsVisible, viewModel.AddPresentationAids),
+                Choice(ZallaRa.Resources.AppResources.Search_Question3HearingAids, viewModel.IsHearingAidsVisible, viewModel.AddHearingAids),
                 done);
         }
 

@@ -40,7 +40,7 @@ namespace SelroVik.Pages.Popups
             var chosen = new Label { Style = Resource("Paragraph") };
             chosen.SetBinding(Label.TextProperty, "Choice.Text");
 
-            Content = Card(new Label { Text = "Extend booking", Style = Resource("Heading3") }, choices, chosen, confirm, cancel);
+            Content = Card(new Label { Text = ZallaRa.Resources.AppResources.Booking_ExtendBooking, Style = Resource("Heading3") }, choices, chosen, confirm, cancel);
         }
 
         public ExtendBookingPopupViewModel ViewModel { get; }

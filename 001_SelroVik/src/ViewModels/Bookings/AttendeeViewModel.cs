@@ -64,9 +64,9 @@ namespace SelroVik.ViewModels.Bookings
         public bool Validate()
         {
             if (string.IsNullOrWhiteSpace(FirstName) || string.IsNullOrWhiteSpace(LastName))
-                ErrorText = "Please enter the visitor's first and last name.";
+                ErrorText = ZallaRa.Resources.AppResources.Booking_VisitorNameRequired;
             else if (string.IsNullOrWhiteSpace(Email) || !Email.Trim().IsValidEmail())
-                ErrorText = "Please enter a valid e-mail address.";
+                ErrorText = ZallaRa.Resources.AppResources.Booking_InvalidEmail;
             else
                 ErrorText = null;
             return ErrorText == null;

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using Newtonsoft.Json;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using SelroVik.Pages.Booking;
@@ -8,6 +10,7 @@ using SelroVik.Services;
 using SelroVik.ViewModels.Spaces;
 using Xamarin.Forms;
 using ZallaRa.Extensions;
+using ZallaRa.Models;
 
 namespace SelroVik.ViewModels.Bookings
 {
@@ -46,6 +49,8 @@ namespace SelroVik.ViewModels.Bookings
         public string SpaceId { get; set; }
         public int NodeId { get; set; }
         public SpaceViewModel SpaceViewModel { get; set; }
+        public List<PersonModel> Parties { get; set; }
+        public List<PersonModel> Visitors { get; set; }
 
         /// <summary>
         /// The heading the booking is grouped under: today, tomorrow or its date.
@@ -62,6 +67,11 @@ namespace SelroVik.ViewModels.Bookings
 
         public string Date => LocalStart.ToLongDateString();
 
+        /// <summary>
+        /// The time zone the times are shown in: the building's.
+        /// </summary>
+        public string TimeZoneText => Building?.TimeZone;
+
         public string Time => IsAllDay ? ZallaRa.Resources.AppResources.Booking_IsAllDay : $"{LocalStart:HH:mm} - {LocalEnd:HH:mm}";
 
         public bool IsCancelled => string.Equals(Status, "Cancelled", StringComparison.InvariantCultureIgnoreCase);
@@ -76,7 +86,7 @@ namespace SelroVik.ViewModels.Bookings
         /// </summary>
         public SpaceAppointment Model => new SpaceAppointment(SpaceViewModel, BookingId, DateTime.SpecifyKind(StartTime, DateTimeKind.Utc).ToLocalTime(),
             DateTime.SpecifyKind(EndTime, DateTimeKind.Utc).ToLocalTime(), Title, null,
-            string.Equals(OwnerEmail, App.User?.Username, StringComparison.InvariantCultureIgnoreCase), App.GetThemeColor("ui-primary"), null, null, true)
+            string.Equals(OwnerEmail, App.User?.Username, StringComparison.InvariantCultureIgnoreCase), App.GetThemeColor("ui-primary"), JsonConvert.SerializeObject(Parties), JsonConvert.SerializeObject(Visitors), true)
         {
             IsAllDay = IsAllDay,
             IsPrivate = IsPrivate,

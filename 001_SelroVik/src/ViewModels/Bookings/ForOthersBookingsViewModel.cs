@@ -133,6 +133,8 @@ namespace SelroVik.ViewModels.Bookings
                         OwnerId = booking.Booking_Owner_Id,
                         OwnerName = booking.Booking_Owner_Name,
                         PartyCount = booking.Booking_Party_Count,
+                        Parties = booking.Booking_Parties,
+                        Visitors = booking.Booking_Parties_Visitors,
                         IsAllDay = booking.Booking_All_Day > 0,
                         IsPrivate = booking.Booking_IsPrivate > 0,
                         IsCheckedIn = booking.Booking_IsCheckedIn,

@@ -147,6 +147,8 @@ namespace SelroVik.ViewModels.Bookings
                         OwnerId = b.Booking_Owner_Id,
                         OwnerName = b.Booking_Owner_Name,
                         PartyCount = b.Booking_Party_Count,
+                        Parties = b.Booking_Parties,
+                        Visitors = b.Booking_Parties_Visitors,
                         IsAllDay = b.Booking_All_Day > 0,
                         IsPrivate = b.Booking_IsPrivate > 0,
                         IsCheckedIn = b.Booking_IsCheckedIn,

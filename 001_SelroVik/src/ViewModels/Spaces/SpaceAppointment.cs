@@ -128,6 +128,14 @@ namespace SelroVik.ViewModels.Spaces
         /// </summary>
         public TaskViewModel CateringTask { get; set; }
 
+        /// <summary>
+        /// The extras of the booking's space (catering with room clearing, presentation and hearing aids), as
+        /// offered once a booking is made; null without a space.
+        /// </summary>
+        public BookedControlsPopupViewModel Extras => _extras ?? (_extras = Space == null ? null : new BookedControlsPopupViewModel(Space, this));
+
+        private BookedControlsPopupViewModel _extras;
+
         public ObservableCollection<AttendeeViewModel> Attendees { get; } = new ObservableCollection<AttendeeViewModel>();
 
         /// <summary>
@@ -188,6 +196,8 @@ namespace SelroVik.ViewModels.Spaces
             get => StartTime.Date;
             set
             {
+                if (value == Day)
+                    return;
                 var length = EndTime - StartTime;
                 StartTime = value.Date + StartTime.TimeOfDay;
                 EndTime = StartTime + length;
@@ -197,13 +207,24 @@ namespace SelroVik.ViewModels.Spaces
         public TimeSpan StartTimeOfDay
         {
             get => StartTime.TimeOfDay;
-            set => StartTime = StartTime.Date + value;
+            set
+            {
+                if (value != StartTimeOfDay)
+                    StartTime = StartTime.Date + value;
+            }
         }
 
+        /// <summary>
+        /// An end before the start's time of day falls on the next day.
+        /// </summary>
         public TimeSpan EndTimeOfDay
         {
             get => EndTime.TimeOfDay;
-            set => EndTime = StartTime.Date + value;
+            set
+            {
+                if (value != EndTimeOfDay)
+                    EndTime = StartTime.Date.AddDays(value < StartTimeOfDay ? 1 : 0) + value;
+            }
         }
 
         private DateTime BuildingStart => StartTime.ToTimeZone(Building?.TimeZone, Building?.TimeZoneDST ?? 0);
@@ -271,6 +292,17 @@ namespace SelroVik.ViewModels.Spaces
             CateringTask = other.CateringTask;
         }
 
+        /// <summary>
+        /// Finds the booking's open catering order among its building's tasks, so that it can be amended or cancelled.
+        /// </summary>
+        public async Task LoadCateringTaskAsync()
+        {
+            var response = await IBSSAPIService.GetTasksAsync(Building?.BuildingId ?? App.LastSelectedBuildingId, false);
+            var task = response.Model?.FirstOrDefault(t => t.Booking_Id == Id?.ToString() && t.Task_Category_Name == "Catering" && TaskViewModel.IsOpenStatus(t.Task_Status));
+            if (task != null)
+                CateringTask = new TaskViewModel(task, Space?.SpaceId);
+        }
+
         public void AddVisitor(AttendeeViewModel visitor)
         {
             visitor.IsVisitor = true;
@@ -326,8 +358,8 @@ namespace SelroVik.ViewModels.Spaces
                 var end = EndTime.ToUniversalTime();
                 var parties = Attendees.Count + 1;
                 var response = Id == null
-                    ? await IBSSAPIService.CreateBookingAsync(NodeId, Space.SpaceId, Subject, start, end, IsAllDay, IsPrivate, parties, OwnerEmail)
-                    : await IBSSAPIService.UpdateBookingAsync(NodeId, Id.ToString(), Subject, start, end, IsAllDay, IsPrivate, parties);
+                    ? await IBSSAPIService.CreateBookingAsync(NodeId, Space.SpaceId, Subject, start, end, IsAllDay, IsPrivate, parties, OwnerEmail, Booking_Parties, Booking_Parties_Visitors)
+                    : await IBSSAPIService.UpdateBookingAsync(NodeId, Id.ToString(), Subject, start, end, IsAllDay, IsPrivate, parties, Booking_Parties, Booking_Parties_Visitors);
                 if (!response.IsSuccessful)
                 {
                     await App.HandleError(response, PopupType.Warning);

@@ -243,7 +243,8 @@ namespace SelroVik.ViewModels.Spaces
             if (request?.Date != null && request.StartTime != null)
             {
                 start = request.Date.Value.Date.Add(request.StartTime.Value);
-                end = request.EndTime != null ? request.Date.Value.Date.Add(request.EndTime.Value) : start.AddHours(1);
+                // An end before the start, as of a colleague's booking past midnight, falls on the next day.
+                end = request.EndTime != null ? request.Date.Value.Date.AddDays(request.EndTime < request.StartTime ? 1 : 0).Add(request.EndTime.Value) : start.AddHours(1);
             }
             var booking = new SpaceAppointment(this, null, start, end, Name, null, true, App.GetThemeColor("ui-primary"), null, null, false);
             await Push(new BookingDetailPage(booking));
