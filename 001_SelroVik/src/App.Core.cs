@@ -18,8 +18,10 @@ using Splat;
 using Xamarin.CommunityToolkit.Helpers;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using ZallaRa;
 using ZallaRa.Models;
 using ZallaRa.Resources;
+using ZallaRa.Services;
 
 namespace SelroVik
 {
@@ -50,6 +52,9 @@ namespace SelroVik
             Locator.CurrentMutable.RegisterConstant<IPreferenceService>(new PreferenceService());
 
             RegisterRoutes();
+            IBSSAPIService.RefreshToken = RefreshToken;
+            SharedGlobal.VersionName = AppInfo.VersionString;
+            int.TryParse(AppInfo.BuildString, out SharedGlobal.Build);
             MainPage = new StartPage();
         }
 
@@ -92,6 +97,7 @@ namespace SelroVik
             Routing.RegisterRoute("visitorcheckin", typeof(CheckinVisitorPage));
             Routing.RegisterRoute("addvisitor", typeof(AddVisitorPage));
             Routing.RegisterRoute("preferences", typeof(PreferencesPage));
+            Routing.RegisterRoute("more", typeof(MorePage));
         }
 
         /// <summary>
@@ -123,14 +129,11 @@ namespace SelroVik
 
         /// <summary>
         /// Shows the popup for a failed API call: the server's message, or one for its status. An unauthorised
-        /// answer first tries a new token; when that works there is nothing to show.
+        /// answer comes here only when no new token could be had (IBSSAPIService.RefreshToken).
         /// </summary>
         public static async Task HandleError(ResponseModel response, PopupType type)
         {
             if (response == null || response.IsSuccessful)
-                return;
-
-            if (response.StatusCode == HttpStatusCode.Unauthorized && await RefreshToken())
                 return;
 
             string message;

@@ -162,19 +162,11 @@ namespace SelroVik
             moreList.SetBinding(SfListView.SelectionChangedCommandParameterProperty, "Route");
 
             var moreItemTemplate = new DataTemplate();
-            ((Xamarin.Forms.Internals.IDataTemplate)moreItemTemplate).LoadTemplate = new MoreItemTemplate
-            {
-                parentValues = new object[] { moreItemTemplate, moreList, moreGrid, moreBorder, morePanel, layout, navigationDrawer, this },
-                root = this
-            }.LoadDataTemplate;
+            ((Xamarin.Forms.Internals.IDataTemplate)moreItemTemplate).LoadTemplate = LoadDataTemplate;
             moreList.ItemTemplate = moreItemTemplate;
 
             var selectedMoreItemTemplate = new DataTemplate();
-            ((Xamarin.Forms.Internals.IDataTemplate)selectedMoreItemTemplate).LoadTemplate = new SelectedMoreItemTemplate
-            {
-                parentValues = new object[] { selectedMoreItemTemplate, moreList, moreGrid, moreBorder, morePanel, layout, navigationDrawer, this },
-                root = this
-            }.LoadDataTemplate;
+            ((Xamarin.Forms.Internals.IDataTemplate)selectedMoreItemTemplate).LoadTemplate = new TabItemTemplate().LoadDataTemplate;
             moreList.SelectedItemTemplate = selectedMoreItemTemplate;
 
             moreGrid.Children.Add(moreList);

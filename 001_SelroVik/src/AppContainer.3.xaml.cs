@@ -8,13 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AppContainer : ContentPage
 	{
-		public AppContainer ()
-		{
-			InitializeComponent ();
-		}
 		/// <summary>
 		/// Builds one tab item: a 76-unit grid split into two equal star rows, so each row gets 38,
 		/// the 32x32 icon in row 0 and the title in row 1.

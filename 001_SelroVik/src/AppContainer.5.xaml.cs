@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppContainer : ContentPage
     {
         private sealed partial class TabItemTemplate

@@ -42,6 +42,7 @@ namespace AndroidLauncher
                 manifest = XDocument.Load(stream);
             StandInDevice.PackageName = (string)manifest.Root.Attribute("package");
             StandInDevice.VersionString = (string)manifest.Root.Attribute(android + "versionName");
+            StandInDevice.BuildString = (string)manifest.Root.Attribute(android + "versionCode");
 
             var activity = manifest.Descendants("activity").FirstOrDefault(a => a.Elements("intent-filter").Any(f =>
                 f.Elements("action").Any(e => (string)e.Attribute(android + "name") == Intent.ActionMain)

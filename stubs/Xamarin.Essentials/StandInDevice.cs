@@ -52,10 +52,12 @@ namespace Xamarin.Essentials
         public static AppTheme RequestedTheme { get; set; } = ParseTheme(Environment.GetEnvironmentVariable("DEVICE_THEME"));
 
         /// <summary>The device's position, or null when it has no fix.</summary>
-        /// <summary>The installed app's package name and version name (AppInfo), set by the host from the app's manifest.</summary>
+        /// <summary>The installed app's package name, version name and version code (AppInfo), set by the host from the app's manifest.</summary>
         public static string PackageName { get; set; } = "";
 
         public static string VersionString { get; set; } = "1.0";
+
+        public static string BuildString { get; set; } = "1";
 
         public static Location Location { get; set; } = ParseLocation(Environment.GetEnvironmentVariable("DEVICE_LOCATION"));
 

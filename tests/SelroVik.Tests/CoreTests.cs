@@ -8,10 +8,18 @@ using System.Threading.Tasks;
 using IbssApiServer;
 using Newtonsoft.Json.Linq;
 using SelroVik.DEBUG.Pages;
+using SelroVik.Data.Entities;
+using SelroVik.Pages;
 using SelroVik.Pages.Booking;
+using SelroVik.Pages.Faults;
 using SelroVik.Pages.Popups;
 using SelroVik.Pages.Preferences;
 using SelroVik.Services;
+using SelroVik.ViewModels;
+using SelroVik.ViewModels.Faults;
+using SelroVik.Views;
+using Syncfusion.ListView.XForms;
+using SwipeDirection = Syncfusion.ListView.XForms.SwipeDirection;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Xunit;
@@ -44,6 +52,9 @@ namespace SelroVik.Tests
 
         private static T Ui<T>(Func<T> func) => HeadlessPlatform.RunOnUiThread(func);
 
+        private static T Find<T>(Element root) where T : Element =>
+            root is T found ? found : ((IElementController)root).LogicalChildren.Select(Find<T>).FirstOrDefault(x => x != null);
+
         [Fact]
         public void AbsoluteRoutesSelectTheirTabAndSubTabThenOpenThePage()
         {
@@ -71,6 +82,16 @@ namespace SelroVik.Tests
                 AppContainer.TabRouteChanged -= onRoute;
                 AppContainer.SubTabChanged -= onSubTab;
             }
+        }
+
+        [Fact]
+        public void TheMoreLinkOpensTheListOfTheMoreItems()
+        {
+            ShowShell();
+            HeadlessPlatform.RunOnUiThread(() => _ = App.NavigateByURI(new Uri("roamer://home/more")));
+            AppFixture.WaitForPage<MorePage>();
+            Assert.Contains("Label: Visitors", AppFixture.Screen);
+            AppFixture.Back();
         }
 
         [Fact]
@@ -120,33 +141,93 @@ namespace SelroVik.Tests
         }
 
         [Fact]
-        public void TheDrawersPreferencesListThePreferencePagesAndInDebugModeTheDebugPages()
+        public void TheDrawersPreferencesListThePreferencePagesAndInADebugBuildTheDebugPages()
         {
             ShowShell();
             _fixture.GoTo("//home");
             AppFixture.Ui(() => ((AppShell)Shell.Current).ToggleDrawer(true));
             AppFixture.Tap(AppResources.UserPreferences);
             AppFixture.WaitForPage<PreferencesPage>();
-            Assert.DoesNotContain("DEBUG", AppFixture.Screen);
-            SharedGlobal.SetDebugMode(true);
+            foreach (var (entry, page) in new[] { (AppResources.Building_Header, typeof(BuildingPreferencesPage)),
+                (AppResources.UserPreferences_CalendarSync, typeof(CalendarIntegrationPage)), (AppResources.Preferences_Cards, typeof(CardsPreferencesPage)),
+                (AppResources.Env_Header, typeof(EnvironmentalPreferencesPage)), (AppResources.Diagnostics_Header, typeof(DiagnosticsPreferencesPage)),
+                ("DEBUG", typeof(DEBUGSettingsPage)) })
+            {
+                AppFixture.Tap(entry);
+                AppFixture.WaitFor(() => page.IsInstanceOfType(AppFixture.CurrentPage), page.Name);
+                AppFixture.Back();
+                AppFixture.WaitForPage<PreferencesPage>();
+            }
+
+            // The DEBUG page's fault link hands its space to the fault page.
+            AppFixture.Tap("DEBUG");
+            AppFixture.WaitForPage<DEBUGSettingsPage>();
+            AppFixture.Tap("FaultsPage");
+            var faults = AppFixture.WaitForPage<ReportFaultTypePage>();
+            Assert.Equal("15_GF-SC-R004", ((FaultsViewModel)faults.BindingContext).SpaceId);
+            _fixture.GoTo("//home");
+        }
+
+        [Fact]
+        public async Task ABuildingRefusedInTheDrawerIsNotKeptAsTheLastChosen()
+        {
+            ShowShell();
+            AppFixture.Ui(() => ((AppShell)Shell.Current).ToggleDrawer(true));
+            AppFixture.Tap("Riverside Court");
+            AppFixture.WaitFor(() => AppFixture.CurrentPage is DefaultPopup, "the no-rights popup");
+            AppFixture.Back();
             try
             {
-                foreach (var (entry, page) in new[] { (AppResources.Building_Header, typeof(BuildingPreferencesPage)),
-                    (AppResources.UserPreferences_CalendarSync, typeof(CalendarIntegrationPage)), (AppResources.Preferences_Cards, typeof(CardsPreferencesPage)),
-                    (AppResources.Env_Header, typeof(EnvironmentalPreferencesPage)), (AppResources.Diagnostics_Header, typeof(DiagnosticsPreferencesPage)),
-                    ("DEBUG", typeof(DEBUGSettingsPage)) })
-                {
-                    AppFixture.Tap(entry);
-                    AppFixture.WaitFor(() => page.IsInstanceOfType(AppFixture.CurrentPage), page.Name);
-                    AppFixture.Back();
-                    AppFixture.WaitForPage<PreferencesPage>();
-                }
+                Assert.Equal(10, BuildingService.Instance.SelectedBuilding.BuildingId);
+                Assert.Equal(10, App.LastSelectedBuildingId);
+                Assert.Equal(10, (await App.Database.ReadSubscriptionAsync(App.ActiveSubscription.Entity.Id)).LastSelectedBuildingId);
             }
             finally
             {
-                SharedGlobal.SetDebugMode(false);
-                AppFixture.Back();
+                // The refused building's check took the rights away; choosing building 10 again brings them back.
+                AppFixture.Ui(() => _ = App.ChangeBuilding(10));
+                AppFixture.WaitFor(() => AppRights.CheckRight(WidgetsRights.QuickSearch), "building 10's rights");
             }
+        }
+
+        [Fact]
+        public async Task AnAccountSwipedInTheDrawerIsDeleted()
+        {
+            ShowShell();
+            var other = new SubscriptionViewModel(new SubscriptionEntity { ApiCode = "other-tenant", Name = "Other tenant", Username = "sam@other.example" });
+            await App.Database.CreateOrUpdateSubscriptionAsync(other.Entity);
+            AppFixture.Ui(() => App.Subscriptions.Add(other));
+            AppFixture.Ui(() => ((AppShell)Shell.Current).ToggleDrawer(true));
+            var accounts = AppFixture.Ui(() => Find<NavigationMenuView>(AppFixture.CurrentPage).FindByName<SfListView>("subscriptionList"));
+
+            Assert.True(AppFixture.Ui(() => accounts.SwipeItem(other, SwipeDirection.Left)));
+            AppFixture.Tap(AppResources.Swipe_Delete);
+            AppFixture.WaitFor(() => !App.Subscriptions.Contains(other), "the account gone");
+            Assert.Null(await App.Database.ReadSubscriptionAsync(other.Entity.Id));
+            AppFixture.Ui(() => ((AppShell)Shell.Current).ToggleDrawer(false));
+        }
+
+        [Fact]
+        public void ADiagnosticsCheckWhoseCallFailsShowsFailed()
+        {
+            ShowShell();
+            var api = Environment.GetEnvironmentVariable(IBSSAPIService.ApiUrlSetting);
+            var page = AppFixture.Ui(() => new DiagnosticsPerformanceTestPage());
+            AppFixture.Ui(() => _ = Shell.Current.Navigation.PushAsync(page));
+            AppFixture.WaitForPage<DiagnosticsPerformanceTestPage>();
+            // The API is out of reach.
+            Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, "https://127.0.0.1:1/{code}");
+            try
+            {
+                AppFixture.Tap(AppResources.Diagnostics_RunTests);
+                AppFixture.WaitFor(() => page.ViewModel.Tests.All(t => t.IsFailed), "every check failed");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable(IBSSAPIService.ApiUrlSetting, api);
+            }
+            Assert.Equal(page.ViewModel.Tests.Count, AppFixture.Screen.Split('\n').Count(l => l.Trim() == "Label: Failed"));
+            AppFixture.Back();
         }
 
         [Fact]

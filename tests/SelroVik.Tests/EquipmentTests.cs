@@ -138,5 +138,30 @@ namespace SelroVik.Tests
             Back();
             Back();
         }
+
+        [Fact]
+        public void TheEquipmentsOpenTasksShowOnItsPage()
+        {
+            var open = new JObject { ["Task_Id"] = 4901, ["Task_Type_Name"] = "Lamp failure", ["Task_Status"] = "Open", ["Node_Id"] = 12, ["Space_Id"] = "HP-1-MR3", ["Equip_Id"] = "EQ-PA-01", ["Task_Due_Date"] = DateTime.UtcNow.AddDays(1) };
+            var resolved = (JObject)open.DeepClone();
+            resolved["Task_Id"] = 4902;
+            resolved["Task_Type_Name"] = "Overheating";
+            resolved["Task_Status"] = "Resolved";
+            _app.Server.Store.List("Tasks").Add(open);
+            _app.Server.Store.List("Tasks").Add(resolved);
+            try
+            {
+                _app.GoTo("equipmentdetail?eq=EQ-PA-01");
+                ShowsEquipment("Portable projector");
+                WaitFor(() => Screen.Contains("Lamp failure"), "the open task");
+                Assert.DoesNotContain("Overheating", Screen);
+                Back();
+            }
+            finally
+            {
+                open.Remove();
+                resolved.Remove();
+            }
+        }
     }
 }

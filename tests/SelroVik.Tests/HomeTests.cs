@@ -202,5 +202,16 @@ namespace SelroVik.Tests
                 second.Stop();
             }
         }
+
+        [Fact]
+        public void TheBellShowsAsSoonAsTheSignInHasSelectedTheBuilding()
+        {
+            AppFixture.Ui(() => _ = _app.App.LogOut(false));
+            AppFixture.WaitForPage<Pages.Login.LoginPage>();
+            _app.SignIn();
+            AppFixture.WaitFor(() => Find<MainPage>(AppFixture.CurrentPage)?.ViewModel != null, "the home page");
+            var bell = AppFixture.Ui(() => Find<MainPage>(AppFixture.CurrentPage).FindByName<View>("notificationButton"));
+            AppFixture.WaitFor(() => bell.IsVisible, "the bell");
+        }
     }
 }

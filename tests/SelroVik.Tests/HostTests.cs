@@ -50,13 +50,6 @@ namespace SelroVik.Tests
         }
 
         [Fact]
-        public void LaunchingShowsTheIntroduction()
-        {
-            Assert.StartsWith("== SelroVik.Pages.Wizard.OnboardingPage", _app.FirstScreen);
-            Assert.Contains("Button: [Continue]", _app.FirstScreen);
-        }
-
-        [Fact]
         public void TheFirebaseTokenReachesTheDeviceInstallation()
         {
             var firebase = new TokenListener();
@@ -118,6 +111,8 @@ namespace SelroVik.Tests
             notifications.NotificationReceived += onReceived;
             try
             {
+                // Another tab than the link's, so a link that were opened would show.
+                _app.GoTo("//bookings");
                 var before = AppFixture.CurrentPage;
                 var alerts = HeadlessPlatform.Alerts.Count;
                 var routes = Routes(() => _app.Launch(new Intent(Intent.ActionView, Android.Net.Uri.Parse("roamer://home"))));

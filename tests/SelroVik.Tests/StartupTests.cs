@@ -90,20 +90,43 @@ namespace SelroVik.Tests
         }
 
         [Fact]
-        public async Task AnUnauthorisedAnswerGetsANewTokenFromTheProvider()
+        public void ACallRefusedForAnExpiredTokenIsMadeAgainWithANewOne()
         {
             _app.SignIn();
             // The session's token runs out.
-            _app.Server.Store.Tokens[IBSSAPIService.Token]["Expires"] = DateTime.UtcNow.AddMinutes(-1);
-            var refused = await IBSSAPIService.GetAppRightsAsync(10);
-            Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
+            var expired = IBSSAPIService.Token;
+            _app.Server.Store.Tokens[expired]["Expires"] = DateTime.UtcNow.AddMinutes(-1);
 
-            var handled = Ui(() => App.HandleError(refused, PopupType.Warning));
-            WaitFor(() => handled.IsCompleted, "the refresh");
-
-            Assert.True((await IBSSAPIService.GetAppRightsAsync(10)).IsSuccessful);
+            _app.GoTo("//bookings");
+            WaitFor(() => Screen.Contains("Design sprint"), "the bookings");
+            Assert.NotEqual(expired, IBSSAPIService.Token);
             Assert.Equal(IBSSAPIService.Token, App.User.Token);
             Assert.IsNotType<DefaultPopup>(CurrentPage);
+        }
+
+        [Fact]
+        public void SignUpOnTheSignInPageSignsIn()
+        {
+            SignOut();
+            Tap(AppResources.Login_CreateAccount_C);
+            WaitFor(() => _app.App.MainPage is AppShell && App.User?.Username == Me, "the home tab");
+        }
+
+        [Fact]
+        public void AnErrorReportCarriesTheAppsVersionAndBuild()
+        {
+            var log = new System.IO.StringWriter();
+            var console = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                ZallaRa.SharedGlobal.TrackError(new InvalidOperationException("test"));
+            }
+            finally
+            {
+                Console.SetError(console);
+            }
+            Assert.Contains($"Version Name={Xamarin.Essentials.AppInfo.VersionString}, Build={Xamarin.Essentials.AppInfo.BuildString}", log.ToString());
         }
 
         [Fact]

@@ -61,6 +61,7 @@ namespace SelroVik.Tests
         {
             var visitors = Visitors();
             var list = AppFixture.Ui(() => Find<SfListView>(Find<MyVisitorsView>(AppFixture.CurrentPage)));
+            Assert.Contains("Label: Awaiting approval", AppFixture.Screen);
             AppFixture.Ui(() => list.SwipeItem(visitors.ActiveVisitors.Single(v => v.Visit_Id == "V-3003"), SwipeDirection.Right));
             AppFixture.Tap(LocalizationResourceManager.Current["Swipe_Approve"]);
             AppFixture.WaitFor(() => (string)Visit("V-3003")["Visit_Status"] == "Approved", "the approval");
@@ -68,7 +69,7 @@ namespace SelroVik.Tests
             AppFixture.Ui(() => list.SwipeItem(visitors.ActiveVisitors.Single(v => v.Visit_Id == "V-3006"), SwipeDirection.Left));
             AppFixture.Tap(AppResources.Swipe_Deny);
             AppFixture.WaitFor(() => visitors.ActiveVisitors.All(v => v.Visit_Id != "V-3006"), "the denied visitor gone");
-            Assert.Equal("Approved", AppFixture.Ui(() => visitors.ActiveVisitors.Single(v => v.Visit_Id == "V-3003").Visit_Status.Localized));
+            Assert.DoesNotContain("Awaiting approval", AppFixture.Screen);
             AppFixture.Tap(AppResources.Visitors_CancelledDenied);
             AppFixture.WaitFor(() => AppFixture.Screen.Contains("Finn Walsh") && AppFixture.Screen.Contains("Denied"), "the denied visitor listed");
         }

@@ -48,6 +48,11 @@ namespace SelroVik.ViewModels
                 .QueryWhenChanged(items => items.Count)
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToPropertyEx(this, x => x.NotificationCount);
+
+            // The building is selected once its rights are set, so the bell follows them from then on.
+            BuildingService.Instance.WhenAnyValue(x => x.SelectedBuilding)
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Subscribe(_ => this.RaisePropertyChanged(nameof(IsNotificationButtonVisible)));
         }
 
         public ObservableCollection<ICard> Cards => _preferenceService?.Cards;

@@ -9,13 +9,10 @@ using DynamicData.Binding;
 using ReactiveUI;
 using ReactiveUI.XamForms;
 
-using FFImageLoading.Svg.Forms;
-
 using Splat;
 using SelroVik.ViewModels;
 using Sharpnado.Tabs;
 using Syncfusion.XForms.Border;
-using Syncfusion.SfTabView.XForms;
 using SelroVik.Services;
 using System.Reactive.Subjects;
 using Syncfusion.XForms.Buttons;
@@ -26,7 +23,6 @@ using Xamarin.CommunityToolkit.Extensions;
 
 namespace SelroVik.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NavigationMenuView : ReactiveContentView<MasterViewModel>
     {
         private Grid CreateAddAccountItem()
@@ -69,17 +65,6 @@ namespace SelroVik.Views
             grid.Children.Add(label);
 
             return grid;
-        }
-
-        /// <summary>
-        /// The view's own Resources win over the application's. A key found in neither makes the
-        /// application dictionary's indexer throw.
-        /// </summary>
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

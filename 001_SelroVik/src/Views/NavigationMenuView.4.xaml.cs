@@ -11,27 +11,6 @@ namespace SelroVik.Views
 {
     public partial class NavigationMenuView : ReactiveContentView<MasterViewModel>
     {
-        public NavigationMenuView()
-        {
-            InitializeComponent();
-
-            if (Device.RuntimePlatform == Device.Android)
-            {
-                // When no listener is registered, the null check skips the hook and the back
-                // button keeps its default behaviour.
-                var dependency = Locator.Current.GetService<IBackButtonListener>();
-                dependency?.AddAction(() =>
-                {
-                    // The task is not awaited, so the handler returns before the drawer finishes
-                    // opening or closing.
-                    DrawerContainer.OpenCloseDrawerAsync();
-                    // Returning true tells the back-button listener the press was handled here, so
-                    // the default back navigation does not also run.
-                    return true;
-                });
-            }
-        }
-
         private sealed partial class MenuItemTemplate
         {
             internal object LoadDataTemplate()

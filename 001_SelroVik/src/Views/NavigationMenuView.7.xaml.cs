@@ -10,10 +10,6 @@ namespace SelroVik.Views
 	public partial class NavigationMenuView : ReactiveContentView<MasterViewModel>
 	{
 		
-		public NavigationMenuView ()
-		{	
-		}
-
 		/// <summary>
 		/// Each row is a two-column grid: the icon spans both rows of the first column, and the
 		/// display name sits above the user name in the second.
@@ -93,17 +89,5 @@ namespace SelroVik.Views
 				return new ViewCell { View = rowGrid };
 			});
 		}
-
-		/// <summary>
-		/// Resources on this view win over the application's; a key found in neither throws from
-		/// the application dictionary.
-		/// </summary>
-		private object FindResource(string key)
-		{
-			if (Resources != null && Resources.TryGetValue(key, out var value))
-				return value;
-			return Application.Current.Resources[key];
-		}
-		
 	}
 }

@@ -8,6 +8,18 @@ namespace SelroVik.Views {
     public partial class NavigationMenuView : global::ReactiveUI.XamForms.ReactiveContentView<global::SelroVik.ViewModels.MasterViewModel> {
         
         [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private global::Syncfusion.ListView.XForms.SfListView navigationList;
+        
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private global::Syncfusion.ListView.XForms.SfListView subscriptionList;
+        
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private global::Syncfusion.XForms.Buttons.SfButton HelpButton;
+        
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+        private global::Syncfusion.XForms.Buttons.SfButton PreferencesButton;
+        
+        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent() {
             var grid = new Grid();
             SetThemeResource(grid, VisualElement.BackgroundColorProperty, "Background-Light", "Background-Dark");
@@ -52,15 +64,15 @@ namespace SelroVik.Views {
             navigationList.SelectionChanged += NavigationList_OnSelectionChanged;
 
             var navigationHeaderTemplate = new DataTemplate();
-            ((IDataTemplate)navigationHeaderTemplate).LoadTemplate = new NavigationHeaderTemplate { parentValues = new object[] { navigationHeaderTemplate, navigationList, grid, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)navigationHeaderTemplate).LoadTemplate = SelectBuildingsHeaderTemplate.CreateContent;
             navigationList.HeaderTemplate = navigationHeaderTemplate;
 
             var navigationItemTemplate = new DataTemplate();
-            ((IDataTemplate)navigationItemTemplate).LoadTemplate = new NavigationItemTemplate { parentValues = new object[] { navigationItemTemplate, navigationList, grid, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)navigationItemTemplate).LoadTemplate = CreateMenuItemTemplate().CreateContent;
             navigationList.ItemTemplate = navigationItemTemplate;
 
             var navigationSelectedItemTemplate = new DataTemplate();
-            ((IDataTemplate)navigationSelectedItemTemplate).LoadTemplate = new NavigationSelectedItemTemplate { parentValues = new object[] { navigationSelectedItemTemplate, navigationList, grid, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)navigationSelectedItemTemplate).LoadTemplate = new MenuItemTemplate().LoadDataTemplate;
             navigationList.SelectedItemTemplate = navigationSelectedItemTemplate;
             grid.Children.Add(navigationList);
 
@@ -85,26 +97,27 @@ namespace SelroVik.Views {
             subscriptionList.SetBinding(global::Syncfusion.ListView.XForms.SfListView.SelectedItemProperty, new Binding("SelectedSubscription", BindingMode.TwoWay));
             subscriptionList.SetBinding(global::Syncfusion.ListView.XForms.SfListView.ItemsSourceProperty, new Binding(".", source: App.Subscriptions));
             subscriptionList.ItemSize = 50;
+            subscriptionList.AllowSwiping = true;
             subscriptionList.IsStickyHeader = true;
 
             var subscriptionHeaderTemplate = new DataTemplate();
-            ((IDataTemplate)subscriptionHeaderTemplate).LoadTemplate = new SubscriptionHeaderTemplate { parentValues = new object[] { subscriptionHeaderTemplate, subscriptionList, grid, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)subscriptionHeaderTemplate).LoadTemplate = CreateAccountsHeaderTemplate().CreateContent;
             subscriptionList.HeaderTemplate = subscriptionHeaderTemplate;
 
             var subscriptionItemTemplate = new DataTemplate();
-            ((IDataTemplate)subscriptionItemTemplate).LoadTemplate = new SubscriptionItemTemplate { parentValues = new object[] { subscriptionItemTemplate, subscriptionList, grid, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)subscriptionItemTemplate).LoadTemplate = CreateAccountItemCell;
             subscriptionList.ItemTemplate = subscriptionItemTemplate;
 
             var subscriptionSelectedItemTemplate = new DataTemplate();
-            ((IDataTemplate)subscriptionSelectedItemTemplate).LoadTemplate = new SubscriptionSelectedItemTemplate { parentValues = new object[] { subscriptionSelectedItemTemplate, subscriptionList, grid, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)subscriptionSelectedItemTemplate).LoadTemplate = CreateAccountItemTemplate().CreateContent;
             subscriptionList.SelectedItemTemplate = subscriptionSelectedItemTemplate;
 
             var subscriptionRightSwipeTemplate = new DataTemplate();
-            ((IDataTemplate)subscriptionRightSwipeTemplate).LoadTemplate = new SubscriptionRightSwipeTemplate { parentValues = new object[] { subscriptionRightSwipeTemplate, subscriptionList, grid, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)subscriptionRightSwipeTemplate).LoadTemplate = CreateRemoveSubscriptionView;
             subscriptionList.RightSwipeTemplate = subscriptionRightSwipeTemplate;
 
             var subscriptionFooterTemplate = new DataTemplate();
-            ((IDataTemplate)subscriptionFooterTemplate).LoadTemplate = new SubscriptionFooterTemplate { parentValues = new object[] { subscriptionFooterTemplate, subscriptionList, grid, this }, root = this }.LoadDataTemplate;
+            ((IDataTemplate)subscriptionFooterTemplate).LoadTemplate = CreateAddAccountItem;
             subscriptionList.FooterTemplate = subscriptionFooterTemplate;
             grid.Children.Add(subscriptionList);
 

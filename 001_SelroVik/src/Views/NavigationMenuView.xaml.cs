@@ -50,11 +50,10 @@ namespace SelroVik.Views
             if (!(addedItem is BuildingViewModel building)) return;
 
             ((AppShell) Shell.Current).ToggleDrawer(false);
-            App.ActiveSubscription.LastSelectedBuildingId = building.BuildingId;
-            App.Database.UpdateSubscriptionAsync(App.ActiveSubscription.Entity).ConfigureAwait(false).GetAwaiter();
             // The building switch is awaited before navigating so it finishes before the home page
-            // opens.
+            // opens. It keeps the building as the last selected only when its rights let the user in.
             await App.ChangeBuilding(building.BuildingId, true);
+            App.Database.UpdateSubscriptionAsync(App.ActiveSubscription.Entity).ConfigureAwait(false).GetAwaiter();
             await App.Navigate("//home", true);
         }
     }

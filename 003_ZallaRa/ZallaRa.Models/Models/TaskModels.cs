@@ -21,6 +21,10 @@ namespace ZallaRa.Models
         public int Node_Id { get; set; }
         public string Space_Id { get; set; }
         public string Space_Name { get; set; }
+        /// <summary>
+        /// The equipment a fault was reported on, null for other tasks.
+        /// </summary>
+        public string Equip_Id { get; set; }
         public string Meta_Loc_Zone { get; set; }
         public string Resolve_Notes { get; set; }
         public DateTime Catering_Service_Time { get; set; }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
@@ -98,6 +99,12 @@ namespace ZallaRa.Services
         /// The token sent with every call; set by a successful Login.
         /// </summary>
         public static string Token { get; set; }
+
+        /// <summary>
+        /// Gets a new token when the API answers that the kept one is no longer accepted; true when it did,
+        /// and the call is then made once more with the new one.
+        /// </summary>
+        public static Func<Task<bool>> RefreshToken { get; set; }
 
         #region Server and sign-in
 
@@ -566,6 +573,9 @@ namespace ZallaRa.Services
                 result.IsSuccessful = false;
                 result.Message = e.Message;
             }
+            // The repeat sends the new token itself, so it is made once only.
+            if (result.StatusCode == HttpStatusCode.Unauthorized && token == null && RefreshToken != null && await RefreshToken())
+                return await SendAsync<T>(method, path, body, Token);
             return result;
         }
 

@@ -7,7 +7,7 @@ namespace SelroVik.Pages.Preferences
 {
     /// <summary>
     /// The "preferences" route (the drawer's Preferences): lists the preference pages, and the DEBUG pages in
-    /// debug mode (SharedGlobal.SetDebugMode).
+    /// a Debug build or in debug mode (SharedGlobal.SetDebugMode).
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PreferencesPage : ContentPage
@@ -24,7 +24,12 @@ namespace SelroVik.Pages.Preferences
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // A Debug build always lists the DEBUG pages.
+#if DEBUG
+            DebugCell.IsVisible = true;
+#else
             DebugCell.IsVisible = SharedGlobal.GetIsDebugMode();
+#endif
         }
     }
 }

@@ -12,6 +12,8 @@ namespace SelroVik.Pages.Visitors
         public MyVisitorsView ()
         {
             InitializeComponent ();
+            // Each visitor shows as its card, with the visit's status.
+            listview.ItemTemplate = new DataTemplate ( CreateVisitorCell );
             // The XAML's swipe templates are empty shells: approve shows on a swipe to the right, deny to the left.
             listview.LeftSwipeTemplate = new DataTemplate ( () => new ApproveTemplate ().LoadDataTemplate () );
             listview.RightSwipeTemplate = new DataTemplate ( CreateDenySwipeView );

@@ -243,7 +243,12 @@ namespace SelroVik.ViewModels.Equipment
 
         private async Task<List<TaskViewModel>> LoadTasksImpl()
         {
-            return new List<TaskViewModel>();
+            // The building's open tasks raised for this equipment.
+            var response = await IBSSAPIService.GetTasksAsync(App.LastSelectedBuildingId, false);
+            return (response.Model ?? new List<TaskModel>())
+                .Where(x => x.Equip_Id == _equipId && TaskViewModel.IsOpenStatus(x.Task_Status))
+                .Select(x => new TaskViewModel(x, x.Space_Id))
+                .ToList();
         }
         #endregion
     }

@@ -8,6 +8,7 @@ using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
 using System.Threading.Tasks;
 
+using ZallaRa.Models;
 using ZallaRa.Services;
 
 using ReactiveUI;
@@ -94,8 +95,14 @@ namespace SelroVik.ViewModels.Preferences
                 IsFailed = false;
                 IsRunning = true;
                 _stopwatch.Start();
-                await _testAction();
+                var call = _testAction();
+                await call;
                 _stopwatch.Stop();
+                // The API client answers a failed call instead of throwing: a response that isn't
+                // successful (or Login's false) fails the check as an exception does.
+                var answer = call.GetType().GetProperty("Result")?.GetValue(call);
+                if (answer is ResponseModel response && !response.IsSuccessful || answer is false)
+                    throw new InvalidOperationException(TestName);
                 Time = _stopwatch.Elapsed;
                 IsFinished = true;
             }
