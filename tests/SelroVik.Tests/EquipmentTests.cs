@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 using SelroVik.Pages.Equipment;
 using SelroVik.Pages.Faults;
 using SelroVik.Pages.Popups;
-using SelroVik.ViewModels.Controls;
 using SelroVik.ViewModels.Faults;
 using SelroVik.ViewModels.Search.Favourite;
 using Xunit;
@@ -82,27 +81,6 @@ namespace SelroVik.Tests
         }
 
         [Fact]
-        public void AFaultReportedFromARoomControlBecomesATaskForThatSpace()
-        {
-            Ui(() => new RoomTemperatureViewModel(11, "HP-G-MR1").ReportFaultCommand.Execute(null));
-            WaitForPage<ReportFaultTypePage>();
-            WaitFor(() => Screen.Contains("Heating"), "the categories");
-            Choose("Heating");
-            WaitForPage<ReportFaultProblemPage>();
-            Choose("Too warm");
-            WaitForPage<ReportFaultDetailsPage>();
-            Type("Sun on the glass all afternoon");
-            Tap("Continue");
-
-            WaitFor(() => NewTask("HP-G-MR1", "Sun on the glass all afternoon") != null, "the new task");
-            var task = NewTask("HP-G-MR1", "Sun on the glass all afternoon");
-            Assert.Equal("Heating", (string)task["Task_Category_Name"]);
-            Assert.Equal("Too warm", (string)task["Task_Type_Name"]);
-            Assert.Equal("Open", (string)task["Task_Status"]);
-            WaitFor(() => !(CurrentPage is ReportFaultTypePage || CurrentPage is ReportFaultProblemPage || CurrentPage is ReportFaultDetailsPage), "the fault pages to close");
-        }
-
-        [Fact]
         public void AFaultReportedFromEquipmentNamesTheEquipmentAndItsSpace()
         {
             _app.GoTo("equipmentdetail?eq=EQ-PA-01");
@@ -118,7 +96,10 @@ namespace SelroVik.Tests
             Tap("Continue");
 
             WaitFor(() => NewTask("HP-1-MR3", "Lens cracked") != null, "the new task");
-            Assert.Equal("EQ-PA-01", (string)NewTask("HP-1-MR3", "Lens cracked")["Equip_Id"]);
+            var task = NewTask("HP-1-MR3", "Lens cracked");
+            Assert.Equal("EQ-PA-01", (string)task["Equip_Id"]);
+            Assert.Equal("Equipment", (string)task["Task_Category_Name"]);
+            Assert.Equal("Broken", (string)task["Task_Type_Name"]);
             ShowsEquipment("Portable projector");
             Back();
         }

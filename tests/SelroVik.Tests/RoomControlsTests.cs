@@ -1,8 +1,10 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using SelroVik.Pages.Workspace;
 using SelroVik.Pages.Workspace.Controls;
 using SelroVik.ViewModels.Controls;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 using ZallaRa.Resources;
 
@@ -76,10 +78,13 @@ namespace SelroVik.Tests
         [Fact]
         public void APresetChosenWhileBusyIsNotSent()
         {
+            var before = Stored("HP-1-MR3", "Space_Blind_Value");
             var blinds = new RoomBlindsViewModel(12, "HP-1-MR3") { IsBusy = true };
-            blinds.SelectedScene = blinds.Scenes.Last();
+            blinds.SelectedScene = blinds.Scenes.First(s => s.Value != $"{before}");
             blinds.SelectionChangedCommand.Execute(null);
-            Assert.Null(blinds.IsBusyContent);
+            // A preset sent would end the busy state once the server had it.
+            HeadlessPlatform.WaitFor(() => !blinds.IsBusy, TimeSpan.FromSeconds(2));
+            Assert.Equal(before, Stored("HP-1-MR3", "Space_Blind_Value"));
         }
 
         [Fact]

@@ -65,16 +65,10 @@ namespace SelroVik.Tests
         }
 
         [Fact]
-        public void AScannedSpaceCodeOpensThatSpace()
-        {
-            Scan("sp=HP-G-MR1");
-            AppFixture.WaitForPage<SpaceDetailPage>();
-            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Boardroom"), "the space");
-        }
-
-        [Fact]
         public void ScannedCodesAndLinksOpenTheirPagesAndOtherTextIsAnError()
         {
+            Scan("sp=HP-G-MR1");
+            AppFixture.WaitFor(() => AppFixture.CurrentPage is SpaceDetailPage && AppFixture.Screen.Contains("Boardroom"), "the space");
             Scan("eq=EQ-PA-02");
             AppFixture.WaitForPage<EquipmentDetailPage>();
             AppFixture.WaitFor(() => AppFixture.Screen.Contains("Clicker and laser pointer") && AppFixture.Screen.Contains("Label: HP-0102"), "the equipment");

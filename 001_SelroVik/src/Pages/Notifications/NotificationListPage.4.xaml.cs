@@ -14,17 +14,8 @@ namespace SelroVik.Pages.Notifications
     /// <summary>
     /// The NotificationPage
     /// </summary>
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class NotificationListPage : ContentPage
     {
-        /// <summary>
-        /// The notification list page
-        /// </summary>
-        public NotificationListPage()
-        {
-            InitializeComponent();
-
-        }
         /// <summary>
         /// Creates the group header template.
         /// </summary>

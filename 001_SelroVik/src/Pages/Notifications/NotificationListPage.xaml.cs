@@ -12,6 +12,7 @@ namespace SelroVik.Pages.Notifications
         public NotificationListPage()
         {
             InitializeComponent();
+            notificationList.GroupHeaderTemplate = LoadDataTemplate();
         }
 
         protected override async void OnAppearing()

@@ -3,6 +3,7 @@ using System.Reactive;
 using System.Threading.Tasks;
 using ReactiveUI;
 using ZallaRa.Models;
+using ZallaRa.Resources;
 using ZallaRa.Services;
 
 namespace SelroVik.ViewModels.Tasks
@@ -14,7 +15,7 @@ namespace SelroVik.ViewModels.Tasks
     {
         public ObservableCollection<TaskViewModel> MyTasks => Tasks;
 
-        public string RemoveButtonText => ButtonText("Remove tasks");
+        public string RemoveButtonText => ButtonText(AppResources.Tasks_RemoveTasks);
 
         public ReactiveCommand<Unit, Unit> RemoveTasksCommand => ApplyToSelectionCommand;
 

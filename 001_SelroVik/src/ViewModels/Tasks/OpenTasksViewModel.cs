@@ -3,6 +3,7 @@ using System.Reactive;
 using System.Threading.Tasks;
 using ReactiveUI;
 using ZallaRa.Models;
+using ZallaRa.Resources;
 using ZallaRa.Services;
 
 namespace SelroVik.ViewModels.Tasks
@@ -14,7 +15,7 @@ namespace SelroVik.ViewModels.Tasks
     {
         public ObservableCollection<TaskViewModel> OpenTasks => Tasks;
 
-        public string AddButtonText => ButtonText("Add tasks");
+        public string AddButtonText => ButtonText(AppResources.Tasks_AddTasks);
 
         public ReactiveCommand<Unit, Unit> AddTasksCommand => ApplyToSelectionCommand;
 

@@ -117,8 +117,8 @@ namespace SelroVik.ViewModels.Tasks
                 var sign = left < TimeSpan.Zero ? "-" : string.Empty;
                 left = left.Duration();
                 if (left.TotalHours < 1)
-                    return $"{sign}{(int)left.TotalMinutes} min";
-                return left.TotalDays < 1 ? $"{sign}{(int)left.TotalHours} h" : $"{sign}{(int)left.TotalDays} d";
+                    return sign + string.Format(AppResources.Tasks_Minutes, (int)left.TotalMinutes);
+                return sign + (left.TotalDays < 1 ? string.Format(AppResources.Tasks_Hours, (int)left.TotalHours) : string.Format(AppResources.Tasks_Days, (int)left.TotalDays));
             }
         }
 

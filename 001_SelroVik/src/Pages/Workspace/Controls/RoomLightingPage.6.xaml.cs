@@ -8,24 +8,12 @@ using Syncfusion.XForms.Cards;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Workspace.Controls
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RoomLightingPage : ContentPage
     {
-        public RoomLightingPage()
-        {
-            InitializeComponent();
-        }
-
-        protected override void OnDisappearing()
-        {
-            base.OnDisappearing();
-        }
-
         private sealed partial class SpaceSceneTemplate
         {
             internal object LoadDataTemplate()
