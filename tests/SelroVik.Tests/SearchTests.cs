@@ -11,6 +11,7 @@ using SelroVik.ViewModels.Search;
 using SelroVik.ViewModels.Search.Questions;
 using SelroVik.ViewModels.Spaces;
 using SelroVik.Views.Map;
+using SelroVik.Views.NavigationBar;
 using Xamarin.Forms;
 using Xunit;
 using ZallaRa.Models;
@@ -66,7 +67,7 @@ namespace SelroVik.Tests
         }
 
         [Fact]
-        public void GuidedSearchEndsInResultsForItsAnswers()
+        public void GuidedSearchEndsInResultsForItsAnswersAndBooksTheNextSlot()
         {
             _app.GoTo("//search?tab=menu");
             var questions = OpenCategory("Workspaces");
@@ -80,6 +81,30 @@ namespace SelroVik.Tests
             var results = (SearchResultsViewModel)AppFixture.WaitForPage<SearchResultsPage>().BindingContext;
             AppFixture.WaitFor(() => results.SearchResults.Count > 0, "the results");
             Assert.All(results.SearchResults, r => Assert.Equal("MeetingRoom", ((SpaceViewModel)r).SpaceTypeRaw));
+
+            // No time was chosen ("Anytime"): the booking takes the next slot.
+            AppFixture.Choose("Boardroom");
+            var booking = (SpaceAppointment)AppFixture.WaitForPage<BookingDetailPage>().BindingContext;
+            Assert.InRange(booking.StartTime, DateTime.Now, DateTime.Now.AddHours(1));
+        }
+
+        [Fact]
+        public void TheFilterNarrowsTheResultsToAFloor()
+        {
+            _app.GoTo($"search?searchtype={SearchType.Workspace}");
+            var page = AppFixture.WaitForPage<SearchResultsPage>();
+            var results = (SearchResultsViewModel)page.BindingContext;
+            AppFixture.WaitFor(() => results.SearchResults.Count > 0, "the results");
+
+            AppFixture.Tap(AppResources.Search_Filter);
+            AppFixture.Ui(() =>
+            {
+                var filter = (StackLayout)page.FindByName<ScrollView>("filterView").Content;
+                var floors = filter.Children.OfType<Picker>().Single(p => p.ItemsSource == results.SearchRequest.AvailableFloors);
+                floors.SelectedItem = results.SearchRequest.AvailableFloors.Single(f => f.NodeId == 12);
+            });
+            AppFixture.Tap(AppResources.Search_Update);
+            AppFixture.WaitFor(() => results.SearchResults.Count > 0 && results.SearchResults.All(r => ((SpaceViewModel)r).Floor.NodeId == 12), "the first floor's spaces");
         }
 
         [Fact]
@@ -126,15 +151,49 @@ namespace SelroVik.Tests
         }
 
         [Fact]
-        public void WhoStepHoldsContinueUntilAColleagueIsChosen()
+        public void AColleagueFoundInTheDirectoryLeadsToTheirBookings()
         {
             _app.GoTo($"searchquestions?searchtype={SearchType.Colleague}");
             var questions = AppFixture.WaitForPage<SearchQuestionsPage>();
             Assert.False(CanContinue(questions));
 
-            AppFixture.Ui(() => questions.ViewModel.SearchRequest.SelectedColleagues.Add(new AttendeeViewModel(new PersonModel(Priya))));
+            AppFixture.Type("priya");
+            AppFixture.Tap("SEARCH DIRECTORY");
+            WaitForText("Priya Nair");
+            AppFixture.Tap("Priya Nair");
             AppFixture.WaitFor(() => CanContinue(questions), "Continue enabled by the colleague");
+            AppFixture.Tap(AppResources.Continue);
+            AppFixture.Tap(AppResources.Continue);
+            AppFixture.WaitForPage<SearchColleagueResultsPage>();
+            WaitForText("Desk 1.11");
         }
+
+        [Fact]
+        public void TheStarsOfASpaceAndOfItsBookingKeepItInFavourites()
+        {
+            _app.GoTo("detail?sp=HP-G-MR1");
+            var space = AppFixture.WaitForPage<SpaceDetailPage>();
+            AppFixture.WaitFor(() => AppFixture.Ui(() => ((Label)space.FindByName<CustomNavigationBar>("navigationBar").TitleView).Text) == "Boardroom", "the title");
+            TapStar(space);
+
+            // Favourites read the saved preferences again.
+            _app.GoTo("//search?tab=favourites");
+            AppFixture.Tap(AppResources.Favourite_Spaces);
+            WaitForText("Boardroom");
+
+            AppFixture.Choose("Boardroom");
+            AppFixture.Tap(AppResources.Booking_Header);
+            var booking = AppFixture.WaitForPage<BookingDetailPage>();
+            TapStar(booking);
+            AppFixture.WaitFor(() => !((SpaceAppointment)booking.BindingContext).Space.IsFavourite, "no favourite");
+        }
+
+        private static void TapStar(Page page) => AppFixture.Ui(() =>
+        {
+            var star = page.FindByName<CustomNavBarButton>("FavouriteButton");
+            foreach (var tap in star.GestureRecognizers.OfType<TapGestureRecognizer>())
+                tap.SendTapped(star);
+        });
 
         [Fact]
         public void BadRouteValuesAreIgnored()

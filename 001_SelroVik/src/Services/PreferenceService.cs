@@ -222,6 +222,18 @@ namespace SelroVik.Services
             }
         }
 
+        /// <summary>
+        /// Records a space the user made a favourite, or no longer one.
+        /// </summary>
+        public void SetFavouriteSpace(string spaceId, bool isFavourite)
+        {
+            var known = _prefs.FavouriteSpaces.FirstOrDefault(id => string.Equals(id, spaceId, StringComparison.InvariantCultureIgnoreCase));
+            if (isFavourite && known == null)
+                Save(() => _prefs.FavouriteSpaces.Add(spaceId));
+            else if (!isFavourite && known != null)
+                Save(() => _prefs.FavouriteSpaces.Remove(known));
+        }
+
         private static string Key => "UserPreferences:" + (App.User?.Username ?? string.Empty).ToLowerInvariant();
 
         private void Save(Action change)

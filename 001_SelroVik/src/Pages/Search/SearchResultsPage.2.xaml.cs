@@ -24,9 +24,10 @@ namespace SelroVik.Pages.Search
         /// </summary>
         private View CreateFilterView()
         {
+            // Each picker gets its list before its choice: a choice bound first is cleared when the list comes.
             var categoryPicker = new Picker();
-            categoryPicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SearchCategory), BindingMode.TwoWay);
             categoryPicker.SetBinding(Picker.ItemsSourceProperty, nameof(SearchRequest.SearchCategoryEnum));
+            categoryPicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SearchCategory), BindingMode.TwoWay);
 
             var spaceTypePicker = CreateTypePicker(nameof(SearchRequest.SpaceTypes), nameof(SearchRequest.IsSpaceSearch));
             var amenityTypePicker = CreateTypePicker(nameof(SearchRequest.AmenityTypes), nameof(SearchRequest.IsAmenitySearch));
@@ -38,22 +39,22 @@ namespace SelroVik.Pages.Search
             clearTypeButton.SetBinding(Button.CommandProperty, nameof(SearchRequest.ClearSpaceType));
 
             var floorPicker = new Picker();
-            floorPicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedFloor), BindingMode.TwoWay);
             floorPicker.SetBinding(Picker.ItemsSourceProperty, nameof(SearchRequest.AvailableFloors));
+            floorPicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedFloor), BindingMode.TwoWay);
 
             var zonePicker = new Picker();
-            zonePicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedZone), BindingMode.TwoWay);
             zonePicker.SetBinding(Picker.ItemsSourceProperty, nameof(SearchRequest.AvailableZones));
+            zonePicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedZone), BindingMode.TwoWay);
             zonePicker.SetBinding(VisualElement.IsVisibleProperty, nameof(SearchRequest.IsSpaceSearch));
 
             var temperaturePicker = new Picker();
-            temperaturePicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedTemperature), BindingMode.TwoWay);
             temperaturePicker.SetBinding(Picker.ItemsSourceProperty, nameof(SearchRequest.AvailableTemperatures));
+            temperaturePicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedTemperature), BindingMode.TwoWay);
             temperaturePicker.SetBinding(VisualElement.IsVisibleProperty, nameof(SearchRequest.ShowTemperature));
 
             var noisePicker = new Picker();
-            noisePicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedNoise), BindingMode.TwoWay);
             noisePicker.SetBinding(Picker.ItemsSourceProperty, nameof(SearchRequest.AvailableNoises));
+            noisePicker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedNoise), BindingMode.TwoWay);
             noisePicker.SetBinding(VisualElement.IsVisibleProperty, nameof(SearchRequest.ShowNoise));
 
             var soonestSwitch = new Switch();
@@ -107,8 +108,8 @@ namespace SelroVik.Pages.Search
             var picker = new Picker();
             // All four type pickers write the same SelectedSearchTypeItem, so a selection in any
             // one of them is seen by the others.
-            picker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedSearchTypeItem), BindingMode.TwoWay);
             picker.SetBinding(Picker.ItemsSourceProperty, itemsPath);
+            picker.SetBinding(Picker.SelectedItemProperty, nameof(SearchRequest.SelectedSearchTypeItem), BindingMode.TwoWay);
             picker.SetBinding(VisualElement.IsVisibleProperty, visiblePath);
             return picker;
         }

@@ -318,6 +318,7 @@ namespace SelroVik.Pages.Search
         public SearchResultsPage()
         {
             InitializeComponent();
+            filterView.Content = CreateFilterView();
             // The view model comes from the XAML BindingContext. If it is not a
             // SearchResultsViewModel, OnAppearing does nothing.
             _viewModel = BindingContext as SearchResultsViewModel;

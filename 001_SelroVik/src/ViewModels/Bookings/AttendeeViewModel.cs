@@ -40,6 +40,10 @@ namespace SelroVik.ViewModels.Bookings
         [Reactive] public string LastName { get; set; }
         [Reactive] public string DisplayName { get; set; }
         [Reactive] public string Company { get; set; }
+        /// <summary>
+        /// The name the colleague search box shows and matches (its DisplayMemberPath).
+        /// </summary>
+        public string Name => DisplayName;
         [Reactive] public bool IsFavourite { get; set; }
         [Reactive] public bool IsAdded { get; set; }
         [Reactive] public bool IsVisitor { get; set; }

@@ -18,17 +18,17 @@ namespace SelroVik.ViewModels.Search
         /// </summary>
         public static IReadOnlyList<SearchCategory> SearchCategories { get; } = new List<SearchCategory>
         {
-            new SearchCategory(SearchType.Workspace, "Workspaces", "desk", QuestionType.What | QuestionType.When | QuestionType.Extra),
-            new SearchCategory(SearchType.Amenity, "Amenities", "amenity", QuestionType.What | QuestionType.When | QuestionType.Extra),
-            new SearchCategory(SearchType.Colleague, "Colleagues", "colleague", QuestionType.Who | QuestionType.When),
-            new SearchCategory(SearchType.Equipment, "Equipment", "equipment", QuestionType.What | QuestionType.When),
-            new SearchCategory(SearchType.CapitalPlant, "Plant", "plant", QuestionType.What)
+            new SearchCategory(SearchType.Workspace, "Search_Workspaces", "desk", QuestionType.What | QuestionType.When | QuestionType.Extra),
+            new SearchCategory(SearchType.Amenity, "Search_Amenities", "amenity", QuestionType.What | QuestionType.When | QuestionType.Extra),
+            new SearchCategory(SearchType.Colleague, "Favourite_Colleagues", "colleague", QuestionType.Who | QuestionType.When),
+            new SearchCategory(SearchType.Equipment, "Favourite_Equipment", "equipment", QuestionType.What | QuestionType.When),
+            new SearchCategory(SearchType.CapitalPlant, "Search_Plant", "plant", QuestionType.What)
         };
 
-        public SearchCategory(SearchType type, string title, string icon, QuestionType questions)
+        public SearchCategory(SearchType type, string titleKey, string icon, QuestionType questions)
         {
             Type = type;
-            Title = new LocalizedString(() => title);
+            Title = new LocalizedString(() => LocalizationResourceManager.Current[titleKey]);
             Icon = ImageSource.FromFile(icon);
             Questions = questions;
             TapCommand = new Command(async () =>

@@ -27,11 +27,6 @@ namespace SelroVik.ViewModels.Search
 
         [Reactive] public SearchRequest SearchRequest { get; private set; }
 
-        /// <summary>
-        /// The types the request's category offers, for the filter.
-        /// </summary>
-        [Reactive] public IList<SearchTypeViewModel> SearchTypes { get; private set; }
-
         public ObservableCollection<object> SearchResults { get; } = new ObservableCollection<object>();
 
         /// <summary>
@@ -65,11 +60,6 @@ namespace SelroVik.ViewModels.Search
         public async Task GetData(SearchRequest request, SpaceViewModel space, EquipmentViewModel equipment)
         {
             SearchRequest = request;
-            SearchTypes = request == null ? null
-                : request.IsAmenitySearch ? request.AmenityTypes
-                : request.IsEquipmentSearch ? request.EquipmentTypes
-                : request.IsCapitalPlantSearch ? request.CapitalPlantEquipmentTypes
-                : (IList<SearchTypeViewModel>)request.SpaceTypes;
             var building = BuildingService.Instance.SelectedBuilding;
             if (building == null || request == null)
                 return;

@@ -12,6 +12,7 @@ using SelroVik.ViewModels.Search;
 using SelroVik.ViewModels.Spaces;
 using Xamarin.Forms;
 using ZallaRa.Enum;
+using ZallaRa.Resources;
 using ZallaRa.Services;
 
 namespace SelroVik.ViewModels
@@ -77,7 +78,7 @@ namespace SelroVik.ViewModels
 
         public ImageSource SearchIcon => ImageSource.FromFile(IsPeopleSearch ? "colleague" : IsEquipmentSearch ? "equipment" : "desk");
 
-        public string SearchPlaceholder => IsPeopleSearch ? "Search colleagues..." : IsEquipmentSearch ? "Search equipment..." : "Search spaces...";
+        public string SearchPlaceholder => IsPeopleSearch ? AppResources.Search_SearchColleagues : IsEquipmentSearch ? AppResources.Search_SearchEquipment : AppResources.Search_SearchSpaces;
 
         /// <summary>
         /// The favourites tab shows when the user may keep any kind of favourite.

@@ -254,11 +254,8 @@ namespace SelroVik.ViewModels.Spaces
             var favourites = GetFavourites();
             if (favourites == null || string.IsNullOrEmpty(SpaceId))
                 return;
-            if (IsFavourite)
-                favourites.RemoveAll(f => f.Equals(SpaceId, StringComparison.InvariantCultureIgnoreCase));
-            else
-                favourites.Add(SpaceId);
             IsFavourite = !IsFavourite;
+            (Locator.Current.GetService<IPreferenceService>() as PreferenceService)?.SetFavouriteSpace(SpaceId, IsFavourite);
         }
 
         private static System.Collections.Generic.List<string> GetFavourites() => Locator.Current.GetService<IPreferenceService>()?.FavouriteSpaces;
