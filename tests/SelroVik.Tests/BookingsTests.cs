@@ -145,7 +145,7 @@ namespace SelroVik.Tests
             AppFixture.WaitFor(() => !(AppFixture.CurrentPage is BookingDetailPage), "the booking to be saved");
 
             // Opened again from my bookings ("View" beside the swiped booking) and from its link.
-            _app.GoTo("//bookings");
+            _app.GoTo("//bookings?tab=0");
             var list = AppFixture.Ui(() => ((Element)AppFixture.CurrentPage).Descendants().OfType<SfListView>().Single(l => l.ItemsSource is System.Collections.Generic.IEnumerable<BookingItemViewModel>));
             AppFixture.WaitFor(() => ((System.Collections.Generic.IEnumerable<BookingItemViewModel>)list.ItemsSource).Any(b => b.BookingId == id), "the booking listed");
             AppFixture.Ui(() => list.SwipeItem(((System.Collections.Generic.IEnumerable<BookingItemViewModel>)list.ItemsSource).Single(b => b.BookingId == id), SwipeDirection.Left));
