@@ -1,5 +1,7 @@
 // Stand-in for AiForms.Renderers.CellBase (AiForms.SettingsView): a settings row with a title, a hint and a value view, drawn as a
-// horizontal StackLayout (View). Tap() taps the row, as a finger would; the row's tap gesture does the same.
+// horizontal StackLayout (View). Tap() taps the row, as a finger would; the row's tap gesture does the same. A picker row's dialog
+// is shown as the page's action sheet (items) or prompt (a date, time or number), which the platform answers.
+using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace AiForms.Renderers
@@ -70,6 +72,21 @@ namespace AiForms.Renderers
         {
             if (IsEnabled) OnTapped();
         }
+
+        /// <summary>The page the row is on (it shows the row's dialogs), or null.</summary>
+        protected Page ParentPage
+        {
+            get
+            {
+                Element element = this;
+                while (element != null && !(element is Page)) element = element.Parent;
+                return element as Page;
+            }
+        }
+
+        /// <summary>Asks for the row's new value in a prompt titled with its Title, starting from the value; null when cancelled.</summary>
+        protected Task<string> Prompt(string value) =>
+            ParentPage?.DisplayPromptAsync(Title, null, initialValue: value) ?? Task.FromResult<string>(null);
 
         /// <summary>The view that shows the cell's value at the end of the row, or null.</summary>
         protected virtual View CreateValueView() => null;

@@ -1,7 +1,9 @@
 // Stand-in for the picker cells of AiForms.SettingsView (TextPickerCell, NumberPickerCell, DatePickerCell, TimePickerCell): rows that
-// hold the picked value, bound both ways, and show it as their value text.
+// hold the picked value, bound both ways, and show it as their value text. A tap shows the picker's dialog: the items as an action
+// sheet (its Cancel keeps the item), or a prompt for the number, date or time (a text that does not read as one keeps the value).
 using System;
 using System.Collections;
+using System.Linq;
 using Xamarin.Forms;
 
 namespace AiForms.Renderers
@@ -27,6 +29,16 @@ namespace AiForms.Renderers
         }
 
         protected override string DisplayValue => SelectedItem?.ToString();
+
+        protected override async void OnTapped()
+        {
+            base.OnTapped();
+            var items = Items?.Cast<object>().ToList();
+            if (items == null || ParentPage == null) return;
+            var chosen = await ParentPage.DisplayActionSheet(Title, "Cancel", null, items.Select(i => i?.ToString()).ToArray());
+            var index = items.FindIndex(i => i?.ToString() == chosen);
+            if (index >= 0) SelectedItem = items[index];
+        }
     }
 
     public class NumberPickerCell : LabelCell
@@ -59,6 +71,12 @@ namespace AiForms.Renderers
         }
 
         protected override string DisplayValue => Number.ToString();
+
+        protected override async void OnTapped()
+        {
+            base.OnTapped();
+            if (int.TryParse(await Prompt(Number.ToString()), out var number) && number >= Min && number <= Max) Number = number;
+        }
     }
 
     public class DatePickerCell : LabelCell
@@ -101,6 +119,12 @@ namespace AiForms.Renderers
         }
 
         protected override string DisplayValue => Date.ToString(Format);
+
+        protected override async void OnTapped()
+        {
+            base.OnTapped();
+            if (DateTime.TryParse(await Prompt(Date.ToString(Format)), out var date) && date >= MinimumDate && date <= MaximumDate) Date = date.Date;
+        }
     }
 
     public class TimePickerCell : LabelCell
@@ -124,5 +148,11 @@ namespace AiForms.Renderers
         }
 
         protected override string DisplayValue => DateTime.Today.Add(Time).ToString(Format);
+
+        protected override async void OnTapped()
+        {
+            base.OnTapped();
+            if (TimeSpan.TryParse(await Prompt(Time.ToString(@"hh\:mm")), out var time)) Time = time;
+        }
     }
 }

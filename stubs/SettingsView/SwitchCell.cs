@@ -1,4 +1,4 @@
-// Stand-in for AiForms.Renderers.SwitchCell (AiForms.SettingsView): a row with a switch bound both ways to On.
+// Stand-in for AiForms.Renderers.SwitchCell (AiForms.SettingsView): a row with a switch bound both ways to On; a tap on the row flips it.
 using Xamarin.Forms;
 
 namespace AiForms.Renderers
@@ -12,6 +12,12 @@ namespace AiForms.Renderers
         {
             get => (bool)GetValue(OnProperty);
             set => SetValue(OnProperty, value);
+        }
+
+        protected override void OnTapped()
+        {
+            base.OnTapped();
+            On = !On;
         }
 
         protected override View CreateValueView()

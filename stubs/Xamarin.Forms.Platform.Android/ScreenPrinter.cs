@@ -1,7 +1,9 @@
 // Stand-in for what a person reads off the phone's screen (not an Android or Forms API): the shown page's type
 // and title, then the text of its visible labels (with their spans), buttons, entries and editors (text and
-// placeholder), toolbar items and the items of its lists, in the order of the visual tree. Call it on the UI
-// thread (HeadlessPlatform.DescribeScreen does).
+// placeholder), the values of its switches, pickers, steppers and sliders, the names of its icons (images from
+// a file), toolbar items and the items of its lists, in the order of the visual tree. Call it on the UI thread
+// (HeadlessPlatform.DescribeScreen does).
+using System;
 using System.Collections;
 using System.Linq;
 using System.Text;
@@ -55,6 +57,30 @@ namespace Xamarin.Forms.Platform.Android
                 case SearchBar search:
                     Line(text, depth, "SearchBar", Input(search.Text, search.Placeholder));
                     break;
+                case Switch toggle:
+                    Line(text, depth, "Switch", toggle.IsToggled ? "on" : "off");
+                    break;
+                case DatePicker date:
+                    Line(text, depth, "DatePicker", date.Date.ToString(date.Format));
+                    break;
+                case TimePicker time:
+                    Line(text, depth, "TimePicker", DateTime.Today.Add(time.Time).ToString(time.Format));
+                    break;
+                case Picker picker:
+                    Line(text, depth, "Picker", Input(picker.SelectedIndex >= 0 ? picker.Items[picker.SelectedIndex] : null, picker.Title));
+                    break;
+                case Stepper stepper:
+                    Line(text, depth, "Stepper", stepper.Value.ToString("0.##"));
+                    break;
+                case Slider slider:
+                    Line(text, depth, "Slider", slider.Value.ToString("0.##"));
+                    break;
+                case Image image:
+                    Line(text, depth, "Icon", IconOf(image.Source));
+                    break;
+                case ImageButton button:
+                    Line(text, depth, "Icon", IconOf(button.Source));
+                    break;
                 case ItemsView items:
                     Items(text, items, depth);
                     break;
@@ -76,6 +102,10 @@ namespace Xamarin.Forms.Platform.Android
                     Walk(text, child, depth + 1);
             }
         }
+
+        /// <summary>The name of an image's file without its extension (e.g. "back"), as icons are named; null for other images.</summary>
+        public static string IconOf(ImageSource source) =>
+            source is FileImageSource file && !string.IsNullOrEmpty(file.File) ? System.IO.Path.GetFileNameWithoutExtension(file.File) : null;
 
         /// <summary>A list item's view, made from the list's item template as its native view would; null when it makes none.</summary>
         public static View Realize(ItemsView items, object item)
