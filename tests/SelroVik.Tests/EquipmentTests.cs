@@ -142,25 +142,23 @@ namespace SelroVik.Tests
         [Fact]
         public void TheEquipmentsOpenTasksShowOnItsPage()
         {
-            var open = new JObject { ["Task_Id"] = 4901, ["Task_Type_Name"] = "Lamp failure", ["Task_Status"] = "Open", ["Node_Id"] = 12, ["Space_Id"] = "HP-1-MR3", ["Equip_Id"] = "EQ-PA-01", ["Task_Due_Date"] = DateTime.UtcNow.AddDays(1) };
-            var resolved = (JObject)open.DeepClone();
-            resolved["Task_Id"] = 4902;
-            resolved["Task_Type_Name"] = "Overheating";
-            resolved["Task_Status"] = "Resolved";
-            _app.Server.Store.List("Tasks").Add(open);
-            _app.Server.Store.List("Tasks").Add(resolved);
+            // An open and a resolved task of the projector, and an open one of other equipment.
+            var tasks = new[] { ("Lamp failure", "Open", "EQ-PA-01"), ("Overheating", "Resolved", "EQ-PA-01"), ("Flat battery", "Open", "EQ-PA-02") }
+                .Select((t, i) => new JObject { ["Task_Id"] = 4901 + i, ["Task_Type_Name"] = t.Item1, ["Task_Status"] = t.Item2, ["Node_Id"] = 12,
+                    ["Space_Id"] = "HP-1-MR3", ["Equip_Id"] = t.Item3, ["Task_Due_Date"] = DateTime.UtcNow.AddDays(1) }).ToList();
+            tasks.ForEach(_app.Server.Store.List("Tasks").Add);
             try
             {
                 _app.GoTo("equipmentdetail?eq=EQ-PA-01");
                 ShowsEquipment("Portable projector");
                 WaitFor(() => Screen.Contains("Lamp failure"), "the open task");
                 Assert.DoesNotContain("Overheating", Screen);
+                Assert.DoesNotContain("Flat battery", Screen);
                 Back();
             }
             finally
             {
-                open.Remove();
-                resolved.Remove();
+                tasks.ForEach(t => t.Remove());
             }
         }
     }

@@ -208,6 +208,8 @@ namespace SelroVik.Tests
         {
             AppFixture.Ui(() => _ = _app.App.LogOut(false));
             AppFixture.WaitForPage<Pages.Login.LoginPage>();
+            // As at a start: no building's rights are set before the sign-in selects one.
+            AppRights.SetRights(null);
             _app.SignIn();
             AppFixture.WaitFor(() => Find<MainPage>(AppFixture.CurrentPage)?.ViewModel != null, "the home page");
             var bell = AppFixture.Ui(() => Find<MainPage>(AppFixture.CurrentPage).FindByName<View>("notificationButton"));
