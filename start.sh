@@ -19,7 +19,7 @@ cat "$root/stubs/IbssApiServer/cert/server.pem" >> "$work/ca.pem"
 dotnet "$root/stubs/IbssApiServer/bin/Debug/net10.0/IbssApiServer.dll" --port 0 > "$work/api.txt" &
 server=$!
 tries=0
-until grep -q '^SELROVIK_API_URL=' "$work/api.txt"; do
+until grep -qs '^SELROVIK_API_URL=' "$work/api.txt"; do
     tries=$((tries + 1))
     if [ "$tries" -gt 300 ] || ! kill -0 "$server" 2>/dev/null; then echo "the API stand-in did not start" >&2; exit 1; fi
     sleep 0.1

@@ -75,9 +75,6 @@ namespace SelroVik.Tests
         /// <summary>The running MainActivity.</summary>
         public MainActivity Activity => Ui(() => ActivityHost.Activities.OfType<MainActivity>().LastOrDefault());
 
-        /// <summary>The first screen the launch showed, once the start had settled.</summary>
-        public string FirstScreen { get; private set; }
-
         /// <summary>The running app.</summary>
         public App App => (App)Application.Current;
 
@@ -90,7 +87,6 @@ namespace SelroVik.Tests
             Launcher.Launch(new Intent(Intent.ActionMain));
             WaitFor(() => !(CurrentPage is null || CurrentPage is Pages.StartPage || CurrentPage is Pages.LoadingPage), "the first page");
             Pump();
-            FirstScreen = Screen;
         }
 
         public async Task DisposeAsync()

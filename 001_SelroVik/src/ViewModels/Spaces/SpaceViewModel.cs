@@ -121,7 +121,7 @@ namespace SelroVik.ViewModels.Spaces
 
         public Color SpaceColor => App.GetThemeColor(IsBookable ? "ui-success" : "ui-mid-tone");
 
-        public string StateText => IsBookable ? "Available" : "Not bookable";
+        public string StateText => IsBookable ? AppResources.SpaceEquipment_Available : AppResources.Space_NotBookable;
 
         public Color StateColor => App.GetThemeColor(IsBookable ? "ui-success-pastel" : "ui-text-alternate-pastel");
 
