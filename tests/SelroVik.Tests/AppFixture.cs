@@ -157,10 +157,6 @@ namespace SelroVik.Tests
             Pump();
         }
 
-        /// <summary>The button that answers the app's alerts from now on (null: each alert's default answer).</summary>
-        public static void AnswerAlerts(string button) =>
-            HeadlessPlatform.AnswerAlert = button == null ? null : (Func<HeadlessAlert, string>)(alert => button);
-
         /// <summary>The last alert, action sheet or prompt shown, with the answer it got.</summary>
         public static HeadlessAlert LastAlert => HeadlessPlatform.Alerts.LastOrDefault();
 
