@@ -209,29 +209,36 @@ namespace SelroVik.Services
         /// </summary>
         public void SetFavouriteEquipment(string equipId, bool isFavourite)
         {
-            var known = _prefs.FavouriteEquipments.FirstOrDefault(id => string.Equals(id, equipId, StringComparison.InvariantCultureIgnoreCase));
-            if (isFavourite && known == null)
-            {
-                Save(() => _prefs.FavouriteEquipments.Add(equipId));
-                _favouriteEquipments.Add(equipId);
-            }
-            else if (!isFavourite && known != null)
-            {
-                Save(() => _prefs.FavouriteEquipments.Remove(known));
-                _favouriteEquipments.Remove(known);
-            }
+            var changed = SetFavourite(_prefs.FavouriteEquipments, equipId, isFavourite);
+            if (changed != null && isFavourite)
+                _favouriteEquipments.Add(changed);
+            else if (changed != null)
+                _favouriteEquipments.Remove(changed);
         }
 
         /// <summary>
         /// Records a space the user made a favourite, or no longer one.
         /// </summary>
-        public void SetFavouriteSpace(string spaceId, bool isFavourite)
+        public void SetFavouriteSpace(string spaceId, bool isFavourite) => SetFavourite(_prefs.FavouriteSpaces, spaceId, isFavourite);
+
+        /// <summary>
+        /// Adds the id to the saved favourites, or removes it (in any case); the id added or removed, or null when
+        /// the list already was so.
+        /// </summary>
+        private string SetFavourite(List<string> favourites, string id, bool isFavourite)
         {
-            var known = _prefs.FavouriteSpaces.FirstOrDefault(id => string.Equals(id, spaceId, StringComparison.InvariantCultureIgnoreCase));
+            var known = favourites.FirstOrDefault(f => string.Equals(f, id, StringComparison.InvariantCultureIgnoreCase));
             if (isFavourite && known == null)
-                Save(() => _prefs.FavouriteSpaces.Add(spaceId));
-            else if (!isFavourite && known != null)
-                Save(() => _prefs.FavouriteSpaces.Remove(known));
+            {
+                Save(() => favourites.Add(id));
+                return id;
+            }
+            if (!isFavourite && known != null)
+            {
+                Save(() => favourites.Remove(known));
+                return known;
+            }
+            return null;
         }
 
         private static string Key => "UserPreferences:" + (App.User?.Username ?? string.Empty).ToLowerInvariant();
