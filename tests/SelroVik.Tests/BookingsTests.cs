@@ -11,6 +11,7 @@ using SelroVik.ViewModels.Bookings.Popups;
 using SelroVik.ViewModels.Search;
 using SelroVik.ViewModels.Spaces;
 using Syncfusion.ListView.XForms;
+using Syncfusion.SfPullToRefresh.XForms;
 using Syncfusion.XForms.Border;
 using Syncfusion.XForms.TextInputLayout;
 using Xamarin.Forms;
@@ -154,6 +155,18 @@ namespace SelroVik.Tests
             Assert.Contains("Sam Patel, Ana Lopez", AppFixture.Screen);
             _app.GoTo($"//bookings/booking?id={id}");
             AppFixture.WaitFor(() => AppFixture.Screen.Contains("Sam Patel, Ana Lopez"), "the attendees from the link");
+        }
+
+        [Fact]
+        public async Task PullingMyBookingsListsABookingMadeElsewhere()
+        {
+            _app.GoTo("//bookings?tab=0");
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Design sprint"), "my bookings");
+            await Book("HP-G-D03", 11, DayAt(40, 9), 1, "Made elsewhere");
+
+            Assert.True(AndroidLauncher.Screen.Pull());
+            AppFixture.WaitFor(() => AppFixture.Screen.Contains("Made elsewhere"), "the new booking");
+            AppFixture.WaitFor(() => AppFixture.Ui(() => !Find<SfPullToRefresh>(AppFixture.CurrentPage).IsRefreshing), "the refresh to end");
         }
 
         [Fact]

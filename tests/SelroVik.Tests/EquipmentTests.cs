@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using SelroVik.Pages.Equipment;
 using SelroVik.Pages.Faults;
 using SelroVik.Pages.Popups;
+using SelroVik.ViewModels.Equipment;
 using SelroVik.ViewModels.Faults;
 using SelroVik.ViewModels.Search.Favourite;
 using Xunit;
@@ -65,11 +66,19 @@ namespace SelroVik.Tests
 
             Ui(() => favourites.ShowEquipmentDetail.Execute(loop).Subscribe());
             ShowsEquipment("Hearing loop kit");
+            WaitFor(() => Screen.Contains("Icon: favourite_on"), "the favourite star");
             Back();
+
+            // The star is right too when the favourites arrive before the equipment is known.
+            var detail = Ui(() => new EquipmentDetailViewModel());
+            Pump();
+            Ui(() => detail.UpdateEquipment(loop));
+            Pump();
+            Assert.True(detail.IsFavourite);
         }
 
         [Fact]
-        public void AnUnknownEquipmentIdShowsAnEmptyPage()
+        public async System.Threading.Tasks.Task AnUnknownEquipmentIdShowsAnEmptyPageWithNoTasks()
         {
             _app.GoTo("equipmentdetail?eq=NO-SUCH-THING");
             WaitFor(() => CurrentPage is DefaultPopup, "the warning");
@@ -77,6 +86,7 @@ namespace SelroVik.Tests
             var page = WaitForPage<EquipmentDetailPage>();
             Assert.Null(page.ViewModel.EquipName);
             Assert.Null(page.ViewModel.EquipTag);
+            Assert.Empty(await page.ViewModel.LoadTasks.Execute());
             Back();
         }
 

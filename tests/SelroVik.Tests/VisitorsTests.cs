@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using SelroVik.Pages.Visitors;
@@ -81,9 +82,12 @@ namespace SelroVik.Tests
             AppFixture.Choose("Grace Okafor");
             AppFixture.WaitForPage<AmendVisitorPage>();
             AppFixture.Type("Okafor and Sons", 2);
+            HeadlessPlatform.AnswerAlert = alert => "14:30";
+            try { AppFixture.Tap(AppResources.Visitors_ArrivalTime); } finally { HeadlessPlatform.AnswerAlert = null; }
             AppFixture.Tap(AppResources.Visitors_Update);
             AppFixture.WaitFor(() => !(AppFixture.CurrentPage is AmendVisitorPage), "the list again");
             Assert.Equal("Okafor and Sons", (string)Visit("V-3007")["Visitor_Company"]);
+            Assert.Equal(new TimeSpan(14, 30, 0), ((DateTime)Visit("V-3007")["Visit_Start_Date"]).ToLocalTime().TimeOfDay);
 
             AppFixture.Choose("Grace Okafor");
             AppFixture.WaitForPage<AmendVisitorPage>();

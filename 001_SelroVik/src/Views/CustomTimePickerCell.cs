@@ -11,12 +11,27 @@ namespace SelroVik.Views
     public class CustomTimePickerCell : TimePickerCell
     {
         public static new readonly BindableProperty TimeProperty =
-            BindableProperty.Create(nameof(Time), typeof(TimeSpan?), typeof(CustomTimePickerCell), null, BindingMode.TwoWay);
+            BindableProperty.Create(nameof(Time), typeof(TimeSpan?), typeof(CustomTimePickerCell), null, BindingMode.TwoWay,
+                propertyChanged: (cell, _, time) => ((CustomTimePickerCell)cell).ShowTime((TimeSpan?)time ?? TimeSpan.Zero));
 
-        public CustomTimePickerCell()
+        /// <summary>The time the row shows (TimePickerCell.Time) as this cell last knew it.</summary>
+        private TimeSpan _rowTime;
+
+        private void ShowTime(TimeSpan time)
         {
-            // A time picked in the row (TimePickerCell.Time) becomes the row's time.
-            SetBinding(TimePickerCell.TimeProperty, new Binding(nameof(Time), BindingMode.TwoWay, source: this));
+            _rowTime = time;
+            base.Time = time;
+        }
+
+        protected override void OnPropertyChanged(string propertyName = null)
+        {
+            base.OnPropertyChanged(propertyName);
+            // A time picked in the row (TimePickerCell.Time) becomes the cell's time, and so reaches what binds it.
+            if (propertyName == nameof(Time) && base.Time != _rowTime)
+            {
+                _rowTime = base.Time;
+                Time = base.Time;
+            }
         }
 
         public new TimeSpan? Time

@@ -34,7 +34,7 @@ namespace SelroVik.Pages.Booking
             this.WhenActivated(disposable =>
             {
                 // Bindings live only while the view is activated and are disposed on deactivation.
-                this.BindCommand(ViewModel, vm => vm.Refresh, v => v.PullToRefresh.RefreshCommand)
+                this.OneWayBind(ViewModel, vm => vm.Refresh, v => v.PullToRefresh.RefreshCommand)
                     .DisposeWith(disposable);
                 this.OneWayBind(ViewModel, vm => vm.IsBusy, v => v.PullToRefresh.IsRefreshing)
                     .DisposeWith(disposable);

@@ -141,11 +141,12 @@ namespace SelroVik.Pages.Equipment
                             ? App.GetThemeColor("ui-accent")
                             : App.GetThemeColor("ui-text");
 
-                        // The icon changes 100 ms after the colour.
+                        // The icon changes 100 ms after the colour, to the value then current: an earlier
+                        // change's delay may end after a later one's.
                         await Task.Delay(100);
                         
                         FavouriteButton.Icon =
-                            x ? "favourite_on" : "favourite_off";
+                            ViewModel.IsFavourite ? "favourite_on" : "favourite_off";
                     }).DisposeWith(disposanbles);
 
                 // WhenAnyValue emits the current command on activation, so tasks load each time

@@ -71,12 +71,12 @@ namespace SelroVik.ViewModels.Equipment
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(x => _tasksSource.AddOrUpdate(x));
 
-            // This is recomputed on every change to the favourites set. Ids match
+            // This is recomputed on every change to the favourites set and to the equipment. Ids match
             // case-insensitively, so "AB1" and "ab1" count as the same item.
             _preferenceService.FavouriteEquipments
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .ToCollection()
-                .Select(x => x.Any(y => string.Equals(_equipId, y, System.StringComparison.InvariantCultureIgnoreCase)))
+                .CombineLatest(this.WhenAnyValue(x => x.Equipment), (x, equipment) => x.Any(y => string.Equals(equipment?.Equip_Id, y, System.StringComparison.InvariantCultureIgnoreCase)))
                 .ToPropertyEx(this, x => x.IsFavourite);
 
             // HasAnyTasks turns false again when the collection empties.
@@ -246,7 +246,7 @@ namespace SelroVik.ViewModels.Equipment
             // The building's open tasks raised for this equipment.
             var response = await IBSSAPIService.GetTasksAsync(App.LastSelectedBuildingId, false);
             return (response.Model ?? new List<TaskModel>())
-                .Where(x => x.Equip_Id == _equipId && TaskViewModel.IsOpenStatus(x.Task_Status))
+                .Where(x => _equipId != null && x.Equip_Id == _equipId && TaskViewModel.IsOpenStatus(x.Task_Status))
                 .Select(x => new TaskViewModel(x, x.Space_Id))
                 .ToList();
         }

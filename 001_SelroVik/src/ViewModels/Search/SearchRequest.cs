@@ -28,6 +28,10 @@ namespace SelroVik.ViewModels.Search
 
         DateTime? _date = DateTime.Today;
 
+        TimeSpan? _startTime;
+
+        TimeSpan? _endTime;
+
         SearchType _searchCategory;
 
         #endregion
@@ -46,8 +50,26 @@ namespace SelroVik.ViewModels.Search
             }
         }
 
-        [Reactive] public TimeSpan? StartTime { get; set; }
-        [Reactive] public TimeSpan? EndTime { get; set; }
+        public TimeSpan? StartTime
+        {
+            get => _startTime;
+            set
+            {
+                this.RaiseAndSetIfChanged(ref _startTime, value);
+                this.RaisePropertyChanged(nameof(TimeFormat));
+            }
+        }
+
+        public TimeSpan? EndTime
+        {
+            get => _endTime;
+            set
+            {
+                this.RaiseAndSetIfChanged(ref _endTime, value);
+                this.RaisePropertyChanged(nameof(EndTimeFormat));
+            }
+        }
+
         [Reactive] public bool AnyDate { get; set; } = true;
         public string DateFormat
         {
