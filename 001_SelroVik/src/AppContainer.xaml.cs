@@ -21,6 +21,7 @@ namespace SelroVik
         /// </summary>
         public static event EventHandler<string> TabRouteChanged;
         private DateTime _lastMoreTap = DateTime.Now;
+        private double _panStartY;
 
         public AppContainer()
         {
@@ -149,9 +150,12 @@ namespace SelroVik
         {
             switch (e.StatusType)
             {
+                case GestureStatus.Started:
+                    _panStartY = morePanel.TranslationY;
+                    break;
                 case GestureStatus.Running:
                     Device.BeginInvokeOnMainThread(
-                        () => morePanel.TranslationY = Math.Max(0, Math.Min(morePanel.Height, morePanel.TranslationY + e.TotalY)));
+                        () => morePanel.TranslationY = Math.Max(0, Math.Min(morePanel.Height, _panStartY + e.TotalY)));
                     break;
                 case GestureStatus.Completed:
                     // On release the panel snaps open if it sits less than a quarter of its height
