@@ -191,12 +191,11 @@ namespace SelroVik.DEBUG.Pages
                             SKPoint pinchLast = touchDictionary[e.Id];
                             SKPoint pinchVector = pinchLast - pinchFirst;
                             SKPoint pinchCurrent = location - pinchFirst;
-                            // Take the larger per-axis ratio of the new finger offset to the old
-                            // one. For example, with an old offset of (100, 50) and a new one of
-                            // (120, 55), the scale is max(1.2, 1.1) = 1.2. A zero component yields
-                            // infinity or NaN, which is filtered out below.
-                            float scale = Math.Max(pinchCurrent.X / pinchVector.X,
-                                    pinchCurrent.Y / pinchVector.Y);
+                            // Take the ratio of the new finger distance to the old one. For
+                            // example, with an old offset of (30, 40) and a new one of (36, 48),
+                            // the scale is 60 / 50 = 1.2. A zero old distance yields infinity or
+                            // NaN, which is filtered out below.
+                            float scale = pinchCurrent.Length / pinchVector.Length;
 
                             if (!float.IsNaN(scale) && !float.IsInfinity(scale))
                             {
