@@ -49,10 +49,9 @@ namespace SelroVik.Pages.Booking
 		{
 			// A null ViewModel before activation makes the tap do nothing. CanExecute is checked
 			// with the same argument Execute gets.
-			if (ViewModel != null && (sender as Element)?.BindingContext is AttendeeViewModel row)
-				ViewModel.HistoryAttendee = row;
-			if (ViewModel != null && ViewModel.CommandRemoveRecentSearch.CanExecute(ViewModel.HistoryAttendee))
-				ViewModel.CommandRemoveRecentSearch.Execute(ViewModel.HistoryAttendee);
+			var item = (sender as BindableObject)?.BindingContext;
+			if (ViewModel != null && ViewModel.CommandRemoveRecentSearch.CanExecute(item))
+				ViewModel.CommandRemoveRecentSearch.Execute(item);
 		}
 
 		private DataTemplate CreateRecentSearchTemplate()

@@ -43,11 +43,6 @@ namespace SelroVik.ViewModels.Bookings
 
         public ObservableCollection<AttendeeViewModel> RecentSearches { get; } = new ObservableCollection<AttendeeViewModel>();
 
-        /// <summary>
-        /// The recent pick the remove button acts on.
-        /// </summary>
-        [Reactive] public AttendeeViewModel HistoryAttendee { get; set; }
-
         public ReactiveCommand<Unit, Unit> Search { get; }
 
         public ReactiveCommand<AttendeeViewModel, Unit> Select { get; }
