@@ -18,8 +18,8 @@ namespace SelroVik.Pages.Booking
     {
         /// <summary>
         /// Binds the picker date two-way and the time and bookings one-way, so only the date flows
-        /// back to the view model. ViewModel must be set before this constructor runs, or the
-        /// subscriptions below fail.
+        /// back to the view model. The busy subscriptions below follow whichever ViewModel is
+        /// set, so it may be assigned after this constructor runs.
         /// </summary>
         public LockersBookingView()
         {
@@ -34,7 +34,7 @@ namespace SelroVik.Pages.Booking
 
             // Book and release share one busy indicator, so whichever command finishes first
             // re-enables the controls while the other may still run.
-            ViewModel.BookCommand.IsExecuting.Subscribe(state =>
+            this.WhenAnyObservable(x => x.ViewModel.BookCommand.IsExecuting).Subscribe(state =>
             {
 
                 if (state)
@@ -52,7 +52,7 @@ namespace SelroVik.Pages.Booking
                 TimePicker.IsEnabled = true;
             });
             
-            ViewModel.ReleaseCommand.IsExecuting.Subscribe(state =>
+            this.WhenAnyObservable(x => x.ViewModel.ReleaseCommand.IsExecuting).Subscribe(state =>
             {
 
                 if (state)
@@ -79,8 +79,8 @@ namespace SelroVik.Pages.Booking
         public Task RefreshPage()
         {
             Busy.IsBusy = true;
-            // Replaces the view model; the bindings made in the constructor follow ViewModel, but
-            // the IsExecuting subscriptions stay on the old commands.
+            // Replaces the view model; the bindings made in the constructor follow ViewModel, and
+            // so do the IsExecuting subscriptions.
             ViewModel = Locator.Current.GetService<LockersBookingViewModel>();
             Busy.IsBusy = false;
 
