@@ -30,7 +30,8 @@ namespace SelroVik.Pages.Booking
 						x => x != null)
 					.DisposeWith(d);
 
-				this.OneWayBind(ViewModel, x => x.LastUpdatedDate, x => x.PullToRefresh.IsLoading)
+				this.WhenAnyObservable(x => x.ViewModel.Refresh.IsExecuting)
+					.BindTo(this, x => x.PullToRefresh.IsLoading)
 					.DisposeWith(d);
 
 				this.BindCommand(ViewModel, x => x.Refresh,
