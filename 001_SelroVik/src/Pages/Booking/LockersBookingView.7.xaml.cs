@@ -41,7 +41,7 @@ namespace SelroVik.Pages.Booking
 
 		public void Refresh()
         {
-			ViewModel?.Refresh();
+			ViewModel?.Refresh.Execute().Subscribe();
         }
 	}
 }
