@@ -71,7 +71,8 @@ namespace SelroVik.Pages.Equipment
                             // kept; tasks under later matching work orders are not listed.
                             var tasksFromWorkOrders = ViewModel.Equipment.OutstandingTasksRequired.Where( w => w.WorkOrders != null && w.WorkOrders.Any( oei => !string.IsNullOrEmpty( oei.ReportsTo ) ) )
                                 .SelectMany( wtype => wtype.WorkOrders.Where( wo => wo.ReportsTo == ViewModel.WorkOrderSearchResults.ReportsTo ).Select( wo => wo.Tasks ) )
-                                .FirstOrDefault()
+                                .Take( 1 )
+                                .SelectMany( tasks => tasks )
                                 .Select( t => t.Id )
                                 .ToList();
 
