@@ -71,7 +71,7 @@ namespace SelroVik.Pages.Faults
             content.Children.Add(statement1);
 
             var listView = new SfListView();
-            listView.SetValue(SfListView.SelectionModeProperty, Syncfusion.ListView.XForms.SelectionMode.None);
+            listView.SetValue(SfListView.SelectionModeProperty, Syncfusion.ListView.XForms.SelectionMode.Single);
             listView.SetBinding(SfListView.ItemsSourceProperty, "TaskCategories");
             listView.SetBinding(SfListView.SelectedItemProperty, "SelectedCategory");
             listView.SetBinding(SfListView.SelectionChangedCommandProperty, "ReportFaultsProblemPageCommand");
