@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using SelroVik.Cards;
 using SelroVik.DEBUG.Pages;
 using SelroVik.Pages.Equipment;
@@ -35,19 +36,24 @@ namespace SelroVik.Tests
             app.SignIn();
         }
 
-        /// <summary>Shows the camera a QR code of the text as the scan tab opens.</summary>
-        private void Scan(string text)
+        private static byte[] QrPng(string text)
         {
-            _app.GoTo("//home");
             var code = new QRCodeWriter().encode(text, ZXing.BarcodeFormat.QR_CODE, 200, 200);
             using (var bitmap = new SKBitmap(code.Width, code.Height))
             {
                 for (var x = 0; x < code.Width; x++)
                     for (var y = 0; y < code.Height; y++)
                         bitmap.SetPixel(x, y, code[x, y] ? SKColors.Black : SKColors.White);
-                var frame = bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
-                ZXingScannerView.CameraSource = () => frame;
+                return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
             }
+        }
+
+        /// <summary>Shows the camera a QR code of the text for one frame as the scan tab opens.</summary>
+        private void Scan(string text)
+        {
+            _app.GoTo("//home");
+            var frame = QrPng(text);
+            ZXingScannerView.CameraSource = () => Interlocked.Exchange(ref frame, null);
             try
             {
                 _app.GoTo("//scan");
@@ -79,6 +85,9 @@ namespace SelroVik.Tests
 
             Scan("Meeting room 1");
             AppFixture.WaitFor(() => AppFixture.LastAlert?.Title == "Something went wrong!", "the error");
+            // The camera is on again after the error, so a code shown on the same tab opens its page.
+            Assert.True(AndroidLauncher.Screen.Show(QrPng("sp=HP-G-MR1")), "the camera scans again");
+            AppFixture.WaitForPage<SpaceDetailPage>();
         }
 
         [Fact]

@@ -95,6 +95,11 @@ namespace SelroVik.Pages
                 {
                     // Scanned text that is not a valid URI makes new Uri throw and lands here.
                     await Application.Current.MainPage.DisplayAlert("Something went wrong!", e.Message + "\nURI: " + url, AppResources.OK);
+                    if (_isShown)
+                    {
+                        zxing.IsScanning = true;
+                        zxing.IsAnalyzing = true;
+                    }
                     return;
                 }
             });
