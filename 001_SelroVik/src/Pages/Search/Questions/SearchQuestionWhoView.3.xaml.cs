@@ -30,7 +30,7 @@ namespace SelroVik.Pages.Search.Questions
                 var avatar = new SfAvatarView
                 {
                     InitialsType = InitialsType.DoubleCharacter,
-                    ContentType = ContentType.Default,
+                    ContentType = ContentType.Initials,
                     AvatarShape = AvatarShape.Square,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center,
