@@ -51,8 +51,10 @@ namespace SelroVik.Pages.Search
 
 			this.WhenActivated( disposable =>
 			{
-				// Removes the SelectionChanging handler added in the constructor when the page
-				// deactivates.
+				// Attaches the SelectionChanging handler once on each activation and removes it
+				// when the page deactivates.
+				listView.SelectionChanging -= OnBookingListViewSelected;
+				listView.SelectionChanging += OnBookingListViewSelected;
 				Disposable.Create( () => listView.SelectionChanging -= OnBookingListViewSelected ).DisposeWith( disposable );
 
 				this.WhenAnyValue( x => x.ViewModel.Bookings )
@@ -109,7 +111,7 @@ namespace SelroVik.Pages.Search
 			return new DataTemplate( () =>
 			{
 				var spaceImage = new Image { Aspect = Aspect.AspectFill };
-				spaceImage.SetBinding( VisualElement.IsVisibleProperty, nameof( BookingViewModel.IsImageIcon ) );
+				spaceImage.SetBinding( VisualElement.IsVisibleProperty, nameof( BookingViewModel.IsImageIcon ), converter: (IValueConverter)Application.Current.Resources["InvertBoolConverter"] );
 				spaceImage.SetBinding( Image.SourceProperty, nameof( BookingViewModel.Space_Image ) );
 
 				var spaceIcon = new Image { Aspect = Aspect.AspectFit };
