@@ -538,14 +538,13 @@ namespace SelroVik.Pages.Search
 
             navigationBar.IsTransparent = false;
 
-            // A new filter always restarts on the first floor segment, and the map loads without a
-            // type filter.
-            FloorSegments.SelectedIndex = 0;
-
+            // A new filter keeps the floor segment on the view model's floor, and the map loads
+            // without a type filter.
             MapView.Floor =
                 _viewModel.SelectedFloorIndex >= 0 && _viewModel.SelectedFloorIndex < _viewModel.AvailableFloors.Count
                     ? _viewModel.AvailableFloors[_viewModel.SelectedFloorIndex]
                     : _viewModel.AvailableFloors.FirstOrDefault();
+            FloorSegments.SelectedIndex = _viewModel.AvailableFloors.IndexOf(MapView.Floor);
 
             var context = MapContext.Spaces;
             if (_searchRequest.SearchCategory == ViewModels.Search.SearchType.Equipment || _searchRequest.SearchCategory == ViewModels.Search.SearchType.CapitalPlant)
@@ -579,12 +578,12 @@ namespace SelroVik.Pages.Search
             }
 
             navigationBar.IsTransparent = false;
-            FloorSegments.SelectedIndex = 0;
 
             MapView.Floor =
                 _viewModel.SelectedFloorIndex >= 0 && _viewModel.SelectedFloorIndex < _viewModel.AvailableFloors.Count
                     ? _viewModel.AvailableFloors[_viewModel.SelectedFloorIndex]
                     : _viewModel.AvailableFloors.FirstOrDefault();
+            FloorSegments.SelectedIndex = _viewModel.AvailableFloors.IndexOf(MapView.Floor);
 
             var context = MapContext.Spaces;
             if (_searchRequest.SearchCategory == ViewModels.Search.SearchType.Equipment || _searchRequest.SearchCategory == ViewModels.Search.SearchType.CapitalPlant)
