@@ -55,7 +55,7 @@ namespace SelroVik.Pages.Tasks
                         return Disposable.Empty;
                     }).Defer().SelectMany(_ => latestTaskViewModelUpdates) : Observable.Return<TaskViewModel?>(null))
 				.Switch()
-				.WhereNotNull().Select(_=>_launchScannerCommand).WhereNotNull().Subscribe()
+				.WhereNotNull().Select(_=>_launchScannerCommand).WhereNotNull().Subscribe(command => command.Execute(null))
 				.AddTo(disposable);
 		}
 
