@@ -58,18 +58,18 @@ public partial class MyTasksView : ContentView, ITab
                         if (!(a.l is not null || a.x is not null))
                             OverdueTasks_List.ItemsSource ??= a.x;
                     })
-                    .DisposeWith(Subscriptions);
+                    .DisposeWith(disposable);
 
 				ViewModel.OverdueTasks
 					.Subscribe(x => OverdueTasks_Noti.IsVisible = x is not null)
-					.DisposeWith(Subscriptions);
+					.DisposeWith(disposable);
 
 				// The not-yet-overdue and optional titles and dividers show only while there is no
 				// overdue section at all.
 				ViewModel.OverdueTasks
 					.Select(x => x is null)
 					.Subscribe(x => NotYetOverdueTasks_Title.IsVisible = NotYetOverdueTasks_Divider.IsVisible = OptionalTasks_Title.IsVisible = OptionalTasks_Divider.IsVisible = x)
-					.DisposeWith(Subscriptions);
+					.DisposeWith(disposable);
 
                 Observable.CombineLatest(
                     ViewModel
@@ -87,12 +87,12 @@ public partial class MyTasksView : ContentView, ITab
                             if(!(a.l is not null || a.x is not null))
                                 NotYetOverdueTasks_List.ItemsSource ??= a.x;
                         })
-					.DisposeWith(Subscriptions);
+					.DisposeWith(disposable);
 
 				ViewModel.CompletedOverdueTasks
 					.Select(x => x is null || x.Tasks is null || x.Tasks.Count == 0)
 					.Subscribe(x => CompleteOverdueTasks_Title.IsVisible = CompleteOverdueTasks_Divider.IsVisible = x)
-					.DisposeWith(Subscriptions);
+					.DisposeWith(disposable);
 
                 ViewModel
                     .CompletedOverdueTasks
@@ -105,12 +105,12 @@ public partial class MyTasksView : ContentView, ITab
                             ? x!.Tasks
                             : null;
                     })
-                    .DisposeWith(Subscriptions);
+                    .DisposeWith(disposable);
 
 				ViewModel.NotYetOverdueTasks
 					.Select(x => x is not null)
 					.Subscribe(x => NotYetOverdue_Noti.IsVisible = x)
-					.DisposeWith(Subscriptions);
+					.DisposeWith(disposable);
 
 				Observable.CombineLatest(
 					ViewModel.OptionalTasks
@@ -126,16 +126,16 @@ public partial class MyTasksView : ContentView, ITab
                         if (!(a.l is not null || a.x is not null))
                             OptionalTasks_List.ItemsSource ??= a.x;
                     })
-					.DisposeWith(Subscriptions);
+					.DisposeWith(disposable);
 
 				ViewModel.OptionalTasks
 					.Subscribe(x => OptionalTasks_Noti.IsVisible = x is not null)
-					.DisposeWith(Subscriptions);
+					.DisposeWith(disposable);
 
 				ViewModel.CompletedOptionalTasks
 					.Select(x => x is null || x.Tasks is null || x.Tasks.Count == 0)
 					.Subscribe(x => CompletedOptionalTasks_Title.IsVisible = CompletedOptionalTasks_Divider.IsVisible = x)
-					.DisposeWith(Subscriptions);
+					.DisposeWith(disposable);
 
                 ViewModel
                     .CompletedOptionalTasks
@@ -146,7 +146,7 @@ public partial class MyTasksView : ContentView, ITab
                             ? x!.Tasks
                             : null;
                     })
-                    .DisposeWith(Subscriptions);
+                    .DisposeWith(disposable);
 			})
 			.DisposeWith(Subscriptions);
 	}
