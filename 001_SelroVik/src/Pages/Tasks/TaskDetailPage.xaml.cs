@@ -59,6 +59,8 @@ namespace SelroVik.Pages.Tasks
                 if (!response.IsSuccessful)
                 {
                     await App.HandleError(response, PopupType.Warning);
+                    await mapView.LoadMap(MapContext.Spaces, null);
+                    ((TaskViewModel)BindingContext).IsBusy = false;
                     return;
                 }
                 var tvm = new TaskViewModel(response.Model, this.SpaceId);
