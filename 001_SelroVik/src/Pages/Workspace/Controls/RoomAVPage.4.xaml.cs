@@ -15,7 +15,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Workspace.Controls
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class RoomAVPage : ContentPage
 	{
 		private static DataTemplate CreateSceneItemTemplate()
