@@ -31,11 +31,16 @@ namespace SelroVik.Pages.Workspace.Controls
             await this.ViewModel.Refresh();
         }
 
-        protected override void OnDisappearing()
+        protected override void OnParentSet()
         {
-            // The null-conditional skips disposal when no view model is set.
-            this.ViewModel?.Dispose();
-            base.OnDisappearing();
+            base.OnParentSet();
+
+            // The page is released once it is removed from its parent; the null-conditional skips
+            // disposal when no view model is set.
+            if (this.Parent == null)
+            {
+                this.ViewModel?.Dispose();
+            }
         }
 
         private void InfoList_OnSelectionChanged(object sender, ItemSelectionChangedEventArgs e)
