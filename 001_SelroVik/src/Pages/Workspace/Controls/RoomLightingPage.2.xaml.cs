@@ -183,7 +183,7 @@ namespace SelroVik.Pages.Workspace.Controls
 
             // Scenes
             var scenesList = new SfListView();
-            scenesList.SetValue(SfListView.SelectionModeProperty, Syncfusion.ListView.XForms.SelectionMode.None);
+            scenesList.SetValue(SfListView.SelectionModeProperty, Syncfusion.ListView.XForms.SelectionMode.Single);
             scenesList.SetBinding(SfListView.ItemsSourceProperty, "Scenes");
             scenesList.SetBinding(SfListView.SelectedItemProperty, "SelectedScene");
             scenesList.SetBinding(IsVisibleProperty, "IsScenes");
