@@ -9,6 +9,7 @@ namespace SelroVik.Pages.Workspace.Controls
   public partial class RoomLightingPage : ContentPage
   {
     System.Timers.Timer _refreshTimer;
+    bool _isShown;
 
     public RoomLightingPage()
     : this(new RoomLightingViewModel(17, "17_02-NE-R002", 0, null))
@@ -27,17 +28,20 @@ namespace SelroVik.Pages.Workspace.Controls
     protected async override void OnAppearing()
     {
       base.OnAppearing();
+      _isShown = true;
 
       var viewModel = this.BindingContext as RoomLightingViewModel;
       await viewModel.Refresh();
 
       // Started only after the first refresh finishes, so polling begins once data is loaded.
-      _refreshTimer.Start();
+      if (_isShown)
+        _refreshTimer.Start();
     }
 
     protected override void OnDisappearing()
     {
       // Ends polling when the screen is left; OnAppearing restarts it.
+      _isShown = false;
       _refreshTimer.Stop();
 
       base.OnDisappearing();
