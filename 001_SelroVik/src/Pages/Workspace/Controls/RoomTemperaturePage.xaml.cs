@@ -9,6 +9,7 @@ namespace SelroVik.Pages.Workspace.Controls
     public partial class RoomTemperaturePage
     {
         private readonly Timer _refreshTimer;
+        private bool _isShown;
 
         public RoomTemperaturePage()
             : this(new RoomTemperatureViewModel(17, "17_02-NE-R002"))
@@ -28,14 +29,17 @@ namespace SelroVik.Pages.Workspace.Controls
         protected override async void OnAppearing()
         {
             base.OnAppearing();
+            _isShown = true;
             // The first load finishes before the timer starts, so periodic refreshes begin five
             // seconds after fresh readings arrive.
             await ((RoomTemperatureViewModel)BindingContext).Refresh();
-            _refreshTimer.Start();
+            if (_isShown)
+                _refreshTimer.Start();
         }
 
         protected override void OnDisappearing()
         {
+            _isShown = false;
             _refreshTimer.Stop();
             base.OnDisappearing();
         }
