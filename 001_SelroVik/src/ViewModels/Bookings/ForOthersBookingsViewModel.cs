@@ -163,7 +163,7 @@ namespace SelroVik.ViewModels.Bookings
         /// </summary>
         private async Task CancelBookingsAsync()
         {
-            foreach (var obj in SelectedBookings)
+            foreach (var obj in SelectedBookings.ToList())
             {
                 if (obj is not BookingItemViewModel booking)
                     continue;
