@@ -51,7 +51,7 @@ namespace SelroVik.ViewModels.Bookings
                 var banks = responseBanks.Model;
                 var lockers = response.Model;
                 // Without any banks nothing is listed, because every LockerViewModel needs a bank.
-                if (banks != null && banks.Any())
+                if (banks != null && banks.Any() && lockers != null)
                 {
                     foreach (var l in lockers)
                     {
