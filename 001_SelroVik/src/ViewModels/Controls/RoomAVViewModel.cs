@@ -111,7 +111,12 @@ namespace SelroVik.ViewModels.Controls
             // Flipped before the call so the new state is what gets sent: on sends 1, off sends 0.
             IsAVOn = !IsAVOn;
 
-            await IBSSAPIService.UpdateAVDispValue(NodeId, SpaceId, IsAVOn ? 1 : 0);
+            var response = await IBSSAPIService.UpdateAVDispValue(NodeId, SpaceId, IsAVOn ? 1 : 0);
+            if (!response.IsSuccessful)
+            {
+                IsAVOn = !IsAVOn;
+                await App.HandleError(response, PopupType.Warning);
+            }
 
             IsRefreshing = false;
             IsBusy = false;
