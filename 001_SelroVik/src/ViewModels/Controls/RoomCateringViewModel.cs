@@ -150,6 +150,8 @@ namespace SelroVik.ViewModels.Controls
 
             IsRefreshing = true;
             IsBusy = true;
+            try
+            {
             // Quantities are snapshotted before the list is cleared so they can be reapplied to
             // the re-fetched menu below.
             List<RoomCateringItemViewModel> items = RoomServiceItems.ToList();
@@ -284,9 +286,12 @@ namespace SelroVik.ViewModels.Controls
                 _cateringClearingTime = Booking.StartDate.Add(costCodeVm.EndTimeSpan).FromTimeZone(_tz, _dst);
                 _notes = costCodeVm.Notes;
             }
-
-            IsBusy = false;
-            IsRefreshing = false;
+            }
+            finally
+            {
+                IsBusy = false;
+                IsRefreshing = false;
+            }
         }
 
         private async Task ClearRoom()
@@ -379,9 +384,12 @@ namespace SelroVik.ViewModels.Controls
             int? taskId = Booking?.CateringTask?.Task_Id;
             if (taskId != null)
             {
-                await IBSSAPIService.CancelTaskAsync(_nodeId, taskId.Value);
+                var response = await IBSSAPIService.CancelTaskAsync(_nodeId, taskId.Value);
                 // Returns to the booking that owns the catering task.
-                await App.Navigate($"//bookings/booking?id={Booking.CateringTask.BookingId}", useAbsolute: true);
+                if (response.IsSuccessful)
+                    await App.Navigate($"//bookings/booking?id={Booking.CateringTask.BookingId}", useAbsolute: true);
+                else
+                    await App.HandleError(response, PopupType.Warning);
             }
 
             IsBusy = false;
