@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using SelroVik.Pages.Workspace;
 using SelroVik.Pages.Workspace.Controls;
 using SelroVik.ViewModels.Controls;
@@ -125,13 +126,25 @@ namespace SelroVik.Tests
         [Fact]
         public void RoomNoticesListAndOpen()
         {
-            Open<RoomInfoPage>("HP-G-MR1", AppResources.SpaceInfo_Title);
-            WaitToShow("Fire exits");
-            AppFixture.Tap("Fire exits");
-            AppFixture.WaitForPage<RoomInfoDetailPage>();
-            WaitToShow("Fire exits");
-            AppFixture.Back();
-            AppFixture.Back();
+            // A notice with no image is listed with the others.
+            var plain = new JObject { ["Space_Info_Id"] = 399, ["Node_Id"] = 11, ["Space_Id"] = "HP-G-MR1", ["Space_Info_Title"] = "Quiet hours",
+                ["Space_Info_Short_Message"] = "No calls before 10:00", ["Has_Image"] = 0, ["Available_From"] = DateTime.UtcNow.AddDays(-1), ["Expiry_Date"] = DateTime.UtcNow.AddDays(1) };
+            _app.Server.Store.List("Spaces", "Information").Add(plain);
+            try
+            {
+                Open<RoomInfoPage>("HP-G-MR1", AppResources.SpaceInfo_Title);
+                WaitToShow("Fire exits");
+                WaitToShow("Quiet hours");
+                AppFixture.Tap("Fire exits");
+                AppFixture.WaitForPage<RoomInfoDetailPage>();
+                WaitToShow("Fire exits");
+                AppFixture.Back();
+                AppFixture.Back();
+            }
+            finally
+            {
+                plain.Remove();
+            }
         }
     }
 }

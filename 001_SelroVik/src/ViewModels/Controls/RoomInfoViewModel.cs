@@ -96,8 +96,10 @@ namespace SelroVik.ViewModels.Controls
         {
             ActionURI = model.ActionURI;
             // The image source is built even when Has_Image is not 1. A null ImageURI, or one that
-            // is not absolute, makes this constructor throw.
-            Image = ImageSource.FromUri(new Uri(Uri.EscapeUriString(model.ImageURI)));
+            // is not absolute, leaves Image null.
+            Image = model.ImageURI != null && Uri.TryCreate(Uri.EscapeUriString(model.ImageURI), UriKind.Absolute, out var imageUri)
+                ? ImageSource.FromUri(imageUri)
+                : null;
             Available_From = model.Available_From;
             Expiry_Date = model.Expiry_Date;
             // Has_Image is numeric: only 1 counts as having an image, and every other value reads
