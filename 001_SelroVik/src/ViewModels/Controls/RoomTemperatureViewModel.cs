@@ -173,8 +173,8 @@ namespace SelroVik.ViewModels.Controls
 
         /// <summary>
         /// Runs as the setter's change callback, hence async void. A change made while busy or
-        /// refreshing is not sent. Setting IsRefreshing makes a Refresh started during the send
-        /// return early.
+        /// during a Refresh is not sent; one made during a send is sent after it. Setting
+        /// IsRefreshing makes a Refresh started during the send return early.
         /// </summary>
         private async void OnTemperatureChange()
         {
@@ -183,7 +183,12 @@ namespace SelroVik.ViewModels.Controls
 
             IsRefreshing = true;
 
-            await IBSSAPIService.UpdateRoomTemperatureValue(NodeId, SpaceId, Temperature);
+            float sent;
+            do
+            {
+                sent = Temperature;
+                await IBSSAPIService.UpdateRoomTemperatureValue(NodeId, SpaceId, sent);
+            } while (sent != Temperature);
 
             IsRefreshing = false;
         }
