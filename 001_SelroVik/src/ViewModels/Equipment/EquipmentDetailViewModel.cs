@@ -54,7 +54,7 @@ namespace SelroVik.ViewModels.Equipment
             Refresh.Select(_ => (DateTime?)DateTime.Now)
                 .ToPropertyEx(this, x => x.LastRefreshed);
 
-            MakeServiceRequest = ReactiveCommand.CreateFromTask(async () => await App.Navigate($"faults?sp={Space.SpaceId}&eq={_equipId}", true));
+            MakeServiceRequest = ReactiveCommand.CreateFromTask(async () => await App.Navigate($"faults?sp={Space?.SpaceId}&eq={_equipId}", true));
 
             ShowMap = ReactiveCommand.CreateFromTask(async () => await Shell.Current.Navigation.PushAsync(new SearchResultsPage(Equipment)));
 
@@ -213,7 +213,7 @@ namespace SelroVik.ViewModels.Equipment
                 var equipVM = BuildingService.Instance.SelectedBuilding.GetEquipment(_equipId);
                 equipVM?.UpdateFromModel(equipment);
 
-                UpdateEquipment(equipVM);
+                if (equipVM != null) UpdateEquipment(equipVM);
             }
             else
             {
