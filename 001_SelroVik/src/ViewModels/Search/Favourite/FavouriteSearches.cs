@@ -59,8 +59,14 @@ namespace SelroVik.ViewModels.Search.Favourite
         private async Task RefreshImpl()
         {
             IsRefreshing = true;
-            await _preferenceService.RefreshUserPreferences();
-            IsRefreshing = false;
+            try
+            {
+                await _preferenceService.RefreshUserPreferences();
+            }
+            finally
+            {
+                IsRefreshing = false;
+            }
         }
     }
 
