@@ -17,7 +17,7 @@ namespace SelroVik.Views.NavigationBar
             BindableProperty.Create("IsTransparent", typeof(bool), typeof(CustomNavigationBar), true, propertyChanged: OnTransparencyChanged);
 
         public static readonly BindableProperty HasTopShadowProperty =
-            BindableProperty.Create("HasTopShadow", typeof(bool), typeof(CustomNavigationBar), false, propertyChanged: OnTransparencyChanged);
+            BindableProperty.Create("HasTopShadow", typeof(bool), typeof(CustomNavigationBar), false);
 
         public static readonly BindableProperty TitleViewProperty =
             BindableProperty.Create("TitleView", typeof(View), typeof(CustomNavigationBar), null, propertyChanged: TitleView_PropertyChanged);
