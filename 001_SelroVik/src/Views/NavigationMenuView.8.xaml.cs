@@ -135,6 +135,8 @@ namespace SelroVik.Views
                     // handler sets SelectedItem, and that raises ItemSelected. Tapping the stop
                     // that is already selected leaves SelectedItem unchanged and raises no second
                     // selection.
+                    this.DefaultStopsList.ItemSelected-=DefaultStopSelectionChanged;
+                    this.DefaultStopsList.ItemTapped-=DefaultStopTapped;
                     this.DefaultStopsList.ItemSelected+=DefaultStopSelectionChanged;
                     this.DefaultStopsList.ItemTapped+=DefaultStopTapped;
                     this.DefaultStopsList.SelectionMode=ListViewSelectionMode.None;
