@@ -28,17 +28,18 @@ namespace ZallaRa.Pages
 		{
 			BackgroundColor = Color.Black;
 
-			// For refresh page background
-			Application.Current.RequestedThemeChanged += (s, a) =>
-			{
-				if (_canvasView != null)
-				{
-					_canvasView.InvalidateSurface();
-				}
-			};
 			// Orientation is read again on every size change, since rotation resizes the page.
 			SizeChanged += (sender, args) => UpdateDeviceOrientation();
 			UpdateDeviceOrientation();
+		}
+
+		// For refresh page background
+		private void OnRequestedThemeChanged(object s, AppThemeChangedEventArgs a)
+		{
+			if (_canvasView != null)
+			{
+				_canvasView.InvalidateSurface();
+			}
 		}
 
 		private void UpdateDeviceOrientation()
@@ -53,6 +54,10 @@ namespace ZallaRa.Pages
 		protected override async void OnAppearing()
 		{
 			base.OnAppearing();
+
+			Application.Current.RequestedThemeChanged -= OnRequestedThemeChanged;
+			Application.Current.RequestedThemeChanged += OnRequestedThemeChanged;
+			_canvasView?.InvalidateSurface();
 
 			OnPageAppearing();
 
@@ -81,6 +86,8 @@ namespace ZallaRa.Pages
 			}
 
 			OnPageDisappeared();
+
+			Application.Current.RequestedThemeChanged -= OnRequestedThemeChanged;
 
 			base.OnDisappearing();
 		}
