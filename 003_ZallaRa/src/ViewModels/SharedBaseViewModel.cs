@@ -11,10 +11,10 @@ namespace ZallaRa.ViewModels
     public class SharedBaseViewModel : BaseViewModel
     {
         /// <summary>
-        /// The starting value comes from the user-selected theme. Later updates come from
+        /// The starting value comes from the requested theme. Later updates come from
         /// RequestedThemeChanged instead.
         /// </summary>
-        private bool _isLightTheme = Application.Current.UserAppTheme == OSAppTheme.Light;
+        private bool _isLightTheme = Application.Current.RequestedTheme == OSAppTheme.Light;
         private OSAppTheme _currentViewModelTheme;
         private DisplayOrientation _deviceOrientation;
         private bool _isLandscape;
