@@ -68,12 +68,13 @@ namespace ZallaRa.Views
 
         public CustomContentView()
         {
-            // The handler is attached to the application and is never removed, so the view stays
-            // reachable for as long as the application lives.
-            Application.Current.RequestedThemeChanged += (s, a) =>
-            {
-                OnThemeChanged();
-            };
+            // The theme handler is attached to the application only while the view has a parent
+            // (see OnParentSet), so a discarded view is not kept reachable.
+        }
+
+        private void OnApplicationThemeChanged(object sender, AppThemeChangedEventArgs e)
+        {
+            OnThemeChanged();
         }
 
         #endregion
@@ -95,6 +96,9 @@ namespace ZallaRa.Views
         protected override async void OnParentSet()
         {
             base.OnParentSet();
+
+            Application.Current.RequestedThemeChanged -= OnApplicationThemeChanged;
+            if (Parent != null) Application.Current.RequestedThemeChanged += OnApplicationThemeChanged;
 
             var CurrentParent = Parent;
 
@@ -121,7 +125,7 @@ namespace ZallaRa.Views
 
                     // The view model's parent is linked only when the nearest parent has a view
                     // model of its own.
-                    if (NearestParent?.ViewModel != null)
+                    if (NearestParent?.ViewModel != null && ViewModel != null)
                     {
                         ViewModel.ParentViewModel = NearestParent?.ViewModel;
                     }
@@ -169,10 +173,13 @@ namespace ZallaRa.Views
                     // notification is replayed here.
                     if (ParentViewModel.IsPopulated)
                     {
-                        ViewModel.OnParentViewPopulated();
+                        ViewModel?.OnParentViewPopulated();
                     }
                 }
             }
+
+            if (ViewModel == null)
+                return;
 
             ViewModel.ViewPopulated -= OnPopulated;
             ViewModel.ViewPopulated += OnPopulated;
