@@ -18,7 +18,7 @@ namespace SelroVik.Pages.Faults
         {
             BindingContext = viewModel;
 
-            var listView = new SfListView { SelectionMode = Syncfusion.ListView.XForms.SelectionMode.None, AutoFitMode = AutoFitMode.Height, VerticalOptions = LayoutOptions.FillAndExpand };
+            var listView = new SfListView { SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Single, AutoFitMode = AutoFitMode.Height, VerticalOptions = LayoutOptions.FillAndExpand };
             listView.SetBinding(SfListView.ItemsSourceProperty, "SelectedCategory.Task_Types");
             listView.SetBinding(SfListView.SelectedItemProperty, "SelectedProblem");
             listView.SetBinding(SfListView.SelectionChangedCommandProperty, "ReportFaultDetailsPageCommand");
