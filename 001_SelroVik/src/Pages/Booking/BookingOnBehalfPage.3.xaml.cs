@@ -43,7 +43,7 @@ namespace SelroVik.Pages.Booking
                 var avatar = new SfAvatarView
                 {
                     InitialsType = InitialsType.DoubleCharacter,
-                    ContentType = ContentType.Default,
+                    ContentType = ContentType.Initials,
                     AvatarShape = AvatarShape.Circle,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center,
