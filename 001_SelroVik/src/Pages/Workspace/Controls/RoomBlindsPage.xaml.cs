@@ -11,6 +11,7 @@ namespace SelroVik.Pages.Workspace.Controls
     public partial class RoomBlindsPage : ContentPage
     {
         System.Timers.Timer _refreshTimer;
+        bool _isShown;
 
         public RoomBlindsPage() : this(new RoomBlindsViewModel(17, "17_02-NE-R002"))
         {
@@ -31,16 +32,19 @@ namespace SelroVik.Pages.Workspace.Controls
         protected async override void OnAppearing()
         {
             base.OnAppearing();
+            _isShown = true;
 
             // The first refresh finishes before the timer starts, so polling never overlaps the
             // initial load.
             await ((RoomBlindsViewModel)this.BindingContext).Refresh();
 
-            _refreshTimer.Start();
+            if (_isShown)
+                _refreshTimer.Start();
         }
 
         protected override void OnDisappearing()
         {
+            _isShown = false;
             _refreshTimer.Stop();
             base.OnDisappearing();
         }
