@@ -11,6 +11,7 @@ using ViewModels.Controls;
 public partial class RoomAVPage : ContentPage
 {
     private Timer _refreshTimer;
+    private bool _isShown;
     public RoomAVPage() : this(
         new RoomAVViewModel(
             17, 
@@ -57,15 +58,18 @@ public partial class RoomAVPage : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        _isShown = true;
         // Awaiting the first refresh before Start loads the room state on appearing, and timer
         // ticks follow every five seconds.
         await ((RoomAVViewModel)BindingContext).Refresh();
-        _refreshTimer.Start();
+        if (_isShown)
+            _refreshTimer.Start();
     }
 
     protected override void OnDisappearing()
     {
         // This ends polling while the page is off screen, and OnAppearing restarts it.
+        _isShown = false;
         _refreshTimer.Stop();
         base.OnDisappearing();
     }
