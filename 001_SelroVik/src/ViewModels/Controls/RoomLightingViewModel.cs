@@ -126,7 +126,12 @@ namespace SelroVik.ViewModels.Controls
             // level.
             IsLightsOn = !IsLightsOn;
 
-            await IBSSAPIService.UpdateRoomLightingValue(NodeId, SpaceId, IsLightsOn == true ? Lighting : 0);
+            var response = await IBSSAPIService.UpdateRoomLightingValue(NodeId, SpaceId, IsLightsOn == true ? Lighting : 0);
+            if (!response.IsSuccessful)
+            {
+                IsLightsOn = !IsLightsOn;
+                await App.HandleError(response, PopupType.Warning);
+            }
 
             IsBusy = false;
         }));
