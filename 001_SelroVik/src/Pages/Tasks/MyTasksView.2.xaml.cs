@@ -47,7 +47,7 @@ namespace SelroVik.Pages.Tasks
             nameScope.RegisterName("this", this);
             nameScope.RegisterName("listview", listview);
 
-            var refreshingLoader = new uo { root = this };
+            var refreshingLoader = new RefreshingViewLoader { root = this };
             var refreshingTemplate = new DataTemplate(refreshingLoader.LoadDataTemplate);
             refreshingLoader.parentValues = new object[] { refreshingTemplate, pullToRefresh, rootGrid, this };
             pullToRefresh.SetValue(SfPullToRefresh.RefreshingViewTemplateProperty, refreshingTemplate);
@@ -73,22 +73,22 @@ namespace SelroVik.Pages.Tasks
             });
             listview.SetValue(SfListView.DataSourceProperty, dataSource);
 
-            var swipeLoader = new up { root = this };
+            var swipeLoader = new SwipeLoader { root = this };
             var swipeTemplate = new DataTemplate(swipeLoader.LoadDataTemplate);
             swipeLoader.parentValues = new object[] { swipeTemplate, listview, contentGrid, pullToRefresh, rootGrid, this };
             listview.SetValue(SfListView.LeftSwipeTemplateProperty, swipeTemplate);
 
-            var groupHeaderLoader = new uq { root = this };
+            var groupHeaderLoader = new GroupHeaderLoader { root = this };
             var groupHeaderTemplate = new DataTemplate(groupHeaderLoader.LoadDataTemplate);
             groupHeaderLoader.parentValues = new object[] { groupHeaderTemplate, listview, contentGrid, pullToRefresh, rootGrid, this };
             listview.SetValue(SfListView.GroupHeaderTemplateProperty, groupHeaderTemplate);
 
-            var itemLoader = new ur { root = this };
+            var itemLoader = new ItemLoader { root = this };
             var itemTemplate = new DataTemplate(itemLoader.LoadDataTemplate);
             itemLoader.parentValues = new object[] { itemTemplate, listview, contentGrid, pullToRefresh, rootGrid, this };
             listview.SetValue(SfListView.ItemTemplateProperty, itemTemplate);
 
-            var selectedItemLoader = new us { root = this };
+            var selectedItemLoader = new SelectedItemLoader { root = this };
             var selectedItemTemplate = new DataTemplate(selectedItemLoader.LoadDataTemplate);
             selectedItemLoader.parentValues = new object[] { selectedItemTemplate, listview, contentGrid, pullToRefresh, rootGrid, this };
             listview.SetValue(SfListView.SelectedItemTemplateProperty, selectedItemTemplate);

@@ -10,8 +10,8 @@ namespace SelroVik.Pages.Tasks
 {
     /// <summary>
     /// The named elements and the template loaders of the code-built InitializeComponent (MyTasksView.2):
-    /// uo the pull-to-refresh spinner, up the swipe action that resolves a task, uq the due-day group
-    /// header, ur a task card and us a selected (ticked) task card.
+    /// the pull-to-refresh spinner, the swipe action that resolves a task, the due-day group header, a
+    /// task card and a selected (ticked) task card.
     /// </summary>
     public partial class MyTasksView : ContentView, ITab
     {
@@ -24,12 +24,12 @@ namespace SelroVik.Pages.Tasks
             public object[] parentValues;
         }
 
-        private sealed class uo : TemplateLoader
+        private sealed class RefreshingViewLoader : TemplateLoader
         {
             public object LoadDataTemplate() => new ActivityIndicator { IsRunning = true, HorizontalOptions = LayoutOptions.Center, Margin = 10 };
         }
 
-        private sealed class up : TemplateLoader
+        private sealed class SwipeLoader : TemplateLoader
         {
             public object LoadDataTemplate()
             {
@@ -44,7 +44,7 @@ namespace SelroVik.Pages.Tasks
             }
         }
 
-        private sealed class uq : TemplateLoader
+        private sealed class GroupHeaderLoader : TemplateLoader
         {
             public object LoadDataTemplate()
             {
@@ -54,7 +54,7 @@ namespace SelroVik.Pages.Tasks
             }
         }
 
-        private sealed class ur : TemplateLoader
+        private sealed class ItemLoader : TemplateLoader
         {
             public object LoadDataTemplate()
             {
@@ -65,7 +65,7 @@ namespace SelroVik.Pages.Tasks
             }
         }
 
-        private sealed class us : TemplateLoader
+        private sealed class SelectedItemLoader : TemplateLoader
         {
             public object LoadDataTemplate() => MyTasksView.LoadDataTemplate();
         }

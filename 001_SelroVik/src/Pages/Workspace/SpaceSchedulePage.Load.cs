@@ -7,7 +7,7 @@ using Xamarin.Forms;
 namespace SelroVik.Pages.Workspace
 {
     /// <summary>
-    /// Opened by the route schedule?sp=: the space's bookings of a day, each row built by td.
+    /// Opened by the route schedule?sp=: the space's bookings of a day, each row built by ScheduleRowTemplate.
     /// </summary>
     public partial class SpaceSchedulePage
     {
@@ -22,7 +22,7 @@ namespace SelroVik.Pages.Workspace
         {
             InitializeComponent();
             var parents = new object[] { this };
-            BindableLayout.SetItemTemplate(ScheduleList, new DataTemplate(() => new td { parentValues = parents }.LoadDataTemplate()));
+            BindableLayout.SetItemTemplate(ScheduleList, new DataTemplate(() => new ScheduleRowTemplate { parentValues = parents }.LoadDataTemplate()));
         }
 
         protected override async void OnAppearing()
@@ -37,7 +37,7 @@ namespace SelroVik.Pages.Workspace
                 BindingContext = new SpaceScheduleViewModel(space);
         }
 
-        private sealed partial class td
+        private sealed partial class ScheduleRowTemplate
         {
             /// <summary>
             /// The elements whose resources the row's styles are looked up in first.

@@ -11,7 +11,7 @@ namespace SelroVik.Pages.Workspace
     [QueryProperty(nameof(SpaceId), "sp")]
     public partial class SpaceSchedulePage : ContentPage
     {
-        private sealed partial class td
+        private sealed partial class ScheduleRowTemplate
         {
             /// <summary>
             /// Builds one schedule row that holds both layouts in a single Grid; the IsAllDay

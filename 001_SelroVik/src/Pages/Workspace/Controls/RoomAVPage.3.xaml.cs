@@ -7,7 +7,7 @@ namespace SelroVik.Pages.Workspace.Controls
 {
     public partial class RoomAVPage : ContentPage
     {
-        private sealed partial class tg
+        private sealed partial class SourceCardTemplate
         {
             /// <summary>
             /// Builds one scene card per item, bound to the item's Icon and Name.

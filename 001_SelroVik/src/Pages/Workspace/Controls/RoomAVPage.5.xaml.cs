@@ -6,7 +6,7 @@ namespace SelroVik.Pages.Workspace.Controls
 {
     public partial class RoomAVPage
     {
-        private sealed partial class th
+        private sealed partial class SourceCardTemplate
         {
             internal object LoadDataTemplate()
             {

@@ -51,7 +51,7 @@ public partial class RoomAVPage : ContentPage
         _refreshTimer = new Timer(5000);
         _refreshTimer.Elapsed += _refreshTimer_Elapsed;
         InitializeComponent();
-        sourceList.ItemTemplate = new DataTemplate(new tg().LoadDataTemplate);
+        sourceList.ItemTemplate = new DataTemplate(new SourceCardTemplate().LoadDataTemplate);
         BindingContext = viewModel;
     }
 

@@ -9,7 +9,7 @@ namespace SelroVik.Pages.Workspace.Controls
 {
     public partial class RoomEquipmentPage : ReactiveContentPage<RoomEquipmentViewModel>
     {
-        private sealed partial class tv
+        private sealed partial class EquipmentRowTemplate
         {
             /// <summary>
             /// Builds one equipment row per item; the bindings resolve against each row's item, not

@@ -5,7 +5,7 @@ using Xamarin.Forms.Xaml;
 
 namespace SelroVik.Pages.Workspace.Controls {
 	public partial class RoomLightingPage : ContentPage {
-		private sealed partial class ub {
+		private sealed partial class SceneCardTemplate {
 			internal object LoadDataTemplate() {
 				var viewCell = new ViewCell ();
 

@@ -9,7 +9,7 @@ namespace SelroVik.Pages.Workspace.Controls
     {
         private CustomNavigationBar navigationBar;
 
-        private object LoadSceneItemTemplate() => new ub().LoadDataTemplate();
+        private object LoadSceneItemTemplate() => new SceneCardTemplate().LoadDataTemplate();
 
         private object LoadSelectedSceneItemTemplate() => new SpaceSceneTemplate().LoadDataTemplate();
     }
