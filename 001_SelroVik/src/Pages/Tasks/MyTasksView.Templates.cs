@@ -9,7 +9,7 @@ using SelroVik.Interface;
 namespace SelroVik.Pages.Tasks
 {
     /// <summary>
-    /// The named elements and the template loaders of the code-built InitializeComponent (MyTasksView.2):
+    /// The named elements and the template loaders of the code-built InitializeComponent (MyTasksView.Layout):
     /// the pull-to-refresh spinner, the swipe action that resolves a task, the due-day group header, a
     /// task card and a selected (ticked) task card.
     /// </summary>

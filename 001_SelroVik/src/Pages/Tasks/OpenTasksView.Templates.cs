@@ -5,7 +5,7 @@ using Xamarin.Forms;
 namespace SelroVik.Pages.Tasks
 {
     /// <summary>
-    /// The list and the templates of the code-built view (OpenTasksView.2): the results count as header,
+    /// The list and the templates of the code-built view (OpenTasksView.Layout): the results count as header,
     /// the task cards (MyTasksView's card, ticked when selected) and the pull-to-refresh spinner.
     /// </summary>
     public partial class OpenTasksView
