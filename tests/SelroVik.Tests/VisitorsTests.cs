@@ -35,7 +35,7 @@ namespace SelroVik.Tests
         /// <summary>The visitors tab on its active visitors, once they are listed.</summary>
         private VisitorsViewModel Visitors()
         {
-            _app.GoTo("//visitors");
+            _app.GoTo("//visitors?tab=0");
             var visitors = AppFixture.Ui(() => (VisitorsViewModel)Find<MyVisitorsView>(AppFixture.CurrentPage).BindingContext);
             AppFixture.WaitFor(() => visitors.ActiveVisitors.Count > 0 && !visitors.IsBusy, "the visitors");
             AppFixture.Pump();
@@ -54,6 +54,12 @@ namespace SelroVik.Tests
             AppFixture.Tap(AppResources.Visitors_CancelledDenied);
             AppFixture.WaitFor(() => AppFixture.Screen.Contains("Dev Rao"), "the cancelled visitor");
             Assert.Contains("Cancelled", AppFixture.Screen);
+            Assert.DoesNotContain("Ana Silva", AppFixture.Screen);
+
+            // The chosen list is still shown when the tab is left and shown again.
+            _app.GoTo("//home");
+            _app.GoTo("//visitors");
+            Assert.Contains("Dev Rao", AppFixture.Screen);
             Assert.DoesNotContain("Ana Silva", AppFixture.Screen);
         }
 

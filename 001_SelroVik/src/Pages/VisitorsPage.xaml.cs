@@ -97,6 +97,7 @@ namespace SelroVik.Pages
         }
         private async void tabView_SelectionChanged(object sender, Syncfusion.XForms.TabView.SelectionChangedEventArgs e)
         {
+            _selectedTab = e.Index;
             await RefreshTab(e.Index);
         }
 
