@@ -96,6 +96,10 @@ namespace SelroVik.Tests
             AppFixture.Tap(AppResources.LightingControl_PowerOn);
             AppFixture.WaitFor(() => (long)Stored("HP-G-MR2", "Space_Light_Value") == 0, "the lights off");
             WaitToShow(AppResources.LightingControl_PowerOff);
+            // Opened again it reads the lights off, and switching them on turns them on.
+            Open<RoomLightingPage>("HP-G-MR2", AppResources.SpaceControl_Lighting);
+            AppFixture.Tap(AppResources.LightingControl_PowerOff);
+            AppFixture.WaitFor(() => (long)Stored("HP-G-MR2", "Space_Light_Value") > 0, "the lights on");
 
             Open<RoomLightingPage>("HP-G-MR1", AppResources.SpaceControl_Lighting);
             AppFixture.Tap("Presentation");

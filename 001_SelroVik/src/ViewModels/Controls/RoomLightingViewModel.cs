@@ -121,12 +121,12 @@ namespace SelroVik.ViewModels.Controls
             IsBusyContent = AppResources.SpaceCatering_BusyClearing;
             IsBusy = true;
 
-            // The state is flipped before sending, so on sends the kept Lighting level and off
-            // sends 0. Lighting itself is not changed, so switching back on restores the previous
-            // level.
+            // The state is flipped before sending, so on sends the kept Lighting level (full, 100,
+            // when the kept level is 0) and off sends 0. Lighting itself is not changed, so
+            // switching back on restores the previous level.
             IsLightsOn = !IsLightsOn;
 
-            var response = await IBSSAPIService.UpdateRoomLightingValue(NodeId, SpaceId, IsLightsOn == true ? Lighting : 0);
+            var response = await IBSSAPIService.UpdateRoomLightingValue(NodeId, SpaceId, IsLightsOn == true ? (Lighting > 0 ? Lighting : 100) : 0);
             if (!response.IsSuccessful)
             {
                 IsLightsOn = !IsLightsOn;
