@@ -11,15 +11,14 @@ namespace SelroVik.Pages.Workspace.Controls {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class RoomEquipmentPage : ReactiveContentPage<RoomEquipmentViewModel> {
 
-        public RoomEquipmentPage(RoomEquipmentViewModel viewModel) {
-            InitializeComponent();
-            this.ViewModel = viewModel;
+        public RoomEquipmentPage(int nodeId, string equipType, SelroVik.ViewModels.Spaces.SpaceAppointment booking = null)
+            : this(new RoomEquipmentViewModel(nodeId, equipType, booking)) {
         }
 
-        public RoomEquipmentPage(int nodeId, string equipType, SelroVik.ViewModels.Spaces.SpaceAppointment booking = null) {
+        public RoomEquipmentPage(RoomEquipmentViewModel viewModel) {
             InitializeComponent();
             BookedList.RightSwipeTemplate = CreateCancelSwipeTemplate();
-            this.ViewModel = new RoomEquipmentViewModel(nodeId, equipType, booking);
+            this.ViewModel = viewModel;
 
             this.WhenActivated(disposables => {
 
