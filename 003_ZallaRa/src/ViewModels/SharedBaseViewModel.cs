@@ -81,8 +81,8 @@ namespace ZallaRa.ViewModels
 
         public SharedBaseViewModel()
         {
-            // The handler is attached to the application and is never removed, so it keeps every
-            // view model instance alive and notified.
+            // The handler is never removed; the application holds it weakly, so it keeps no view
+            // model alive.
             Application.Current.RequestedThemeChanged += (s, a) =>
             {
                 IsLightTheme = (a.RequestedTheme == OSAppTheme.Light);
