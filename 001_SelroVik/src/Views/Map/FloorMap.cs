@@ -30,8 +30,8 @@ namespace SelroVik.Views.Map
         private SvgElement _staticLayerSvg;
 
         /// <summary>
-        /// Rendered on first read and kept until Refresh replaces it. Each render wraps the static
-        /// layer element in a fresh document.
+        /// Rendered on first read and kept until Refresh or a new plan replaces it. Each render
+        /// wraps the static layer element in a fresh document.
         /// </summary>
         public SKPicture StaticLayer
         {
@@ -48,7 +48,7 @@ namespace SelroVik.Views.Map
         }
 
         /// <summary>
-        /// Rendered once from the full plan on first read and then cached.
+        /// Rendered once from the full plan on first read and then cached until a new plan is loaded.
         /// </summary>
         public SKPicture FullMap => _fullMap ??= RenderSVG(_floorPlanSvg);
         public bool IsReady { get; set; }
@@ -93,10 +93,12 @@ namespace SelroVik.Views.Map
                         // The static layer works on a deep copy, so changes made through it do not
                         // reach the plan that FindElement searches.
                         _staticLayerSvg = _floorPlanSvg?.DeepCopy();
-                        // Cleared before processing so a reload does not keep layers or zones from
-                        // the previous plan.
+                        // Cleared before processing so a reload does not keep layers, zones or
+                        // pictures from the previous plan.
                         _layers.Clear();
                         _envDataElements.Clear();
+                        _staticLayer = null;
+                        _fullMap = null;
 
                         if (_floorPlanSvg is not null)
                             ProcessSvg(_staticLayerSvg);
